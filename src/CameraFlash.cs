@@ -1,0 +1,17 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+using DRAVATRO;
+using DRAVATRO.Data;
+using DRAVATRO.VideoPlayer;
+
+public class CameraFlash : MonoBehaviour
+{
+    [SerializeField] private GameObject m_FlashPrefab = null;
+
+    public void FlashCamera()
+    {
+        // Each call adds a new flash instance under the root canvas.
+        Instantiate(m_FlashPrefab, WindowManager.Instance.RootCanvas.transform);
+    }
+}

@@ -1,0 +1,15 @@
+/// <summary>
+/// Compares round counts as integers; non-numeric strings throw.
+/// </summary>
+public class CupsShuffleRoundStar : StarObjective
+{
+    protected override bool MoreOrEqual(string i_Value1, string i_Value2)
+    {
+        return System.Convert.ToInt32(i_Value1) >= System.Convert.ToInt32(i_Value2);
+    }
+
+    protected override bool Less(string i_Value1, string i_Value2)
+    {
+        return System.Convert.ToInt32(i_Value1) < System.Convert.ToInt32(i_Value2);
+    }
+}

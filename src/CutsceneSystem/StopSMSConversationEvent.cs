@@ -1,0 +1,20 @@
+using UnityEngine;
+
+namespace CutsceneSystem
+{
+    public class StopSMSConversationEvent : CutsceneEvent
+    {      
+        public StopSMSConversationEvent(Cutscene i_Cutscene, StopSMSConversationEventData i_Data) : base(i_Cutscene)
+        {
+        }
+
+        public override void OnStart()
+        {
+            base.OnStart();
+
+            // Subscribe before hiding, so the event ends even if hiding completes during the call.
+            m_Cutscene.View.OnSMSConversationHidden += OnEnd;
+            m_Cutscene.View.HideSMSCellphone();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using DiningTable;
+using DRAVATRO;
+
+/// <summary>
+/// Shared base type for minigame result screens; holds no behaviour of its own.
+/// </summary>
+public class MinigameResultWindow : BaseWindow
+{
+}
