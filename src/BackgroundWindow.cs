@@ -23,7 +23,7 @@ public class BackgroundWindow : DRAVATRO.BaseWindow
     protected override void WindowOpened()
     {
         // NONE means the background opens on its own and queues no follow-up screen.
-        if (m_NextScreen != DRAVATRO.WindowID.ID.NONE)
+        if (m_NextScreen != DRAVATRO.WindowID.ID.None)
         {
             DRAVATRO.Singleton<DRAVATRO.WindowManager>.Instance.AddWindow(m_NextScreen, null);
         }

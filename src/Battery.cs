@@ -1,12 +1,8 @@
 using UnityEngine;
-using EventSystem.Events;
-using Firebase.Analytics;
-using MysteryUtility;
 using DRAVATRO;
 using DRAVATRO.Audio;
 using RenneVan;
 using TutorialSystem;
-using ResourcesMng;
 
 /// <summary>
 /// Tapping relies on FingerInput and a 2D collider, so both are forced onto the object.
@@ -202,7 +198,7 @@ public class Battery : MonoBehaviour
 
     protected void OnTapTutorial(UnityEngine.EventSystems.PointerEventData i_EventData)
     {
-        TutorialManager.Instance.TryCompleteState(TutorialType.FlashLightBattery);
+        TutorialManager.Instance.TryCompleteState(TutorialType.FlashLightBattery, 0);
     }
 
     private void Collect()

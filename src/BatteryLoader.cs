@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using DRAVATRO;
-using DRAVATRO.Pooling;
-using DRAVATRO_Debug;
-using DebugOptions;
 
 public class BatteryLoader : ObjectLoader
 {

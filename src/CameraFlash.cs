@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using DRAVATRO;
-using DRAVATRO.Data;
-using DRAVATRO.VideoPlayer;
 
 public class CameraFlash : MonoBehaviour
 {

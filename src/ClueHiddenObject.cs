@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using EventSystem.Events;
-using MysteryUtility;
 using DRAVATRO;
 using DRAVATRO.Audio;
 using RenneVan;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DRAVATRO.ResourceLoading;
 
 public class ConveyorBelt : Tray
 {

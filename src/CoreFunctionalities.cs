@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using DRAVATRO;
+using ApplicationSetting = DRAVATRO.ApplicationSetting;
 using DRAVATRO.Serialization;
 
 //

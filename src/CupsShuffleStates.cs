@@ -155,7 +155,7 @@ public class CupsShuffleRunningState : State<CupsShuffleManager>
         {
             Owner.Doors[0].OnClosed -= OnDoorsClosed;
         }
-        Owner.m_SM.SetState((int)CupsShuffleGameStates.SEARCHING);
+        Owner.m_SM.SetState((int)CupsShuffleManager.States.SEARCHING);
     }
 }
 
@@ -236,7 +236,7 @@ public class CupsShuffleSearchingState : State<CupsShuffleManager>
 
     private void SetNextCharacter()
     {
-        // Lives are checked before moving on, so losing the last life goes to LOSE even when
+        // Lives are checked before moving on, so losing the last life goes to FAIL even when
         // targets remain.
         if(Owner.CurrentLife > 0)
         {
@@ -255,7 +255,7 @@ public class CupsShuffleSearchingState : State<CupsShuffleManager>
         }
         else
         {
-            Owner.m_SM.SetState((int)CupsShuffleGameStates.LOSE);
+            Owner.m_SM.SetState((int)CupsShuffleManager.States.FAIL);
         }
     }
 

@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
-using DB;
-using HiddenObjectsGame;
-using MysteryUtility;
 using DRAVATRO;
 using DRAVATRO.Audio;
 using RenneVan;
 using TutorialSystem;
-using ResourcesMng;
 using Light = UnityEngine.Light;
 using Transform = UnityEngine.Transform;
 

@@ -2,11 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using DRAVATRO;
-using DRAVATRO.Competitions;
 using UnityEngine.SceneManagement;
 using DRAVATRO.Localization;
-using DRAVATRO.KeyValueDataSystem;
-using ProgressBar;
 
 public class GameplayManager : DRAVATRO.Singleton<GameplayManager>
 {
@@ -29,8 +26,15 @@ public class GameplayManager : DRAVATRO.Singleton<GameplayManager>
         IntroScreen();
     }
 
+    /// <summary>
+    /// The first window: the intro loading downloads the base bundles, then opens the hub.
+    /// </summary>
     void IntroScreen()
     {
+        LoadingWindow.m_NextBundlesToLoad.AddRange(new[] { "generic", "audio", "interactiveobjects" });
+        LoadingWindow.m_NumberOfAssetBundlesToLoad = LoadingWindow.m_NextBundlesToLoad.Count;
+        LoadingWindow.m_NextWindow = WindowID.ID.MysteryVanWindow;
+        Singleton<WindowManager>.Instance.AddWindow(WindowID.ID.IntroLoadingWindow);
     }
     public void OutroScreen(WindowID.ID _NextScreen)
     {

@@ -31,7 +31,7 @@ public static class GenericFunctions
     /// The name is looked up again at each level. Inactive children are included, since they are
     /// still transform children.
     /// </summary>
-    public static void SetLayerRecursively(GameObject objectToLayerize, string layerName)
+    public static void SetLayerRecursively(this GameObject objectToLayerize, string layerName)
     {
         objectToLayerize.layer = LayerMask.NameToLayer(layerName);
         for (int i = 0; i < objectToLayerize.transform.childCount; i++)
@@ -115,7 +115,7 @@ public static class GenericFunctions
         return -1;
     }
 
-    public static bool InRange(float i_Value, float i_Goal, float i_Range)
+    public static bool InRange(this float i_Value, float i_Goal, float i_Range)
     {
         // Inclusive at both ends: goal 5, range 0.5 accepts 4.5 to 5.5.
         if (i_Value >= i_Goal - i_Range && i_Value <= i_Goal + i_Range)

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using DRAVATRO;
 using DRAVATRO.Audio;
 using RenneVan;
-using solmerel.miscutilities;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DRAVATRO_Analytics;
 using RenneVan;
 using DRAVATRO;
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using CutsceneSystem;
-using DG.Tweening;
 using DRAVATRO;
 using DRAVATRO.Audio;
 using DRAVATRO.UI;

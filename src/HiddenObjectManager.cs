@@ -737,7 +737,7 @@ public class HiddenObjectManager : Minigame, IHintable, ITutoriable
 
 	private void OnSelbevelSnackSpawned(SelbevelSnackHiddenObject i_Snack)
 	{
-		if (i_Snack.m_CurrencyType == CostumeSystem.CostumeData.CostumeCurrency.BonanzaCoins)
+		if (i_Snack.m_CurrencyType == CostumeData.CostumeCurrency.BonanzaCoins)
 		{
 			i_Snack.OnEarned += OnBonanzaCoinFound;
 		}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DRAVATRO;
-using DRAVATRO_Analytics;
 using CutsceneSystem;
 
 public class HiddenObjectOutroState : HiddenObjectGameState

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DRAVATRO;
-using DRAVATRO.Languages;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -18,6 +18,17 @@ public class		Location : IDravatroSerializable
     /// </summary>
     public int[] m_Stars = new int[4];
     public int m_SelbevelSnackMode = 0;
+    /// <summary>
+    /// Values of m_SelbevelSnackMode: REWARD while the box is still to be found, MINIGAME_FEEDBACK
+    /// once found (set by Minigame, shown once by LevelDisplay), then MINIGAME_SNACK. Ints, as
+    /// the field is saved as one.
+    /// </summary>
+    public static class SelbevelSnackMode
+    {
+        public const int REWARD = 0;
+        public const int MINIGAME_FEEDBACK = 1;
+        public const int MINIGAME_SNACK = 2;
+    }
     public bool m_Locked = true;
     public bool m_ToUnlock = false;
     public bool m_Completed = false;

@@ -508,7 +508,7 @@ public class LocationSelectorWindow : BaseWindow,
     // Click Events
     public void OnClick_Level( LevelDisplay i_Display )
     {
-        if ( i_Display.LockState == eLevelLockState.UNLOCKED )
+        if ( i_Display.LockState == LevelDisplay.eLevelLockState.UNLOCKED )
         {
             // The && binds tighter than ||. While the snack-box tutorial is playing, clicks go
             // through even when a transition or popup would normally block them.

@@ -171,7 +171,7 @@ public class Minigame : MonoBehaviour
     {
         if (Singleton<MysteryManager>.Instance.IsInitialized() && Singleton<MysteryManager>.Instance.CurrentMystery != null)
         {
-            MysteryManager.MysteryEntry entry = Singleton<MysteryManager>.Instance.CurrentMystery.CurrentLocation;
+            Location entry = Singleton<MysteryManager>.Instance.CurrentMystery.CurrentLocation;
 
             bool completedSecondTime = entry.IsSelbevelSnackModeCompleted();
             if (StarManager != null && StarManager.AllStarsEarned() && !completedSecondTime)

@@ -6,7 +6,6 @@ using DRAVATRO;
 using DRAVATRO.UI;
 using DRAVATRO.Audio;
 using RenneVan;
-using DiningTable;
 
 using CostumeSystem;
 using UnityEngine.SceneManagement;
@@ -134,7 +133,7 @@ public class MinigameHUDWindow : BaseWindow
 
         // Guards against stacking a second pause popup and against pausing during loading, a
         // tutorial or a non-playing state.
-        if (existingPausePopup == null && loadingWindow == null && FlowManager.Instance.CurrentPlayState == PlayingState.Playing && !TutorialSystem.TutorialManager.Instance.IsAnyTutorialPlaying())
+        if (existingPausePopup == null && loadingWindow == null && FlowManager.Instance.CurrentPlayState == FlowManager.PlayState.Playing && !TutorialSystem.TutorialManager.Instance.IsAnyTutorialPlaying())
         {
             WindowManager.Instance.AddWindow(WindowID.ID.PausePopup);
 

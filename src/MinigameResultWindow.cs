@@ -1,5 +1,4 @@
 using UnityEngine;
-using DiningTable;
 using DRAVATRO;
 
 /// <summary>

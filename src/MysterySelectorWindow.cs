@@ -11,6 +11,7 @@ using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
 using ID = DRAVATRO.WindowID.ID;
+using ApplicationSetting = DRAVATRO.ApplicationSetting;
 
 public class MysterySelectorWindow : BaseWindow
 {
@@ -455,12 +456,12 @@ public class MysterySelectorWindow : BaseWindow
 				flag = true;
 			}
 		}
-		Singleton<WindowManager>.Instance.RemoveWindow(ID.MysteryVanWindow, i_CloseAnimation: false);
+		Singleton<WindowManager>.Instance.RemoveWindow(ID.MysteryVanWindow, i_Instant: true);
 		// The Cutscene layer is hidden while the intro cutscene plays and shown again in
 		// ReadyCustomSequence.
 		Camera.main.cullingMask &= ~(1 << LayerMask.NameToLayer("Cutscene"));
 		string i_Name = (flag ? "MysteryUnlock" : "MysterySelector");
-		Singleton<CutsceneManager>.Instance.StartCutsceneByName(i_Name, i_ResetPosition: false);
+		Singleton<CutsceneManager>.Instance.StartCutsceneByName(i_Name);
 		// This handler removes itself when it fires, so it runs once per cutscene.
 		Singleton<CutsceneManager>.Instance.OnCutsceneComplete += ReadyCustomSequence;
 	}
@@ -478,7 +479,7 @@ public class MysterySelectorWindow : BaseWindow
 	{
 		// Input stays off for the whole unlock animation. It is turned on only while an unlock
 		// popup is open, and again at the end.
-		Singleton<WindowManager>.Instance.ActivateInput(i_Active: false);
+		Singleton<WindowManager>.Instance.ActivateInput(i_Activate: false);
 		yield return new WaitForEndOfFrame();
 		m_CellphoneAnim.SetTrigger("IN");
 		m_CurrentMysteryIndex = i_MysteryIndex;
@@ -495,13 +496,13 @@ public class MysterySelectorWindow : BaseWindow
 		{
 			// Input comes back one frame after the popup is added, not in the same frame.
 			yield return null;
-			Singleton<WindowManager>.Instance.ActivateInput(i_Active: true);
+			Singleton<WindowManager>.Instance.ActivateInput(i_Activate: true);
 			// This waits until the player has closed the popup before the sequence goes on.
-			while (baseWindow.CurrentState != BaseWindow.WindowState.WINDOW_CLOSED)
+			while (baseWindow.CurrentState != BaseWindow.WindowState.None)
 			{
 				yield return null;
 			}
-			Singleton<WindowManager>.Instance.ActivateInput(i_Active: false);
+			Singleton<WindowManager>.Instance.ActivateInput(i_Activate: false);
 		}
 		if (m_CurrentMysteryIndex < m_Mysteries.Count - 1)
 		{
@@ -541,7 +542,7 @@ public class MysterySelectorWindow : BaseWindow
 			StartCoroutine(StartBonanzaScrollSequence());
 		}
 		Singleton<SaveGameManager>.Instance.SaveAllData();
-		Singleton<WindowManager>.Instance.ActivateInput(i_Active: true);
+		Singleton<WindowManager>.Instance.ActivateInput(i_Activate: true);
 		// The rating prompt is skipped if it was already shown this session or the player is
 		// marked under 13.
 		if (!Singleton<ProgressionManager>.Instance.AskedToRateThisSession && !Singleton<ProgressionManager>.Instance.IsUnder13)

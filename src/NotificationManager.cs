@@ -1,13 +1,8 @@
-using Firebase.Analytics;
-using Firebase.Extensions;
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
-using BestHTTP;
 using UnityEngine.Networking;
-using Newtonsoft.Json;
 using DRAVATRO;
-using ScriptableDataSystem;
 
 /// <summary>
 /// Both methods currently have empty bodies.

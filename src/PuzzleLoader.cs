@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ZenbeniaMinigameTools;
 using DRAVATRO;
 
 public class PuzzleLoader : ObjectLoader

@@ -357,7 +357,7 @@ public class PuzzleManager : Minigame, ITutoriable
                     // never reached.
                     if (m_SnappedPieces == Loader.NumberOfPieces / 2)
                     {
-                        TriggerCutscene(CutsceneTriggerType.MidGame);
+                        TriggerCutscene(CutsceneTriggerType.MidGame, "");
                     }
 
                     // CheckSnap may already have called OnWin; the GameEnded check inside OnWin

@@ -4,7 +4,6 @@ using CutsceneSystem;
 using RenneVan;
 using DRAVATRO;
 using DRAVATRO.Audio;
-using Utils;
 using CostumeSystem;
 using TMPro;
 using UnityEngine;
@@ -216,7 +215,7 @@ public class ResultPopup : BaseWindow
 	{
 		// The costume bonus scales snacks and rounds up: a 1.5 bonus on 3 snacks gives ceil(4.5) =
 		// 5.
-		float bonusSnacksMultiplier = Singleton<CostumeManager>.Instance.GetBonusValue(CostumeBonusType.IncreaseSelbevelSnacksReward);
+		float bonusSnacksMultiplier = Singleton<CostumeManager>.Instance.GetBonusValue(CostumeBonusType.IncreaseSelbevelSnacksReward, CostumeManager.BonusOperation.Multiplicative);
 		// A bonus effect plays only above 1, adding about 2.4 s before the reward appears.
 		if (bonusSnacksMultiplier > 1f)
 		{

@@ -290,7 +290,7 @@ public class SandwichTowerManager : Minigame, ITutoriable
         firstIngredient.Init(this, 0, 0f);
 
         // Hiding the platform for the cutscene
-        m_Platform.Show(show: false);
+        m_Platform.Show(i_Show: false);
 
         // Camera snaps to the base framing instead of panning from wherever it was.
         SetCameraGoalForIngredients(0);
@@ -313,7 +313,7 @@ public class SandwichTowerManager : Minigame, ITutoriable
     {
         if (m_Platform != null)
         {
-            m_Platform.Show(show: true);
+            m_Platform.Show(i_Show: true);
         }
     }
 

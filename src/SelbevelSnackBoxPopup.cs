@@ -1,5 +1,7 @@
 using UnityEngine;
 using DRAVATRO;
+using Audio = DRAVATRO.Audio;
+using ApplicationSetting = DRAVATRO.ApplicationSetting;
 using TMPro;
 using System;
 

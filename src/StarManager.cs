@@ -20,7 +20,7 @@ public class StarManager : MonoBehaviour {
 				// Enum.Parse throw.
 				if (starsInfo[i].m_Type != string.Empty) {
 					StarType starType = (StarType)System.Enum.Parse(typeof(StarType), starsInfo[i].m_Type);
-					if (starType == StarType.StarType_None) {
+					if (starType == StarType.None) {
 						continue;
 					}
 

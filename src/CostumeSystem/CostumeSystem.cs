@@ -12,7 +12,7 @@ namespace CostumeSystem
 {
     public class Costume : IDravatroSerializable
     {
-        public CostumeSystem.CostumeData Data { get; set; }
+        public global::CostumeData Data { get; set; }
         public ResourcesAsset LinkedAsset;
 
         private bool m_Bought;

@@ -1,10 +1,8 @@
-using CoreSystem;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.Networking;
-using UTILS;
 
 namespace DRAVATRO
 {

@@ -23,7 +23,7 @@ namespace DRAVATRO
 		/// Window the back button returns to; while it is NONE the back button only advances the
 		/// tutorial and never leaves.
 		/// </summary>
-		public static WindowID.ID PREVIOUS_WINDOW = WindowID.ID.NONE;
+		public static WindowID.ID PREVIOUS_WINDOW = WindowID.ID.None;
 
 		const float TUTORIAL_DELAY = 1f;
 
@@ -347,7 +347,7 @@ namespace DRAVATRO
 				return;
 			}
 			
-			if( PREVIOUS_WINDOW != WindowID.ID.NONE )
+			if( PREVIOUS_WINDOW != WindowID.ID.None )
 			{
 				LoadingWindow.m_NextWindow = PREVIOUS_WINDOW;
 				LoadingWindow.m_ToRemove = WindowID.ID.CostumeWindow;

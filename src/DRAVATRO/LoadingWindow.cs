@@ -173,7 +173,7 @@ namespace DRAVATRO
             // For Navigation the window is the meaningful destination, not the scene.
             string nextScene = m_NextScene == SceneID.ID.Navigation ? m_NextWindow.ToString() : m_NextScene.ToString();
             Dictionary<string, object> eventParameters = new Dictionary<string, object>()
-                { {FirebaseAnalyticsDispatcher.ParamNames.APP_SECTION, nextScene} };
+                { {"Next_Scene", nextScene} };
 
             Singleton<FirebaseAnalyticsDispatcher>.Instance.LogEvent("App_Section", "Next_Scene", nextScene);
 
@@ -182,7 +182,7 @@ namespace DRAVATRO
             string previousScene = SceneManager.GetActiveScene().name != SceneID.ID.Navigation.ToString()
                 ? SceneManager.GetActiveScene().name
                 : Singleton<WindowManager>.Instance.ActiveWindows[0].ToString();
-            eventParameters = new Dictionary<string, object>() { { FirebaseAnalyticsDispatcher.ParamNames.PREVIOUS_PAGE, previousScene } };
+            eventParameters = new Dictionary<string, object>() { { "Previous_Scene", previousScene } };
             Singleton<FirebaseAnalyticsDispatcher>.Instance.LogEvent("App_Section", "Previous_Scene", previousScene);
         }
 

@@ -1,4 +1,3 @@
-using UTILS;
 
 namespace DRAVATRO
 {

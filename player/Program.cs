@@ -1,0 +1,148 @@
+// The start: the host's part of the program. It sets the data folder, loads the first scene
+// (ApplicationLauncher), steps frames and reads typed commands as the device's input:
+//   tap <object path>   key escape   wait <seconds>   show   quit
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using DRAVATRO;
+using DRAVATRO.UI;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+public static class Launcher
+{
+	public const float FRAME = 1f / 30f;
+
+	// Clears the world, points the stand-in at the data folder and loads the first scene.
+	public static void Start(string i_DataFolder)
+	{
+		Host.Reset();
+		Host.DataPath = i_DataFolder;
+		Host.SceneLoading = LoadSceneContent;
+		SceneManager.LoadSceneAsync("ApplicationLauncher");
+		Host.Step(FRAME);
+	}
+
+	// What a scene holds is one prefab of its root objects: its children become the scene's roots.
+	public static void LoadSceneContent(string i_Scene)
+	{
+		GameObject _prefab = Resources.Load<GameObject>("Scenes/" + i_Scene);
+		if (_prefab == null)
+			return;
+		Console.WriteLine("scene " + i_Scene);
+		GameObject _scene = Object.Instantiate(_prefab);
+		List<Transform> _roots = new List<Transform>();
+		for (int i = 0; i < _scene.transform.childCount; ++i)
+			_roots.Add(_scene.transform.GetChild(i));
+		foreach (Transform _root in _roots)
+			_root.SetParent(null);
+		Object.DestroyImmediate(_scene);
+	}
+
+	// An object by its path from a root, or else the active object whose path ends with it.
+	public static GameObject Find(string i_Path)
+	{
+		GameObject _found = Host.Find(i_Path);
+		if (_found != null)
+			return _found;
+		foreach (GameObject _root in Host.Roots)
+			foreach (Transform _t in _root.GetComponentsInChildren<Transform>(false))
+				if (Path(_t).EndsWith("/" + i_Path))
+					return _t.gameObject;
+		return null;
+	}
+
+	public static string Path(Transform i_T)
+	{
+		return i_T.parent == null ? i_T.name : Path(i_T.parent) + "/" + i_T.name;
+	}
+
+	// The open windows with their texts and buttons, as a person would read the screen.
+	public static string Show()
+	{
+		System.Text.StringBuilder _out = new System.Text.StringBuilder();
+		_out.AppendLine("scene " + SceneManager.GetActiveScene().name);
+		if (!WindowManager.Exists())
+			return _out.ToString();
+		WindowID.ID[] _ids = WindowManager.Instance.GetAllWindowIDs();
+		BaseWindow[] _windows = WindowManager.Instance.GetAllWindows();
+		for (int i = 0; i < _windows.Length; ++i)
+		{
+			if (_windows[i] == null)
+				continue;
+			_out.AppendLine("window " + _ids[i] + " (" + Path(_windows[i].transform) + ")");
+			foreach (Transform _t in _windows[i].GetComponentsInChildren<Transform>(false))
+			{
+				TMPro.TMP_Text _tmp = _t.GetComponent<TMPro.TMP_Text>();
+				UnityEngine.UI.Text _text = _t.GetComponent<UnityEngine.UI.Text>();
+				string _s = _tmp != null ? _tmp.text : _text != null ? _text.text : null;
+				if (!string.IsNullOrEmpty(_s))
+					_out.AppendLine("  text   " + _t.name + ": " + _s);
+				EventButton _button = _t.GetComponent<EventButton>();
+				if (_button != null)
+					_out.AppendLine("  button " + Path(_t) + (_button.disabled ? " (disabled)" : ""));
+			}
+		}
+		return _out.ToString();
+	}
+
+	// Runs one typed command; false when the program should end.
+	public static bool Command(string i_Line, TextWriter i_Out)
+	{
+		string[] _words = i_Line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+		if (_words.Length == 0)
+			return true;
+		string _arg = _words.Length > 1 ? _words[1].Trim() : "";
+		switch (_words[0])
+		{
+			case "quit":
+				return false;
+			case "wait":
+				Host.Wait(float.Parse(_arg, System.Globalization.CultureInfo.InvariantCulture));
+				break;
+			case "show":
+				i_Out.Write(Show());
+				break;
+			case "key":
+				KeyCode _key;
+				if (Enum.TryParse(_arg, true, out _key))
+					Host.Key(_key);
+				else
+					i_Out.WriteLine("unknown key " + _arg);
+				Host.Step(FRAME);
+				break;
+			case "tap":
+				GameObject _target = Find(_arg);
+				if (_target == null)
+					i_Out.WriteLine("nothing at " + _arg);
+				else
+					Host.Tap(_target);
+				Host.Step(FRAME);
+				break;
+			default:
+				i_Out.WriteLine("commands: tap <object path>, key escape, wait <seconds>, show, quit");
+				break;
+		}
+		return true;
+	}
+}
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		string _data = args.Length > 0 ? args[0] : System.IO.Path.Combine(Directory.GetCurrentDirectory(), "data");
+		Launcher.Start(_data);
+		Host.Wait(1f);
+		string _line;
+		while ((_line = Console.ReadLine()) != null)
+		{
+			if (!Launcher.Command(_line, Console.Out))
+				break;
+		}
+		return 0;
+	}
+}

@@ -1,0 +1,103 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using DRAVATRO;
+using UnityEngine;
+
+// Base of the tests: each test gets its own data folder and a cleared world; a test that needs the
+// servers starts its own on a free port and points the hosts the code names at it.
+public abstract class GameTest : IDisposable
+{
+	protected readonly string Data = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+	Process m_Server;
+	protected int Port;
+
+	protected GameTest()
+	{
+		Host.Reset();
+		Port = FreePort();
+		Environment.SetEnvironmentVariable("GAME_HOSTS", "*=" + Port);
+	}
+
+	// The program's own start: the launcher scene with a data folder.
+	protected void Start(bool i_WithServer = true)
+	{
+		if (i_WithServer && m_Server == null)
+			StartServer();
+		Launcher.Start(Data);
+	}
+
+	protected void StartServer()
+	{
+		string _dll = Path.Combine(AppContext.BaseDirectory, "Server.dll");
+		ProcessStartInfo _info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
+		_info.ArgumentList.Add(_dll);
+		_info.ArgumentList.Add(Port.ToString());
+		_info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Assets", "ServerData"));
+		_info.ArgumentList.Add(Path.Combine(Data, "server"));
+		m_Server = Process.Start(_info);
+		for (int i = 0; i < 100; ++i)
+		{
+			try { using (TcpClient _c = new TcpClient("127.0.0.1", Port)) return; }
+			catch (SocketException) { System.Threading.Thread.Sleep(100); }
+		}
+		throw new Exception("the server did not start");
+	}
+
+	protected void StopServer()
+	{
+		if (m_Server == null)
+			return;
+		try { m_Server.Kill(true); m_Server.WaitForExit(); } catch { }
+		m_Server = null;
+	}
+
+	static int FreePort()
+	{
+		TcpListener _l = new TcpListener(IPAddress.Loopback, 0);
+		_l.Start();
+		int _port = ((IPEndPoint)_l.LocalEndpoint).Port;
+		_l.Stop();
+		return _port;
+	}
+
+	// Steps frames until the condition holds; false after the given game seconds.
+	protected static bool Until(Func<bool> i_Condition, float i_Seconds = 30f)
+	{
+		for (float t = 0; t < i_Seconds; t += Launcher.FRAME)
+		{
+			if (i_Condition())
+				return true;
+			Host.Step(Launcher.FRAME);
+			// Web requests run on their own tasks: give them real time too.
+			System.Threading.Thread.Sleep(1);
+		}
+		return i_Condition();
+	}
+
+	protected static bool IsOpen(WindowID.ID i_ID)
+	{
+		return WindowManager.Exists() && WindowManager.Instance.GetWindow(i_ID) != null
+			&& WindowManager.Instance.GetWindow(i_ID).CurrentState == BaseWindow.WindowState.Idle;
+	}
+
+	protected static bool Tap(string i_Path)
+	{
+		GameObject _target = Launcher.Find(i_Path);
+		if (_target == null)
+			throw new Exception("nothing at " + i_Path);
+		bool _handled = Host.Tap(_target);
+		Host.Step(Launcher.FRAME);
+		return _handled;
+	}
+
+	public virtual void Dispose()
+	{
+		Host.Reset();
+		StopServer();
+		try { Directory.Delete(Data, true); } catch { }
+	}
+}
