@@ -27,9 +27,15 @@ public class GameplayManager : DRAVATRO.Singleton<GameplayManager>
     }
 
     /// <summary>
-    /// The first window: the intro loading downloads the base bundles, then opens the hub.
+    /// The first window, once the bundle server has been asked: the intro loading downloads the
+    /// base bundles, then opens the hub.
     /// </summary>
     void IntroScreen()
+    {
+        Singleton<AssetbundleManager>.Instance.CheckConnection(OpenIntroLoading, OpenIntroLoading);
+    }
+
+    void OpenIntroLoading()
     {
         LoadingWindow.m_NextBundlesToLoad.AddRange(new[] { "generic", "audio", "interactiveobjects" });
         LoadingWindow.m_NumberOfAssetBundlesToLoad = LoadingWindow.m_NextBundlesToLoad.Count;

@@ -50,11 +50,6 @@ namespace DRAVATRO
 		/// The game server (save.php, main.php); ends with "/" so a script name can be appended.
 		/// </summary>
 		private const string MAIN_SERVER_URL = "https://gameserver.example/";
-		/// <summary>
-		/// Revision of the content build: the asset bundles are served under
-		/// https://assetbundles.example/&lt;this&gt;/&lt;platform&gt;/.
-		/// </summary>
-		private const string SVN_VERSION = "1";
 		private const string VERSION = "1.0";
 		#endregion
 
@@ -94,7 +89,7 @@ namespace DRAVATRO
 
 		public static string GetSVNVersion()
 		{
-			return SVN_VERSION;
+			return SvnVersion.Version;
 		}
 
 		public static string GetVersion()

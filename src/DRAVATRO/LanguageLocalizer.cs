@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Text.Json;
 using DRAVATRO.Localization;
 
@@ -24,10 +23,10 @@ namespace DRAVATRO
 			m_Languages.Clear();
 			foreach (LanguageCode _code in System.Enum.GetValues(typeof(LanguageCode)))
 			{
-				string _path = Path.Combine(UnityEngine.Host.AssetsPath, "Resources", "Languages", _code + ".json");
-				if (File.Exists(_path))
+				UnityEngine.TextAsset _table = UnityEngine.Resources.Load<UnityEngine.TextAsset>("Languages/" + _code);
+				if (_table != null)
 				{
-					m_Languages[_code] = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(_path));
+					m_Languages[_code] = JsonSerializer.Deserialize<Dictionary<string, string>>(_table.text);
 				}
 			}
 		}
