@@ -4,10 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
-using System.Threading;
 using DRAVATRO;
-using DRAVATRO.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
@@ -81,7 +78,7 @@ public static class Launcher
 				string _s = _tmp != null ? _tmp.text : _text != null ? _text.text : null;
 				if (!string.IsNullOrEmpty(_s))
 					_out.AppendLine("  text   " + _t.name + ": " + _s);
-				EventButton _button = _t.GetComponent<EventButton>();
+				DRAVATRO.UI.EventButton _button = _t.GetComponent<DRAVATRO.UI.EventButton>();
 				if (_button != null)
 					_out.AppendLine("  button " + Path(_t) + (_button.disabled ? " (disabled)" : ""));
 			}

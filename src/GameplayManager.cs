@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -26,17 +27,22 @@ public class GameplayManager : DRAVATRO.Singleton<GameplayManager>
         IntroScreen();
     }
 
-    /// <summary>
-    /// The first window, once the bundle server has been asked: the intro loading downloads the
-    /// base bundles, then opens the hub.
-    /// </summary>
     void IntroScreen()
     {
-        Singleton<AssetbundleManager>.Instance.CheckConnection(OpenIntroLoading, OpenIntroLoading);
+        StartCoroutine(OpenIntroLoading());
     }
 
-    void OpenIntroLoading()
+    /// <summary>
+    /// The first window, once the bundle manifest is read (after a retry from the no-internet
+    /// popup when the server can't be reached): the intro loading downloads the base bundles, then
+    /// opens the hub.
+    /// </summary>
+    IEnumerator OpenIntroLoading()
     {
+        while (!Singleton<AssetbundleManager>.Instance.CheckIfAssetBundleExists("generic"))
+        {
+            yield return null;
+        }
         LoadingWindow.m_NextBundlesToLoad.AddRange(new[] { "generic", "audio", "interactiveobjects" });
         LoadingWindow.m_NumberOfAssetBundlesToLoad = LoadingWindow.m_NextBundlesToLoad.Count;
         LoadingWindow.m_NextWindow = WindowID.ID.MysteryVanWindow;

@@ -35,6 +35,9 @@ namespace UnityEngine
         // The URLs given to Application.OpenURL, oldest first.
         public static readonly List<string> OpenedUrls = new List<string>();
 
+        // The calls made to the native side (AndroidJavaClass/AndroidJavaObject.CallStatic), oldest first.
+        public static readonly List<(string ClassName, string Method, object[] Args)> NativeCalls = new List<(string, string, object[])>();
+
         // All root objects: the scene's and the DontDestroyOnLoad ones.
         public static IEnumerable<GameObject> Roots { get { return World.s_Roots.ToArray(); } }
 
@@ -51,7 +54,7 @@ namespace UnityEngine
         }
 
         // Clears the world: every object (DontDestroyOnLoad ones too), the scene, time, input, pending
-        // coroutines/invokes/loads, the PlayerPrefs cache, the loaded templates and OpenedUrls.
+        // coroutines/invokes/loads, the PlayerPrefs cache, the loaded templates, OpenedUrls and NativeCalls.
         // DataPath, AssetsPath and SceneLoading are settings and are kept.
         public static void Reset()
         {
@@ -65,6 +68,7 @@ namespace UnityEngine
             Time.Reset();
             EventSystem.current = null;
             OpenedUrls.Clear();
+            NativeCalls.Clear();
             s_FixedAccumulator = 0;
             s_Press = null;
         }
@@ -122,6 +126,20 @@ namespace UnityEngine
                 if (t != null) return t.m_GameObject;
             }
             return null;
+        }
+
+        // A message from the native side, as Unity's UnitySendMessage(objectName, methodName, message):
+        // each script on the active object of that name gets its method of that name taking one string.
+        public static void SendNative(string objectName, string methodName, string message)
+        {
+            GameObject go = GameObject.Find(objectName);
+            if (go == null)
+            {
+                Debug.LogError("SendMessage: object " + objectName + " not found!");
+                return;
+            }
+            foreach (Component c in go.m_Components.ToArray())
+                if (!c.m_Destroyed && c is MonoBehaviour) Messages.Call(c, methodName, message);
         }
 
         // Input.GetKeyDown(k) / GetKey(k) are true during the next frame only.

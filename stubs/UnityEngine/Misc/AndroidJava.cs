@@ -1,15 +1,21 @@
-// Stand-in for the Unity engine (UnityEngine.AndroidJavaObject/AndroidJavaClass): answers as a device without the native plug-in.
+// Stand-in for the Unity engine (UnityEngine.AndroidJavaObject/AndroidJavaClass): the native plug-in's side is the host's; calls are recorded in Host.NativeCalls, their answers come back through Host.SendNative.
 using System;
 
 namespace UnityEngine
 {
     public class AndroidJavaObject : IDisposable
     {
-        public AndroidJavaObject(string className, params object[] args) { }
+        private readonly string m_ClassName;
 
-        // No plug-in: nothing runs, results are the type's default.
-        public void CallStatic(string methodName, params object[] args) { }
-        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
+        public AndroidJavaObject(string className, params object[] args) { m_ClassName = className; }
+
+        // Nothing runs here: the call is recorded for the host; results are the type's default.
+        public void CallStatic(string methodName, params object[] args) { Host.NativeCalls.Add((m_ClassName, methodName, args)); }
+        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
+        {
+            Host.NativeCalls.Add((m_ClassName, methodName, args));
+            return default(ReturnType);
+        }
 
         public void Dispose() { }
     }

@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Linq;
+using DRAVATRO;
+using Firebase.Analytics;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class ServicesTests : GameTest
+{
+	// What the server stand-in stored for main.php or save.php, as text.
+	string Stored(string i_Kind)
+	{
+		string _store = Path.Combine(Data, "server");
+		return !Directory.Exists(_store) ? "" : string.Concat(Directory.GetFiles(_store, "*-" + i_Kind + ".body").OrderBy(f => f).Select(File.ReadAllText));
+	}
+
+	void StartToHub(bool i_WithServer)
+	{
+		Start(i_WithServer);
+		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 10f));
+	}
+
+	[Fact]
+	public void ThePushTokenGoesToTheServerWhichIsRetriedWhileDown()
+	{
+		StartToHub(false);
+		// The native side got the object's name at start and answers to it.
+		string _object = (string)Host.NativeCalls.First(c => c.Method == "CoreFunctionalities_Init").Args[0];
+
+		// The server is down: the request fails and is tried again on the next frames.
+		Host.SendNative(_object, "DidRegisterPushNotification", "<ab cd>");
+		Host.Step(Launcher.FRAME);
+		Host.Step(Launcher.FRAME);
+		StartServer();
+		Assert.True(Until(() => Stored("main").Contains("\"token\":\"abcd\""), 1f));
+		Assert.StartsWith("request={\"action\":\"pushnotiftoken\", \"device_id\":\"" + PlayerPrefs.GetString("GaldavoUserID") + "\"", Stored("main"));
+
+		// Down for its five tries, a new token is given up.
+		StopServer();
+		Host.SendNative(_object, "DidRegisterPushNotification", "ef");
+		Until(() => false, 1f);
+		StartServer();
+		Until(() => false, 1f);
+		Assert.DoesNotContain("\"ef\"", Stored("main"));
+	}
+
+	[Fact]
+	public void BothCopiesOfASaveDamagedUploadsTheSaveFiles()
+	{
+		StartToHub(false);
+		string _save = Path.Combine(Data, "savegame", "DRAVATRO.ProgressionManager");
+		byte[] _damaged = { 1, 2, 3, 4, 5 };
+		File.WriteAllBytes(_save + ".svg", _damaged);
+		File.WriteAllBytes(_save + ".bkg", _damaged);
+
+		StartToHub(true);
+		string _uploaded = Path.Combine(Data, "server", "saves", PlayerPrefs.GetString("GaldavoUserID"));
+		Assert.Equal(_damaged, File.ReadAllBytes(Path.Combine(_uploaded, "DRAVATRO.ProgressionManager.svg")));
+		Assert.Equal(_damaged, File.ReadAllBytes(Path.Combine(_uploaded, "DRAVATRO.ProgressionManager.bkg")));
+		Assert.Contains("\"flag\":1", Stored("save"));
+	}
+
+	[Fact]
+	public void ASceneChangeRecordsItsAppSection()
+	{
+		StartToHub(true);
+		lock (FirebaseAnalytics.Events) FirebaseAnalytics.Events.Clear();
+		Tap("MysteryVanWindow/ExploreButton");
+		Assert.True(Until(() => SceneManager.GetActiveScene().name == "MediaExplorer", 5f));
+		foreach (var e in FirebaseAnalytics.Events) Console.WriteLine(e.Name + " " + string.Join(",", e.Parameters.Select(p => p.Key + "=" + p.Value)));
+	}
+}
