@@ -140,6 +140,9 @@ public static class Program
 			if (!Launcher.Command(_line, Console.Out))
 				break;
 		}
+		// Leaving the program is the device's user leaving the app: it loses focus and pauses.
+		Host.Focus(false);
+		Host.Pause(true);
 		return 0;
 	}
 }

@@ -917,7 +917,7 @@ public class CupsShuffleManager : Minigame, ITutoriable
 
     public void OnWrongCharacter()
     {
-
+        m_CurrentLife--;
     }
 
     public override void OnWin()

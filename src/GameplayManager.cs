@@ -45,8 +45,11 @@ public class GameplayManager : DRAVATRO.Singleton<GameplayManager>
         }
         LoadingWindow.m_NextBundlesToLoad.AddRange(new[] { "generic", "audio", "interactiveobjects" });
         LoadingWindow.m_NumberOfAssetBundlesToLoad = LoadingWindow.m_NextBundlesToLoad.Count;
-        LoadingWindow.m_NextWindow = WindowID.ID.MysteryVanWindow;
+        // The first visit of a day (since the last daily reward) goes through the daily reward.
+        bool l_NewDay = !Singleton<ProgressionManager>.Instance.FirstLaunch && Singleton<ProgressionManager>.Instance.LastLogin.Date < System.DateTime.Now.Date;
+        LoadingWindow.m_NextWindow = l_NewDay ? WindowID.ID.DailyRewardPopup : WindowID.ID.MysteryVanWindow;
         Singleton<WindowManager>.Instance.AddWindow(WindowID.ID.IntroLoadingWindow);
+        LoadingWindow.WaitForLoad(() => Singleton<ProgressionManager>.Instance.FirstLaunch = false);
     }
     public void OutroScreen(WindowID.ID _NextScreen)
     {

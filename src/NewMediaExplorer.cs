@@ -80,6 +80,7 @@ public class NewMediaExplorer : MonoBehaviour
 
         m_VideosScroller.Init(this);
         m_ComicsScroller.Init(this);
+        m_CharactersScroller.Init(this);
 
         StartCoroutine(RetreiveMediaRawData());
     }

@@ -47,6 +47,7 @@ public class SnackTimeManager : Minigame, ITutoriable
 
     private int m_ConveyorIndex = 0;
     private int m_SnacksEaten;
+    private int m_Misses;
 
     private List<Snack> m_Snacks = new List<Snack>();
     private List<Snack> m_UsedSnacks = new List<Snack>();
@@ -185,6 +186,7 @@ public class SnackTimeManager : Minigame, ITutoriable
     public void Reset()
     {
         m_SnacksEaten = 0;
+        m_Misses = 0;
         m_SnackTimeHUD.Reset();
 
         for (int i = m_Snacks.Count - 1; i >= 0; i--)
@@ -411,6 +413,8 @@ public class SnackTimeManager : Minigame, ITutoriable
             VOManager.Instance.Play(AudioID_Global.vo_selbevel_eatwrongitem, VOManager.PlayMode.Queued);
 
             TutorialManager.Instance.TryStartTutorial(this, TutorialType.SnackTimeMiss);
+
+            m_Misses++;
         }
         else
         {
@@ -423,6 +427,12 @@ public class SnackTimeManager : Minigame, ITutoriable
         m_SnackTimeHUD.UpdateScore(m_SnacksEaten);
 
         m_UsedSnacks.Add(i_Snack);
+
+        // More misses than the loader allows lose the round.
+        if (m_Misses > Loader.NumberOfMissesAllowed && m_CurrentState is SnackTimePlayState)
+        {
+            ChangeState(new SnackTimeFailState());
+        }
     }
 
     private void OnSnackLeftConveyorBelt(Snack i_Snack)

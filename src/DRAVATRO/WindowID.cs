@@ -61,7 +61,8 @@ namespace DRAVATRO
             PreLoadingPopup = 93,
             M07AsmodeusLocationSelector = 94,
             M08LocationSelector = 95,
-            UnlockMysteriesPopup = 96
+            UnlockMysteriesPopup = 96,
+            DailyRewardPopup = 97
         };
     }
 }

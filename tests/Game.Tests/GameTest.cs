@@ -84,6 +84,14 @@ public abstract class GameTest : IDisposable
 			&& WindowManager.Instance.GetWindow(i_ID).CurrentState == BaseWindow.WindowState.Idle;
 	}
 
+	// Waits for the hub; on a new day's start the daily reward popup comes first and is closed.
+	protected static bool ToHub(float i_Seconds = 10f)
+	{
+		if (Until(() => IsOpen(WindowID.ID.MysteryVanWindow) || IsOpen(WindowID.ID.DailyRewardPopup), i_Seconds) && IsOpen(WindowID.ID.DailyRewardPopup))
+			Tap("DailyRewardPopup/CloseButton");
+		return Until(() => IsOpen(WindowID.ID.MysteryVanWindow), i_Seconds);
+	}
+
 	protected static bool Tap(string i_Path)
 	{
 		GameObject _target = Launcher.Find(i_Path);

@@ -16,16 +16,16 @@ public class ServicesTests : GameTest
 		return !Directory.Exists(_store) ? "" : string.Concat(Directory.GetFiles(_store, "*-" + i_Kind + ".body").OrderBy(f => f).Select(File.ReadAllText));
 	}
 
-	void StartToHub(bool i_WithServer)
+	void Launch(bool i_WithServer)
 	{
 		Start(i_WithServer);
-		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 10f));
+		Assert.True(Until(() => SceneManager.GetActiveScene().name == "Navigation", 2f));
 	}
 
 	[Fact]
 	public void ThePushTokenGoesToTheServerWhichIsRetriedWhileDown()
 	{
-		StartToHub(false);
+		Launch(false);
 		// The native side got the object's name at start and answers to it.
 		string _object = (string)Host.NativeCalls.First(c => c.Method == "CoreFunctionalities_Init").Args[0];
 
@@ -49,14 +49,15 @@ public class ServicesTests : GameTest
 	[Fact]
 	public void BothCopiesOfASaveDamagedUploadsTheSaveFiles()
 	{
-		StartToHub(false);
+		Launch(false);
 		string _save = Path.Combine(Data, "savegame", "DRAVATRO.ProgressionManager");
 		byte[] _damaged = { 1, 2, 3, 4, 5 };
 		File.WriteAllBytes(_save + ".svg", _damaged);
 		File.WriteAllBytes(_save + ".bkg", _damaged);
 
-		StartToHub(true);
+		Launch(true);
 		string _uploaded = Path.Combine(Data, "server", "saves", PlayerPrefs.GetString("GaldavoUserID"));
+		Assert.True(Until(() => File.Exists(Path.Combine(_uploaded, "DRAVATRO.ProgressionManager.bkg")), 1f));
 		Assert.Equal(_damaged, File.ReadAllBytes(Path.Combine(_uploaded, "DRAVATRO.ProgressionManager.svg")));
 		Assert.Equal(_damaged, File.ReadAllBytes(Path.Combine(_uploaded, "DRAVATRO.ProgressionManager.bkg")));
 		Assert.Contains("\"flag\":1", Stored("save"));
@@ -65,10 +66,13 @@ public class ServicesTests : GameTest
 	[Fact]
 	public void ASceneChangeRecordsItsAppSection()
 	{
-		StartToHub(true);
+		Start();
+		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 10f));
 		lock (FirebaseAnalytics.Events) FirebaseAnalytics.Events.Clear();
 		Tap("MysteryVanWindow/ExploreButton");
 		Assert.True(Until(() => SceneManager.GetActiveScene().name == "MediaExplorer", 5f));
-		foreach (var e in FirebaseAnalytics.Events) Console.WriteLine(e.Name + " " + string.Join(",", e.Parameters.Select(p => p.Key + "=" + p.Value)));
+		// In Navigation the page left is the first open window.
+		Assert.Equal(new[] { "App_Section Next_Scene=MediaExplorer", "App_Section Previous_Scene=MysteryVanWindow" },
+			FirebaseAnalytics.Events.Select(e => e.Name + " " + string.Join(",", e.Parameters.Select(p => p.Key + "=" + p.Value))));
 	}
 }

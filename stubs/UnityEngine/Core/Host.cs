@@ -145,6 +145,18 @@ namespace UnityEngine
         // Input.GetKeyDown(k) / GetKey(k) are true during the next frame only.
         public static void Key(KeyCode k) { Input.s_PendingKeys.Add(k); }
 
+        // The application is paused/resumed or loses/gains focus: OnApplicationPause(bool) /
+        // OnApplicationFocus(bool) is sent to every enabled behaviour on an active object, as Unity does.
+        public static void Pause(bool paused) { SendToAll("OnApplicationPause", paused); }
+
+        public static void Focus(bool focused) { SendToAll("OnApplicationFocus", focused); }
+
+        private static void SendToAll(string message, bool value)
+        {
+            foreach (Behaviour b in World.s_Behaviours.ToArray())
+                if (!b.m_Destroyed && b.m_EnableCalled && b is MonoBehaviour) Messages.Call(b, message, value);
+        }
+
         // ---- pointer events, delivered as Unity's ExecuteEvents does: to the first object from go
         // upward that has an active, enabled handler of that interface (all such handlers on it) ----
 
