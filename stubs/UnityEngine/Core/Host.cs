@@ -66,6 +66,7 @@ namespace UnityEngine
             PlayerPrefs.Reset();
             Input.Reset();
             Time.Reset();
+            Physics2D.Reset();
             EventSystem.current = null;
             OpenedUrls.Clear();
             NativeCalls.Clear();
@@ -90,6 +91,7 @@ namespace UnityEngine
                 s_FixedAccumulator -= fixedDt;
                 Time.s_DeltaTime = fixedDt;
                 World.Broadcast("FixedUpdate");
+                Physics2D.Step(fixedDt);
             }
             Time.s_DeltaTime = dt;
 
@@ -171,7 +173,9 @@ namespace UnityEngine
             hit.gameObject = go;
             e.pointerCurrentRaycast = hit;
             e.pointerPressRaycast = hit;
-            if (go != null) e.hovered.Add(go);
+            // The pointer enters the object and its parents (Unity's hovered list, which
+            // FingerInput's touch-through searches).
+            for (Transform t = go != null ? go.m_Transform : null; t != null; t = t.m_Parent) e.hovered.Add(t.m_GameObject);
             return e;
         }
 
