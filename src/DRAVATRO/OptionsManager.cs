@@ -72,7 +72,6 @@ namespace DRAVATRO
         void Start()
         {
             //This manager depends on the assteb bundle manager and the audio bundle
-            Singleton<AssetbundleManager>.Instance.RegisterOnBundleLoaded(OnBundleLoaded);
             // Sound and music states are reapplied only once the audio bundle is loaded, since the
             // mixer parameters exist only then.
             Singleton<AudioManager>.Instance.OnAudioBundleLoaded += OnAudioBundleLoaded;
@@ -162,6 +161,9 @@ namespace DRAVATRO
 
         private void OnAudioBundleLoaded()
         {
+            // AudioManager raises this from its own bundle callback, which runs before any callback
+            // registered later, so the defaults are read here, before the saved flags mute the mixer.
+            OnBundleLoaded(Singleton<AssetbundleManager>.Instance.GetAssetBundle("audio"));
             // The saved flags are sent through the same handlers the messages use, so the mixer
             // and the saved state stay in agreement.
             EnableSound(new object[] { m_SaveGameInfo.m_SoundsActive });

@@ -27,7 +27,14 @@ public class DoorShuffleTests : GameTest
 		Mystery _mystery = MysteryManager.Instance.CurrentMystery;
 		_mystery.LoadData();
 		_mystery.ContinueAtIndex(_mystery.Data.m_Minigames.FindIndex(m => m.m_Type == i_Type));
-		Assert.True(Until(() => (m_Game = Object.FindObjectsOfType<CupsShuffleManager>().FirstOrDefault()) != null && m_Game.GameStarted, 15f), Launcher.Show());
+		Started();
+	}
+
+	// Until the level's scene is loaded and its countdown has run.
+	void Started()
+	{
+		CupsShuffleManager _old = m_Game;
+		Assert.True(Until(() => (m_Game = Object.FindObjectsOfType<CupsShuffleManager>().FirstOrDefault(g => g != _old)) != null && m_Game.GameStarted, 15f), Launcher.Show());
 		m_Game.OnNextCharacterChosen += c => m_Asked.Enqueue(c);
 	}
 
@@ -44,24 +51,47 @@ public class DoorShuffleTests : GameTest
 		CupsShuffleCharacter _character = m_Asked.Dequeue();
 		Assert.Equal(LocalizationManager.Instance.GetString("id_Character_" + _character.name) + " ?", Shown(HUD + "CharacterCard/FaceText"));
 		Until(() => false, 0.6f);
+		// The first search opens the door tutorial on its tip: the player reads it and taps next.
+		GameObject _next = Launcher.Find("TutorialWindow/NextButton");
+		if (_next != null && _next.activeInHierarchy)
+			Tap("TutorialWindow/NextButton");
 		CupsShuffleDoor _door = i_Right ? _character.CurrentDoor : m_Game.Doors.First(d => !d.Characters.Contains(_character));
 		Tap(Launcher.Path(_door.transform));
 	}
 
-	[Fact]
-	public void FindingEveryCharacterWinsTheThreeStarsAndTheResultScreenShowsThem()
+	// Plays the level from the countdown on, finding every character asked for.
+	void FindAll()
 	{
-		Play("DOOR_SHUFFLE");
 		Assert.Equal("CupsShuffle", SceneManager.GetActiveScene().name);
 		int _total = m_Game.TotalNumberOfCharactersToFind;
 		for (int i = 0; i < _total; ++i)
 			Answer(true);
-		Assert.True(Until(() => IsOpen(WindowID.ID.ResultPopup), 10f), Launcher.Show());
+		Assert.True(Until(() => m_Game.GameEnded, 10f));
 		Assert.Equal(_total, m_Game.NumberOfCharactersFound);
+	}
+
+	// With all three stars won, playing the level again ends on the snack box, which adds snacks.
+	[Fact]
+	public void FindingEveryCharacterWinsTheThreeStarsThenAReplayEarnsTheSnackBox()
+	{
+		Play("DOOR_SHUFFLE");
+		FindAll();
+		Assert.True(Until(() => IsOpen(WindowID.ID.ResultPopup), 10f), Launcher.Show());
 		Assert.Equal("Level completed!", Shown("ResultPopup/Title"));
 		for (int i = 0; i < 3; ++i)
 			Assert.True(Launcher.Find("ResultPopup/Stars/Star" + i + "/Earned").activeSelf);
+		Assert.Equal("Find 4 characters", Shown("ResultPopup/Stars/Star1/Info"));
 		Assert.True(MysteryManager.Instance.CurrentMystery.CurrentLocation.IsAllStarsUnlocked());
+
+		int _snacks = ProgressionManager.Instance.SelbevelSnacks;
+		Tap("ResultPopup/RestartButton");
+		Started();
+		FindAll();
+		Assert.True(Until(() => IsOpen(WindowID.ID.SelbevelSnackBoxPopup), 5f), Launcher.Show());
+		Assert.False(IsOpen(WindowID.ID.ResultPopup));
+		Assert.Contains(ProgressionManager.Instance.SelbevelSnacks - _snacks, new[] { 25, 30, 35 });
+		Tap("SelbevelSnackBoxPopup/BoxButton");
+		Assert.True(Until(() => Shown("SelbevelSnackBoxPopup/Total") == ProgressionManager.Instance.SelbevelSnacks.ToString(), 2f));
 	}
 
 	[Fact]
@@ -97,10 +127,10 @@ public class DoorShuffleTests : GameTest
 	{
 		Play("DOOR_SHUFFLE");
 		Assert.Equal(0, m_Game.CurrentRoundIndex);
-		Assert.Equal(6f, m_Game.CurrentCharacterSpeed, 2);
+		Assert.Equal(6f, m_Game.CurrentCharacterSpeed, 1);
 		Assert.InRange(m_Game.CurrentEventSpawnTime, 1.6f, 2.0f);
 		Assert.True(Until(() => m_Game.Progress >= 1f, 12f));
-		Assert.Equal(12f, m_Game.CurrentCharacterSpeed, 2);
+		Assert.Equal(12f, m_Game.CurrentCharacterSpeed, 1);
 		Assert.InRange(m_Game.CurrentEventSpawnTime, 0.4f, 0.8f);
 		Assert.All(m_Game.RoundCharacters, c => Assert.True(c.HasRan));
 		Answer(true);

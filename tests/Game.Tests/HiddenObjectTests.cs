@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+using DRAVATRO;
 using UnityEngine;
 using Xunit;
 using Op = Evaluable<string>.OperationType;
@@ -5,7 +8,176 @@ using Op = Evaluable<string>.OperationType;
 // Issue 07: a Hidden Object level of the shipped mystery, played from the hub; then the star rules.
 public class HiddenObjectTests : GameTest
 {
+	const string MYSTERY = "M01CampScare";
+
+	static HiddenObjectManager Game { get { return Object.FindObjectsOfType<HiddenObjectManager>().FirstOrDefault(); } }
+
+	static Mystery Mystery { get { return MysteryManager.Instance.CurrentMystery; } }
+
+	// From the hub to the Hidden Object level (as the level map does), until its tray is shown and
+	// the timer runs. The player has been through the tutorials (their own issue's).
+	void PlayTheLevel()
+	{
+		Start();
+		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 10f));
+		TutorialSystem.TutorialManager.Instance.SkipTutorials();
+		AssetbundleManager.Instance.LoadAssetBundle("m01campscare");
+		Assert.True(Until(() => AssetbundleManager.Instance.GetAssetBundle("m01campscare") != null, 10f));
+		MysteryManager.Instance.SelectMystery(MYSTERY);
+		Mystery.LoadData();
+		Mystery.Locations[0].m_Locked = false;
+		Mystery.ContinueAtIndex(0);
+		Assert.True(Until(() => Game != null && Game.GameStarted && Game.Timer.IsRunning, 15f), Launcher.Show());
+	}
+
+	// The names on the tray's cards, as the player reads them.
+	static List<string> Tray()
+	{
+		return Launcher.Find("HiddenObjectHUDWindow/Tray").GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text).ToList();
+	}
+
+	// The scene's objects whose card is on the tray.
+	static List<HiddenObject> Listed()
+	{
+		return Object.FindObjectsOfType<HiddenObject>().Where(o => o.TrayItem != null && o.TrayItem.m_IsInTray && !o.IsFound).ToList();
+	}
+
+	// Taps a listed object (a clue's popup is accepted); its card leaves the tray, and the found
+	// object's flight to the tray ends before the player looks for the next.
+	static void Find(HiddenObject i_Object)
+	{
+		string _name = LocalizationManager.Instance.GetString("id_" + i_Object.name);
+		Tap("Hidden Objects Container/" + i_Object.name);
+		if (i_Object.IsClue)
+		{
+			Assert.True(Until(() => IsOpen(WindowID.ID.ShowLootPopup), 3f));
+			Tap("ShowLootPopup/AcceptButton");
+		}
+		Assert.True(Until(() => !Tray().Contains(_name) && !Game.IsAnyItemMoving(), 3f), _name);
+	}
+
+	#region Jobs
+
+	[Fact]
+	public void FindingEveryListedObjectWinsTheLevelWithItsStarsAndSnacks()
+	{
+		PlayTheLevel();
+		List<string> _tray = Tray();
+		Assert.Equal(5, _tray.Count);
+		Assert.True(Listed().All(o => _tray.Contains(LocalizationManager.Instance.GetString("id_" + o.name))));
+		int _snacks = ProgressionManager.Instance.SelbevelSnacks;
+
+		while (Listed().Count > 0)
+			Find(Listed()[0]);
+		Assert.True(Game.AllHiddenObjectsFound());
+		Assert.True(Until(() => IsOpen(WindowID.ID.ResultPopup), 10f), Launcher.Show());
+
+		// Every star of the level is earned and shown; the level's snacks go to the player's total.
+		Assert.Equal(new[] { 1, 1, 1 }, Mystery.CurrentLocation.m_Stars.Take(3));
+		for (int i = 0; i < 3; ++i)
+			Assert.True(Host.Find("Windows/ResultPopup/Stars/Star" + i + "/Earned").activeSelf);
+		Assert.Equal(LocalizationManager.Instance.GetString(LocID.id_LevelCompleted), Launcher.Find("ResultPopup/Title").GetComponent<TMPro.TMP_Text>().text);
+		int _found = Game.SelbevelSnacksFound;
+		Assert.True(_found > 0);
+		Assert.True(Until(() => ProgressionManager.Instance.SelbevelSnacks == _snacks + _found, 3f));
+		Assert.Equal("+" + _found, Launcher.Find("ResultPopup/SnackPanel/Reward/RewardLabel").GetComponent<TMPro.TMP_Text>().text);
+		Assert.Equal((_snacks + _found).ToString(), Launcher.Find("ResultPopup/SnackPanel/Snacks").GetComponent<TMPro.TMP_Text>().text);
+
+		Tap("ResultPopup/NextButton");
+		Assert.True(Until(() => IsOpen(WindowID.ID.M01CampScareLocationSelector), 10f), Launcher.Show());
+		Assert.True(Mystery.Locations[0].m_Completed);
+		Assert.True(Mystery.Locations[1].m_ToUnlock || !Mystery.Locations[1].m_Locked);
+
+		// The player leaves the game (it saves) and comes back: the level's progress is kept.
+		int _total = ProgressionManager.Instance.SelbevelSnacks;
+		Host.Pause(true);
+		Launcher.Start(Data);
+		Assert.True(Until(() => MysteryManager.Exists() && MysteryManager.Instance.IsInitialized() && IsOpen(WindowID.ID.MysteryVanWindow), 10f));
+		MysteryManager.Instance.SelectMystery(MYSTERY);
+		Assert.True(Mystery.Locations[0].m_Completed);
+		Assert.Equal(new[] { 1, 1, 1 }, Mystery.Locations[0].m_Stars.Take(3));
+		Assert.True(Mystery.Locations[1].m_ToUnlock || !Mystery.Locations[1].m_Locked);
+		Assert.Equal(_total, ProgressionManager.Instance.SelbevelSnacks);
+	}
+
+	[Fact]
+	public void ATapOnAnObjectNotOnTheTrayCostsThePenaltySeconds()
+	{
+		PlayTheLevel();
+		List<string> _tray = Tray();
+		HiddenObject _other = Object.FindObjectsOfType<HiddenObject>().First(o => o.TrayItem == null || !o.TrayItem.m_IsInTray);
+		float _penalty = ((HiddenObjectsMinigameData)Mystery.CurrentMinigameData).PenaltyPerTapInSeconds;
+		float _left = Game.Timer.TimeRemaining;
+
+		Tap(Launcher.Path(_other.transform));
+		Assert.Equal(_left - _penalty - Launcher.FRAME, Game.Timer.TimeRemaining, 3);
+		Assert.Equal("-" + _penalty + "sec", Launcher.Find("HiddenObjectHUDWindow/Timer/Anchor/TimeLossText").GetComponent<TMPro.TMP_Text>().text);
+		Assert.False(_other.IsFound);
+		Assert.Equal(_tray, Tray());
+	}
+
+	[Fact]
+	public void WhenTheTimeRunsOutTheTimeStarIsLostAndTheLevelGoesOn()
+	{
+		PlayTheLevel();
+		int _timeStar = new[] { Mystery.CurrentLocation.Data.m_Star1, Mystery.CurrentLocation.Data.m_Star2, Mystery.CurrentLocation.Data.m_Star3 }
+			.ToList().FindIndex(s => s.m_Type == StarType.TimeLimit.ToString());
+		Assert.True(Until(() => Game.Timer.TimeRemaining == 0, Game.Timer.TotalNumberOfSeconds + 1));
+		Assert.Equal("0:00", Launcher.Find("HiddenObjectHUDWindow/Timer/Anchor/TimeText").GetComponent<TMPro.TMP_Text>().text);
+		Assert.True(Game.StarManager.Stars[StarType.TimeLimit][0].Disabled);
+
+		while (Listed().Count > 0)
+			Find(Listed()[0]);
+		Assert.True(Until(() => IsOpen(WindowID.ID.ResultPopup), 10f), Launcher.Show());
+		for (int i = 0; i < 3; ++i)
+		{
+			Assert.Equal(i == _timeStar ? 0 : 1, Mystery.CurrentLocation.m_Stars[i]);
+			Assert.Equal(i != _timeStar, Host.Find("Windows/ResultPopup/Stars/Star" + i + "/Earned").activeSelf);
+		}
+	}
+
+	[Fact]
+	public void AClueOpensTheLootPopupAndPausesThePlayUntilAccepted()
+	{
+		PlayTheLevel();
+		HiddenObject _clue = Listed().First(o => o.IsClue);
+		Tap("Hidden Objects Container/" + _clue.name);
+		Assert.True(Until(() => IsOpen(WindowID.ID.ShowLootPopup), 3f));
+		Assert.Equal(LocalizationManager.Instance.GetString(LocID.id_NewEvidence), Launcher.Find("ShowLootPopup/Title").GetComponent<TMPro.TMP_Text>().text);
+		float _left = Game.Timer.TimeRemaining;
+		Until(() => false, 1f);
+		Assert.Equal(_left, Game.Timer.TimeRemaining);
+
+		Tap("ShowLootPopup/AcceptButton");
+		Assert.True(Until(() => WindowManager.Instance.GetWindow(WindowID.ID.ShowLootPopup) == null, 1f));
+		Assert.True(Until(() => !Tray().Contains(LocalizationManager.Instance.GetString("id_" + _clue.name)), 1f));
+		Assert.True(Until(() => Game.Timer.TimeRemaining < _left, 3f));
+		Assert.False(Game.GameEnded);
+	}
+
+	#endregion
+
 	#region Rules
+
+	[Fact]
+	public void AFoundObjectsCardIsReplacedByOneOfTheObjectsStillHiddenUntilNoneWaits()
+	{
+		PlayTheLevel();
+		HiddenObject[] _toFind = Launcher.Find("Hidden Objects Container").GetComponentsInChildren<HiddenObject>();
+		int _waiting = _toFind.Count(o => !o.TrayItem.m_IsInTray);
+		Assert.Equal(Game.Loader.NumberOfObjectsToFind - 5, _waiting);
+		for (int _found = 1; _found <= Game.Loader.NumberOfObjectsToFind - 1; ++_found)
+		{
+			List<string> _before = Tray();
+			Find(Listed().First(o => !o.IsClue || _found > 1));
+			List<string> _after = Tray();
+			// Each card that appears names an object still hidden that was not listed.
+			Assert.Equal(System.Math.Min(5, Game.Loader.NumberOfObjectsToFind - _found), _after.Count);
+			foreach (string _name in _after.Except(_before))
+				Assert.Contains(_toFind, o => !o.IsFound && LocalizationManager.Instance.GetString("id_" + o.name) == _name);
+			Assert.Equal(_after.Count, Listed().Count);
+		}
+	}
 
 	static T Star<T>(Op i_Operation, string i_Argument) where T : StarObjective
 	{

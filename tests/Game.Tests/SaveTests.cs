@@ -14,18 +14,19 @@ public class SaveTests : GameTest
 	const string PROGRESSION = "DRAVATRO.ProgressionManager";
 	const string OPTIONS = "DRAVATRO.OptionsManager";
 	static readonly string[] MANAGERS = { PROGRESSION, OPTIONS, "TutorialSystem.TutorialManager", "CoreFunctionalities",
-		"DRAVATRO.MissionManager", "CostumeSystem.CostumeManager", "MysteryManager" };
+		"DRAVATRO.MissionManager", "MysteryManager", "CostumeSystem.CostumeManager" };
 
 	string SaveFile(string i_ID, string i_Extension = ".svg")
 	{
 		return Path.Combine(Data, "savegame", i_ID + i_Extension);
 	}
 
-	// A (re)start of the game on the same data folder, up to the hub.
+	// A (re)start of the game on the same data folder, up to its first screen: the hub, or the
+	// daily reward on the first visit of a day.
 	void StartToHub()
 	{
 		Start();
-		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 10f), Launcher.Show());
+		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow) || IsOpen(WindowID.ID.DailyRewardPopup), 10f), Launcher.Show());
 	}
 
 	// Some bytes in the middle of a file changed, as a damaged disk would.
@@ -96,6 +97,7 @@ public class SaveTests : GameTest
 		Damage(SaveFile(PROGRESSION, ".bkg"));
 		StartToHub();
 		Assert.Equal(0, Snacks);
+		Assert.True(IsOpen(WindowID.ID.MysteryVanWindow));
 	}
 
 	[Fact]
@@ -214,10 +216,10 @@ public class SaveTests : GameTest
 		Assert.Equal(0, Snacks);
 		Assert.True(OptionsManager.Instance.SoundsActive && OptionsManager.Instance.MusicActive);
 		Assert.False(TutorialManager.Instance.IsTutorialCompleted(default(TutorialType)));
-		foreach (string _id in MANAGERS)
-			Assert.True(File.Exists(SaveFile(_id)), _id);
 		// The first mystery is open, the others locked.
 		Assert.False(MysteryManager.Instance.OrderedMysteries[0].Locked);
 		Assert.All(MysteryManager.Instance.OrderedMysteries.Skip(1), m => Assert.True(m.Locked));
+		foreach (string _id in MANAGERS)
+			Assert.True(File.Exists(SaveFile(_id)), _id);
 	}
 }

@@ -103,6 +103,15 @@ namespace DRAVATRO.Audio
             {
                 LoadData();
 
+                // The audio bundle holds the sound banks, one prefab per AudioBankID name; each
+                // registers itself with this manager in its Start and lives under it.
+                foreach (AudioBankID eBank in Enum.GetValues(typeof(AudioBankID)))
+                {
+                    GameObject oBank = i_Bundle.LoadAsset<GameObject>(eBank.ToString());
+                    if (oBank != null)
+                        Instantiate(oBank, transform);
+                }
+
                 // Listeners are notified only after the mixer is loaded, so they can use
                 // mixer-driven methods straight away.
                 if (OnAudioBundleLoaded != null)

@@ -1,0 +1,259 @@
+using System;
+using System.IO;
+using DRAVATRO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// Issue 06: choosing a mystery on the cellphone, downloading it, picking a level on its map; then
+// the rules of a mystery's progress.
+public class MysteryTests : GameTest
+{
+	const string SELECTOR = "MysterySelectorWindow/";
+	const string MAP = "M01CampScareLocationSelector/";
+	const string BUNDLE = "m01campscare";
+
+	static MysteryManager Mysteries { get { return MysteryManager.Instance; } }
+	static Mystery First { get { return Mysteries.OrderedMysteries[0]; } }
+	static Mystery Second { get { return Mysteries.OrderedMysteries[1]; } }
+
+	static string Text(string i_Path)
+	{
+		return Launcher.Find(i_Path).GetComponent<TMPro.TMP_Text>().text;
+	}
+
+	static bool Shown(string i_Path)
+	{
+		return Launcher.Find(i_Path).activeInHierarchy;
+	}
+
+	static string Level(int i_Index)
+	{
+		return MAP + "Map/Content/Node" + i_Index + "/LevelNode(Clone)";
+	}
+
+	// From the hub's Play until the cellphone is on screen (its close-up done: Back is shown).
+	static void OpenSelector()
+	{
+		Tap("MysteryVanWindow/PlayButton");
+		Assert.True(Until(() => IsOpen(WindowID.ID.MysterySelectorWindow) && Shown(SELECTOR + "BackButton"), 10f), Launcher.Show());
+	}
+
+	// A download asked (its popup open) by the first mystery's Download.
+	static void AskDownload()
+	{
+		Tap(SELECTOR + "DownloadButton");
+		Assert.True(Until(() => IsOpen(WindowID.ID.PreLoadingPopup), 5f), Launcher.Show());
+	}
+
+	// Until the level map of the first mystery is open and takes taps (its opening unlocks done).
+	static bool MapReady(float i_Seconds = 15f)
+	{
+		return Until(() => IsOpen(WindowID.ID.M01CampScareLocationSelector) && !Launcher.Find(MAP + "InputBlocker").activeSelf, i_Seconds);
+	}
+
+	void ToMap()
+	{
+		Start();
+		Assert.True(ToHub());
+		OpenSelector();
+		AskDownload();
+		Tap("PreLoadingPopup/AcceptButton");
+		Assert.True(MapReady(), Launcher.Show());
+	}
+
+	// At the hub, the first mystery's data as its map loads it.
+	void LoadFirst()
+	{
+		Start();
+		Assert.True(ToHub());
+		AssetbundleManager.Instance.LoadAssetBundle(BUNDLE);
+		Assert.True(Until(() => AssetbundleManager.Instance.GetAssetBundle(BUNDLE) != null, 10f));
+		Mysteries.SelectMystery("M01CampScare");
+		First.LoadData();
+	}
+
+	#region Jobs
+
+	[Fact]
+	public void NextAndPreviousBrowseTheMysteriesAndTheLockedOneCannotBePlayed()
+	{
+		Start();
+		Assert.True(ToHub());
+		OpenSelector();
+		Assert.Equal("Camp Scare", Text(SELECTOR + "Title"));
+		Assert.True(Shown(SELECTOR + "DownloadButton"));
+		Assert.False(Shown(SELECTOR + "Lock"));
+		Assert.True(Launcher.Find(SELECTOR + "PreviousButton").GetComponent<DRAVATRO.UI.EventButton>().disabled);
+
+		Tap(SELECTOR + "NextButton");
+		Assert.True(Until(() => Text(SELECTOR + "Title") == "Legend of the Phantosaur", 2f), Launcher.Show());
+		Assert.True(Shown(SELECTOR + "Lock"));
+		Assert.False(Shown(SELECTOR + "PlayButton"));
+		Assert.False(Shown(SELECTOR + "DownloadButton"));
+
+		Tap(SELECTOR + "PreviousButton");
+		Assert.True(Until(() => Text(SELECTOR + "Title") == "Camp Scare", 2f), Launcher.Show());
+		Assert.True(Shown(SELECTOR + "DownloadButton"));
+	}
+
+	[Fact]
+	public void PlayAsksTheDownloadSizeOnlyUntilTheMysteryIsDownloaded()
+	{
+		Start();
+		Assert.True(ToHub());
+		OpenSelector();
+		AskDownload();
+		long _bytes = new FileInfo(Path.Combine(AppContext.BaseDirectory, "Assets", "ServerData", "123456", "android", BUNDLE)).Length;
+		Assert.Contains(" " + (_bytes / 1024f / 1024f).ToString("###.##") + " MB", Text("PreLoadingPopup/DownloadText"));
+
+		// Declined: nothing downloaded, the cellphone stays.
+		Tap("PreLoadingPopup/DeclineButton");
+		Assert.True(Until(() => !IsOpen(WindowID.ID.PreLoadingPopup), 2f));
+		Until(() => false, 1f);
+		Assert.False(AssetbundleManager.Instance.IsAssetBundleCached(BUNDLE));
+		Assert.True(IsOpen(WindowID.ID.MysterySelectorWindow));
+
+		AskDownload();
+		Tap("PreLoadingPopup/AcceptButton");
+		Assert.True(MapReady(), Launcher.Show());
+		Assert.True(AssetbundleManager.Instance.IsAssetBundleCached(BUNDLE));
+		Assert.Equal("HIDDEN_OBJECTS", Text(Level(0) + "/Active/Type"));
+
+		// Back on the cellphone, Play goes straight to the map.
+		Tap(MAP + "BackButton");
+		Assert.True(Until(() => IsOpen(WindowID.ID.MysterySelectorWindow) && Shown(SELECTOR + "BackButton"), 10f), Launcher.Show());
+		Assert.False(Shown(SELECTOR + "DownloadButton"));
+		Tap(SELECTOR + "PlayButton");
+		bool _asked = false;
+		Assert.True(Until(() => (_asked |= WindowManager.Instance.GetWindow(WindowID.ID.PreLoadingPopup) != null) && false
+			|| IsOpen(WindowID.ID.M01CampScareLocationSelector), 10f), Launcher.Show());
+		Assert.False(_asked);
+	}
+
+	[Fact]
+	public void OnlyAnUnlockedLevelOpensItsPopupAndPlayLoadsItsSceneWithTheProgressSaved()
+	{
+		ToMap();
+		Assert.True(Shown(Level(0) + "/Active"));
+		Assert.True(Shown(Level(1) + "/Locked"));
+
+		Tap(Level(1));
+		Until(() => false, 0.5f);
+		Assert.Null(WindowManager.Instance.GetWindow(WindowID.ID.PreLocationPopup));
+
+		Tap(Level(0));
+		Assert.True(Until(() => IsOpen(WindowID.ID.PreLocationPopup), 2f), Launcher.Show());
+		Assert.Equal("Level 1", Text("PreLocationPopup/Name"));
+		Tap("PreLocationPopup/PlayButton");
+		Assert.True(Until(() => SceneManager.GetActiveScene().name == "HiddenObjects", 10f), Launcher.Show());
+
+		// Saved at Play: a new start finds the mystery downloaded and its first level open.
+		Start();
+		Assert.True(ToHub());
+		Assert.True(First.Downloaded);
+		Assert.False(First.Locations[0].m_Locked);
+		Assert.True(First.Locations[1].m_Locked);
+	}
+
+	[Fact]
+	public void ASolvedMysteryShowsItsMarkAndOpensTheNextOnce()
+	{
+		Start();
+		Assert.True(ToHub());
+		TutorialSystem.TutorialManager.Instance.SkipTutorials();
+		// The progress the wins leave: every location of the first mystery done, the next one opened
+		// by the last win.
+		First.SetDownloaded();
+		foreach (Location _location in First.Locations)
+		{
+			_location.m_Locked = false;
+			_location.m_Completed = true;
+		}
+		Second.Unlock();
+
+		OpenSelector();
+		Assert.True(Until(() => IsOpen(WindowID.ID.UnlockMysteriesPopup), 5f), Launcher.Show());
+		Assert.Equal("Camp Scare", Text(SELECTOR + "Title"));
+		Assert.True(Shown(SELECTOR + "SolvedMark"));
+		Assert.Equal("MysterySolved_Check", Launcher.Find(SELECTOR + "SolvedMark").GetComponent<UnityEngine.UI.Image>().sprite.name);
+		Tap("UnlockMysteriesPopup/OKButton");
+		Assert.True(Until(() => Text(SELECTOR + "Title") == "Legend of the Phantosaur" && Shown(SELECTOR + "DownloadButton"), 5f), Launcher.Show());
+		Assert.True(First.Solved);
+
+		// Next time: the mark stays, no popup.
+		Tap(SELECTOR + "BackButton");
+		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 5f), Launcher.Show());
+		OpenSelector();
+		Until(() => false, 2f);
+		Assert.Null(WindowManager.Instance.GetWindow(WindowID.ID.UnlockMysteriesPopup));
+		Assert.Equal("MysterySolved_Check", Launcher.Find(SELECTOR + "SolvedMark").GetComponent<UnityEngine.UI.Image>().sprite.name);
+	}
+
+	#endregion
+
+	#region Rules
+
+	[Fact]
+	public void LocationsOpenOneAfterAnotherAndTheLastOpensTheNextMystery()
+	{
+		LoadFirst();
+		Assert.Equal(9, First.Locations.Count);
+		Assert.True(First.Locations[0].m_ToUnlock);
+		Assert.True(Second.Locked);
+
+		// A locked or missing location is not started.
+		First.ContinueAtIndex(1);
+		First.ContinueAtIndex(9);
+		Assert.Equal(-1, First.CurrentLocationIndex);
+
+		First.Locations[0].m_Locked = false;
+		First.ContinueAtIndex(0);
+		Assert.Equal(0, First.CurrentLocationIndex);
+		Assert.Equal(SceneID.ID.HiddenObjects, LoadingWindow.m_NextScene);
+		Mysteries.OnMinigameSuccess();
+		Assert.True(First.Locations[0].m_Completed);
+		Assert.True(First.Locations[1].m_ToUnlock);
+		Assert.False(First.Locations[2].m_ToUnlock);
+
+		// Before the first mystery is solved, nothing else opens.
+		Mysteries.UnlockAllMysteries();
+		Assert.True(Second.Locked);
+		Assert.Null(Mysteries.CheckForMysteriesUnlockPopup());
+
+		Mystery _opened = null;
+		Mysteries.OnMysteryUnlocked += m => _opened = m;
+		First.Locations[8].m_Locked = false;
+		First.ContinueAtIndex(8);
+		Assert.Equal(SceneID.ID.CutscenePlayer, LoadingWindow.m_NextScene);
+		Mysteries.OnMinigameSuccess();
+		Assert.Same(Second, _opened);
+		Assert.False(Second.Locked);
+
+		First.Solve();
+		Assert.True(First.Solved);
+		Assert.NotNull(Mysteries.CheckForMysteriesUnlockPopup());
+		Assert.Null(Mysteries.CheckForMysteriesUnlockPopup());
+	}
+
+	[Fact]
+	public void FollowersComeWithTheUnlockAndWithEachFirstSuccess()
+	{
+		LoadFirst();
+		int _start = First.AmountOfFollowers;
+		Assert.InRange(_start, 10000, 19998);
+		Assert.Equal(0, Second.AmountOfFollowers);
+
+		First.Locations[0].m_Locked = false;
+		First.ContinueAtIndex(0);
+		Mysteries.OnMinigameSuccess();
+		Assert.InRange(First.AmountOfFollowers - _start, 999, 9998);
+
+		// A replay of a done location adds none.
+		int _after = First.AmountOfFollowers;
+		Mysteries.OnMinigameSuccess();
+		Assert.Equal(_after, First.AmountOfFollowers);
+	}
+
+	#endregion
+}

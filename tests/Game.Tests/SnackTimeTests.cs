@@ -1,0 +1,178 @@
+using System.IO;
+using System.Linq;
+using DRAVATRO;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// Issue 10: Snack Time, location 4 of M01CampScare.
+public class SnackTimeTests : GameTest
+{
+	const int LOCATION = 4;
+
+	// From the hub into the level through the game's own calls (as the level map does), until play runs.
+	SnackTimeManager Play()
+	{
+		Start();
+		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 10f));
+		AssetbundleManager.Instance.LoadAssetBundle("m01campscare");
+		Assert.True(Until(() => AssetbundleManager.Instance.GetAssetBundle("m01campscare") != null, 10f));
+		MysteryManager.Instance.SelectMystery("M01CampScare");
+		Mystery().LoadData();
+		Mystery().Locations[LOCATION].m_Locked = false;
+		Mystery().ContinueAtIndex(LOCATION);
+		SnackTimeManager _manager = null;
+		Assert.True(Until(() => (_manager = Object.FindObjectsOfType<SnackTimeManager>().FirstOrDefault()) != null
+			&& _manager.GameStarted && WindowManager.Instance.GetWindow(WindowID.ID.CountdownWindow) == null, 20f), Launcher.Show());
+		return _manager;
+	}
+
+	static Mystery Mystery() { return MysteryManager.Instance.CurrentMystery; }
+
+	static string Text(string i_Path) { return Launcher.Find(i_Path).GetComponent<TMP_Text>().text; }
+
+	static Snack OnBelt(bool i_Bad, Snack i_Except = null)
+	{
+		return Object.FindObjectsOfType<Snack>().FirstOrDefault(s => s.m_BadItem == i_Bad && s.transform.parent != null && !s.IsBoxed && s != i_Except);
+	}
+
+	// Swipes each bad snack riding a belt off the screen, as a player does.
+	static void SwipeBadSnacks(Snack i_Except = null)
+	{
+		Snack _bad;
+		while ((_bad = OnBelt(true, i_Except)) != null)
+			Host.Drag(_bad.gameObject, new Vector2(960, 540), new Vector2(1900, 1060), 2);
+	}
+
+	// Lets the belt carry the snack to its character; what eating it did to the count.
+	static int Eat(SnackTimeManager i_Manager, Snack i_Snack)
+	{
+		Snack.SnackEaten _game = i_Snack.OnSnackEaten;
+		int? _change = null;
+		i_Snack.OnSnackEaten = s => { int _before = i_Manager.SnacksEaten; _game(s); _change = i_Manager.SnacksEaten - _before; };
+		Assert.True(Until(() => { SwipeBadSnacks(i_Snack); return _change != null; }, 15f));
+		i_Snack.OnSnackEaten = _game;
+		return _change.Value;
+	}
+
+	static void BackToTheMap()
+	{
+		Tap("ResultPopup/NextButton");
+		Assert.True(Until(() => IsOpen(WindowID.ID.M01CampScareLocationSelector), 10f), Launcher.Show());
+		Assert.Equal("Navigation", SceneManager.GetActiveScene().name);
+	}
+
+	[Fact]
+	public void ARoundFeedsTheGoodSnacksAndIsWonWithItsStarsWhenTimeRunsOut()
+	{
+		SnackTimeManager _manager = Play();
+		int _snacks = ProgressionManager.Instance.SelbevelSnacks;
+		Assert.Equal("00", Text("SnackTimeHUDWindow/Score/ScoreText"));
+		Assert.Equal("0:30", Text("SnackTimeHUDWindow/Timer/Anchor/TimeText"));
+		// The bad snacks are swiped away; the good ones ride the belts to the characters, who eat them.
+		Assert.True(Until(() => { SwipeBadSnacks(); return Text("SnackTimeHUDWindow/Score/ScoreText") == "01"; }, 10f));
+		int _eaten = 0;
+		Assert.True(Until(() => { SwipeBadSnacks(); _eaten = System.Math.Max(_eaten, _manager.SnacksEaten); return IsOpen(WindowID.ID.ResultPopup); }, 40f));
+		Assert.True(_eaten >= 20, "eaten " + _eaten);
+		Assert.Null(WindowManager.Instance.GetWindow(WindowID.ID.SnackTimeHUDWindow));
+		Assert.Equal("Level completed!", Text("ResultPopup/Title"));
+		Assert.Equal("Eat 20 good snacks", Text("ResultPopup/Stars/Star1/Info"));
+		for (int i = 0; i < 3; ++i)
+		{
+			Assert.True(Mystery().CurrentLocation.IsStarUnlocked(i), "star " + i);
+			Assert.True(Launcher.Find("ResultPopup/Stars/Star" + i + "/Earned").activeInHierarchy);
+		}
+		// Snack Time finds no Selbevel snacks: the result shows the player's count unchanged.
+		Until(() => false, 1f);
+		Assert.Equal(_snacks.ToString(), Text("ResultPopup/SnackPanel/Snacks"));
+		Assert.True(Mystery().CurrentLocation.m_Completed);
+		Assert.True(File.Exists(Path.Combine(Data, "savegame", "MysteryManager.svg")));
+		BackToTheMap();
+	}
+
+	[Fact]
+	public void EatingMoreBadSnacksThanAllowedLosesTheRound()
+	{
+		SnackTimeManager _manager = Play();
+		// Nothing is swiped: the fourth bad snack eaten (the loader allows three) fails the round.
+		Assert.True(Until(() => IsOpen(WindowID.ID.ResultPopup), 30f));
+		Assert.Equal("Level failed", Text("ResultPopup/Title"));
+		Assert.NotEqual("0:00", Text("SnackTimeHUDWindow/Timer/Anchor/TimeText"));
+		Assert.False(Mystery().CurrentLocation.m_Completed);
+		for (int i = 0; i < 3; ++i)
+			Assert.False(Mystery().CurrentLocation.IsStarUnlocked(i), "star " + i);
+		BackToTheMap();
+	}
+
+	[Fact]
+	public void AGoodSnackCountsUpWhileABadOrStillBoxedOneCountsDownAndBreaksNoHit()
+	{
+		SnackTimeManager _manager = Play();
+		Assert.Equal(1, Eat(_manager, OnBelt(false)));
+		Assert.Equal("01", Text("SnackTimeHUDWindow/Score/ScoreText"));
+
+		// A boxed snack the player taps open is good again.
+		Snack _snack = null;
+		Assert.True(Until(() => { SwipeBadSnacks(); return (_snack = OnBelt(false)) != null; }, 10f));
+		_snack.PutIntoBox(Resources.Load<SnackBox>("SnackTime/SnackBox"));
+		Host.Step(Launcher.FRAME);
+		Tap(Launcher.Path(_snack.Box.transform));
+		Assert.True(Until(() => !_snack.IsBoxed && _snack.GetComponentInChildren<SnackBox>() == null, 1f));
+		Assert.Equal(1, Eat(_manager, _snack));
+		Assert.False(_manager.StarManager.Stars[StarType.NoHit][0].Disabled);
+
+		// Eaten still in its box, a good snack counts as bad.
+		Assert.True(Until(() => { SwipeBadSnacks(); return (_snack = OnBelt(false)) != null; }, 10f));
+		_snack.PutIntoBox(Resources.Load<SnackBox>("SnackTime/SnackBox"));
+		Assert.Equal(-1, Eat(_manager, _snack));
+		Assert.True(_manager.StarManager.Stars[StarType.NoHit][0].Disabled);
+
+		Assert.True(Until(() => (_snack = OnBelt(true)) != null, 15f));
+		Assert.Equal(-1, Eat(_manager, _snack));
+		Assert.Equal(_manager.SnacksEaten.ToString("00"), Text("SnackTimeHUDWindow/Score/ScoreText"));
+	}
+
+	[Fact]
+	public void TheEatGoodSnacksStarNeedsTheLevelsCountAndNoHitIsLostForGood()
+	{
+		Start();
+		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 10f));
+		AssetbundleManager.Instance.LoadAssetBundle("m01campscare");
+		Assert.True(Until(() => AssetbundleManager.Instance.GetAssetBundle("m01campscare") != null, 10f));
+		MysteryManager.Instance.SelectMystery("M01CampScare");
+		Mystery().LoadData();
+		MinigameDataWrapper _data = Mystery().Locations[LOCATION].Data;
+		Assert.Equal(new[] { "CompleteLevel", "EatGoodSnacks", "NoHit" }, new[] { _data.m_Star1.m_Type, _data.m_Star2.m_Type, _data.m_Star3.m_Type });
+
+		// As the round's end reports them: the count of snacks eaten, nothing for NoHit.
+		foreach (var _case in new[] { ("19", false), ("-3", false), ("20", true), ("33", true) })
+		{
+			StarObjective _star = Object.Instantiate(StarsData.Instance.GetStarByType(StarType.EatGoodSnacks));
+			_star.Init(1, _data.m_Star2.m_Argument);
+			_star.TryComplete(_case.Item1);
+			Assert.True(_star.Completed == _case.Item2, _case.Item1);
+		}
+		StarObjective _noHit = Object.Instantiate(StarsData.Instance.GetStarByType(StarType.NoHit));
+		_noHit.Init(2, _data.m_Star3.m_Argument);
+		_noHit.TryDisable(string.Empty);
+		_noHit.TryComplete(string.Empty);
+		Assert.False(_noHit.Completed);
+	}
+
+	[Fact]
+	public void ZZScratchUnlock()
+	{
+		if (!System.IO.File.Exists("/tmp/snack/unlock")) return;
+		StartServer();
+		Launcher.Start("/tmp/snack-data");
+		Assert.True(Until(() => IsOpen(WindowID.ID.M01CampScareLocationSelector) || IsOpen(WindowID.ID.MysteryVanWindow) || IsOpen(WindowID.ID.DailyRewardPopup), 10f), Launcher.Show());
+		AssetbundleManager.Instance.LoadAssetBundle("m01campscare");
+		Assert.True(Until(() => AssetbundleManager.Instance.GetAssetBundle("m01campscare") != null, 10f));
+		MysteryManager.Instance.SelectMystery("M01CampScare");
+		Mystery().LoadData();
+		Mystery().Locations[LOCATION].m_Locked = false;
+		SaveGameManager.Instance.SaveAllData();
+		Host.Reset();
+	}
+}
