@@ -46,6 +46,7 @@ namespace CostumeSystem
         {
             InitDictionary();
             AssetbundleManager.Instance.RegisterOnBundleLoaded(OnBundleLoaded);
+            OnSaveLoaded += OnSave_Loaded;
             // Save, load and reset are registered under this type's name.
             SaveGameManager.Instance.Register(GetType().ToString(), LoadGame, SaveGame, ResetData);
         }

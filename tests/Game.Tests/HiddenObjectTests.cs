@@ -14,19 +14,22 @@ public class HiddenObjectTests : GameTest
 
 	static Mystery Mystery { get { return MysteryManager.Instance.CurrentMystery; } }
 
-	// From the hub to the Hidden Object level (as the level map does), until its tray is shown and
+	// From the hub through the mystery's map to its Hidden Object level, until the tray is shown and
 	// the timer runs. The player has been through the tutorials (their own issue's).
 	void PlayTheLevel()
 	{
 		Start();
 		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 10f));
 		TutorialSystem.TutorialManager.Instance.SkipTutorials();
-		AssetbundleManager.Instance.LoadAssetBundle("m01campscare");
-		Assert.True(Until(() => AssetbundleManager.Instance.GetAssetBundle("m01campscare") != null, 10f));
-		MysteryManager.Instance.SelectMystery(MYSTERY);
-		Mystery.LoadData();
-		Mystery.Locations[0].m_Locked = false;
-		Mystery.ContinueAtIndex(0);
+		Tap("MysteryVanWindow/PlayButton");
+		Assert.True(Until(() => IsOpen(WindowID.ID.MysterySelectorWindow), 5f));
+		Tap("MysterySelectorWindow/DownloadButton");
+		Assert.True(Until(() => IsOpen(WindowID.ID.PreLoadingPopup), 5f));
+		Tap("PreLoadingPopup/AcceptButton");
+		Assert.True(Until(() => IsOpen(WindowID.ID.M01CampScareLocationSelector) && !Mystery.Locations[0].m_Locked, 15f), Launcher.Show());
+		Tap("M01CampScareLocationSelector/Map/Content/Node0/LevelNode(Clone)");
+		Assert.True(Until(() => IsOpen(WindowID.ID.PreLocationPopup), 5f), Launcher.Show());
+		Tap("PreLocationPopup/PlayButton");
 		Assert.True(Until(() => Game != null && Game.GameStarted && Game.Timer.IsRunning, 15f), Launcher.Show());
 	}
 
@@ -92,10 +95,10 @@ public class HiddenObjectTests : GameTest
 		int _total = ProgressionManager.Instance.SelbevelSnacks;
 		Host.Pause(true);
 		Launcher.Start(Data);
-		Assert.True(Until(() => MysteryManager.Exists() && MysteryManager.Instance.IsInitialized() && IsOpen(WindowID.ID.MysteryVanWindow), 10f));
+		Assert.True(Until(() => MysteryManager.Exists() && MysteryManager.Instance.IsInitialized() && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Navigation", 10f));
 		MysteryManager.Instance.SelectMystery(MYSTERY);
 		Assert.True(Mystery.Locations[0].m_Completed);
-		Assert.Equal(new[] { 1, 1, 1 }, Mystery.Locations[0].m_Stars.Take(3));
+		Assert.True(Enumerable.Range(0, 3).All(Mystery.Locations[0].IsStarUnlocked));
 		Assert.True(Mystery.Locations[1].m_ToUnlock || !Mystery.Locations[1].m_Locked);
 		Assert.Equal(_total, ProgressionManager.Instance.SelbevelSnacks);
 	}

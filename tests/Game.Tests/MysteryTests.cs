@@ -9,8 +9,8 @@ using Xunit;
 // the rules of a mystery's progress.
 public class MysteryTests : GameTest
 {
-	const string SELECTOR = "MysterySelectorWindow/";
-	const string MAP = "M01CampScareLocationSelector/";
+	const string SELECTOR = "Windows/MysterySelectorWindow/";
+	const string MAP = "Windows/M01CampScareLocationSelector/";
 	const string BUNDLE = "m01campscare";
 
 	static MysteryManager Mysteries { get { return MysteryManager.Instance; } }
@@ -126,8 +126,11 @@ public class MysteryTests : GameTest
 		Assert.False(Shown(SELECTOR + "DownloadButton"));
 		Tap(SELECTOR + "PlayButton");
 		bool _asked = false;
-		Assert.True(Until(() => (_asked |= WindowManager.Instance.GetWindow(WindowID.ID.PreLoadingPopup) != null) && false
-			|| IsOpen(WindowID.ID.M01CampScareLocationSelector), 10f), Launcher.Show());
+		Assert.True(Until(() =>
+		{
+			_asked |= WindowManager.Instance.GetWindow(WindowID.ID.PreLoadingPopup) != null;
+			return IsOpen(WindowID.ID.M01CampScareLocationSelector);
+		}, 10f), Launcher.Show());
 		Assert.False(_asked);
 	}
 
@@ -234,6 +237,7 @@ public class MysteryTests : GameTest
 		Assert.True(First.Solved);
 		Assert.NotNull(Mysteries.CheckForMysteriesUnlockPopup());
 		Assert.Null(Mysteries.CheckForMysteriesUnlockPopup());
+		Assert.True(Until(() => SceneManager.GetActiveScene().name == "CutscenePlayer", 10f));
 	}
 
 	[Fact]
@@ -253,6 +257,7 @@ public class MysteryTests : GameTest
 		int _after = First.AmountOfFollowers;
 		Mysteries.OnMinigameSuccess();
 		Assert.Equal(_after, First.AmountOfFollowers);
+		Assert.True(Until(() => SceneManager.GetActiveScene().name == "HiddenObjects", 10f));
 	}
 
 	#endregion

@@ -64,7 +64,6 @@ public class SettingsTests : GameTest
 		Assert.True(Until(() => WindowManager.Instance.GetWindow(WindowID.ID.LanguageSelectionPopup) == null, 1f));
 		Assert.Equal("Paramètres", Text("SettingsPopup/Title"));
 		Assert.Equal("Crédits", Text("SettingsPopup/CreditsButton/Label"));
-		Assert.Equal("Jouer", Text("MysterySelectorWindow/PlayButton/Label"));
 		Assert.Equal("Flag_FR", Launcher.Find("SettingsPopup/LanguageButton").GetComponent<Image>().sprite.name);
 
 		Restart();

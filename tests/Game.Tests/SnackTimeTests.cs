@@ -159,20 +159,4 @@ public class SnackTimeTests : GameTest
 		_noHit.TryComplete(string.Empty);
 		Assert.False(_noHit.Completed);
 	}
-
-	[Fact]
-	public void ZZScratchUnlock()
-	{
-		if (!System.IO.File.Exists("/tmp/snack/unlock")) return;
-		StartServer();
-		Launcher.Start("/tmp/snack-data");
-		Assert.True(Until(() => IsOpen(WindowID.ID.M01CampScareLocationSelector) || IsOpen(WindowID.ID.MysteryVanWindow) || IsOpen(WindowID.ID.DailyRewardPopup), 10f), Launcher.Show());
-		AssetbundleManager.Instance.LoadAssetBundle("m01campscare");
-		Assert.True(Until(() => AssetbundleManager.Instance.GetAssetBundle("m01campscare") != null, 10f));
-		MysteryManager.Instance.SelectMystery("M01CampScare");
-		Mystery().LoadData();
-		Mystery().Locations[LOCATION].m_Locked = false;
-		SaveGameManager.Instance.SaveAllData();
-		Host.Reset();
-	}
 }
