@@ -104,13 +104,13 @@ public class PuzzleManager : Minigame, ITutoriable
     {
         base.Start();
 
-        // Cached here because the tutorial temporarily overrides it; OnTutorial_Ended restores it
-        // from the loader.
-        m_SnapDistance = Loader.SnapDistance;
-        
         // Loading runs synchronously inside this call, so pieces, the HUD window and the intro
         // state all exist before the pool entry below is added.
         ChangeState(new PuzzleLoadState());
+
+        // Cached here, once the loader has read the level's value, because the tutorial
+        // temporarily overrides it; OnTutorial_Ended restores it from the loader.
+        m_SnapDistance = Loader.SnapDistance;
 
         PoolManager.Instance.AddPrefabToPool(m_PuzzleCompleteFX);
     }

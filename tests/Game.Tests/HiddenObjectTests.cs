@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DRAVATRO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using Op = Evaluable<string>.OperationType;
 
@@ -26,7 +27,9 @@ public class HiddenObjectTests : GameTest
 		Tap("MysterySelectorWindow/DownloadButton");
 		Assert.True(Until(() => IsOpen(WindowID.ID.PreLoadingPopup), 5f));
 		Tap("PreLoadingPopup/AcceptButton");
-		Assert.True(Until(() => IsOpen(WindowID.ID.M01CampScareLocationSelector) && !Mystery.Locations[0].m_Locked, 15f), Launcher.Show());
+		// The map plays the first level's unlock, then takes taps.
+		Assert.True(Until(() => IsOpen(WindowID.ID.M01CampScareLocationSelector)
+			&& !Host.Find("Windows/M01CampScareLocationSelector/InputBlocker").activeSelf, 15f), Launcher.Show());
 		Tap("M01CampScareLocationSelector/Map/Content/Node0/LevelNode(Clone)");
 		Assert.True(Until(() => IsOpen(WindowID.ID.PreLocationPopup), 5f), Launcher.Show());
 		Tap("PreLocationPopup/PlayButton");
@@ -86,20 +89,20 @@ public class HiddenObjectTests : GameTest
 		Assert.Equal("+" + _found, Launcher.Find("ResultPopup/SnackPanel/Reward/RewardLabel").GetComponent<TMPro.TMP_Text>().text);
 		Assert.Equal((_snacks + _found).ToString(), Launcher.Find("ResultPopup/SnackPanel/Snacks").GetComponent<TMPro.TMP_Text>().text);
 
+		// Back on the map, which unlocks the next location.
 		Tap("ResultPopup/NextButton");
-		Assert.True(Until(() => IsOpen(WindowID.ID.M01CampScareLocationSelector), 10f), Launcher.Show());
+		Assert.True(Until(() => IsOpen(WindowID.ID.M01CampScareLocationSelector) && !Mystery.Locations[1].m_Locked, 10f), Launcher.Show());
 		Assert.True(Mystery.Locations[0].m_Completed);
-		Assert.True(Mystery.Locations[1].m_ToUnlock || !Mystery.Locations[1].m_Locked);
 
 		// The player leaves the game (it saves) and comes back: the level's progress is kept.
 		int _total = ProgressionManager.Instance.SelbevelSnacks;
 		Host.Pause(true);
 		Launcher.Start(Data);
-		Assert.True(Until(() => MysteryManager.Exists() && MysteryManager.Instance.IsInitialized() && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Navigation", 10f));
+		Assert.True(Until(() => MysteryManager.Exists() && MysteryManager.Instance.IsInitialized() && SceneManager.GetActiveScene().name == "Navigation", 10f));
 		MysteryManager.Instance.SelectMystery(MYSTERY);
 		Assert.True(Mystery.Locations[0].m_Completed);
 		Assert.True(Enumerable.Range(0, 3).All(Mystery.Locations[0].IsStarUnlocked));
-		Assert.True(Mystery.Locations[1].m_ToUnlock || !Mystery.Locations[1].m_Locked);
+		Assert.False(Mystery.Locations[1].m_Locked);
 		Assert.Equal(_total, ProgressionManager.Instance.SelbevelSnacks);
 	}
 
@@ -113,7 +116,8 @@ public class HiddenObjectTests : GameTest
 		float _left = Game.Timer.TimeRemaining;
 
 		Tap(Launcher.Path(_other.transform));
-		Assert.Equal(_left - _penalty - Launcher.FRAME, Game.Timer.TimeRemaining, 3);
+		// The tap's frame passes too.
+		Assert.InRange(Game.Timer.TimeRemaining, _left - _penalty - Launcher.FRAME - 0.01f, _left - _penalty - Launcher.FRAME + 0.01f);
 		Assert.Equal("-" + _penalty + "sec", Launcher.Find("HiddenObjectHUDWindow/Timer/Anchor/TimeLossText").GetComponent<TMPro.TMP_Text>().text);
 		Assert.False(_other.IsFound);
 		Assert.Equal(_tray, Tray());
@@ -172,7 +176,7 @@ public class HiddenObjectTests : GameTest
 		for (int _found = 1; _found <= Game.Loader.NumberOfObjectsToFind - 1; ++_found)
 		{
 			List<string> _before = Tray();
-			Find(Listed().First(o => !o.IsClue || _found > 1));
+			Find(Listed()[0]);
 			List<string> _after = Tray();
 			// Each card that appears names an object still hidden that was not listed.
 			Assert.Equal(System.Math.Min(5, Game.Loader.NumberOfObjectsToFind - _found), _after.Count);

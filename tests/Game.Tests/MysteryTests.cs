@@ -46,10 +46,22 @@ public class MysteryTests : GameTest
 		Assert.True(Until(() => IsOpen(WindowID.ID.PreLoadingPopup), 5f), Launcher.Show());
 	}
 
-	// Until the level map of the first mystery is open and takes taps (its opening unlocks done).
-	static bool MapReady(float i_Seconds = 15f)
+	// Until the level map of the first mystery is open (frames paced for the download's real time)
+	// and takes taps (its opening unlocks done).
+	static bool MapReady()
 	{
-		return Until(() => IsOpen(WindowID.ID.M01CampScareLocationSelector) && !Launcher.Find(MAP + "InputBlocker").activeSelf, i_Seconds);
+		for (int i = 0; i < 300 && !IsOpen(WindowID.ID.M01CampScareLocationSelector); ++i)
+		{
+			Host.Step(Launcher.FRAME);
+			System.Threading.Thread.Sleep(20);
+		}
+		return Until(() => IsOpen(WindowID.ID.M01CampScareLocationSelector) && !Launcher.Find(MAP + "InputBlocker").activeSelf, 10f);
+	}
+
+	// Until that scene is loaded and its loading window gone (which runs the callbacks it holds).
+	static bool Loaded(string i_Scene)
+	{
+		return Until(() => SceneManager.GetActiveScene().name == i_Scene && WindowManager.Instance.GetWindow(WindowID.ID.LoadingWindow) == null, 10f);
 	}
 
 	void ToMap()
@@ -149,7 +161,7 @@ public class MysteryTests : GameTest
 		Assert.True(Until(() => IsOpen(WindowID.ID.PreLocationPopup), 2f), Launcher.Show());
 		Assert.Equal("Level 1", Text("PreLocationPopup/Name"));
 		Tap("PreLocationPopup/PlayButton");
-		Assert.True(Until(() => SceneManager.GetActiveScene().name == "HiddenObjects", 10f), Launcher.Show());
+		Assert.True(Loaded("HiddenObjects"), Launcher.Show());
 
 		// Saved at Play: a new start finds the mystery downloaded and its first level open.
 		Start();
@@ -190,6 +202,7 @@ public class MysteryTests : GameTest
 		OpenSelector();
 		Until(() => false, 2f);
 		Assert.Null(WindowManager.Instance.GetWindow(WindowID.ID.UnlockMysteriesPopup));
+		Assert.Equal("Camp Scare", Text(SELECTOR + "Title"));
 		Assert.Equal("MysterySolved_Check", Launcher.Find(SELECTOR + "SolvedMark").GetComponent<UnityEngine.UI.Image>().sprite.name);
 	}
 
@@ -201,13 +214,13 @@ public class MysteryTests : GameTest
 	public void LocationsOpenOneAfterAnotherAndTheLastOpensTheNextMystery()
 	{
 		LoadFirst();
-		Assert.Equal(9, First.Locations.Count);
+		Assert.Equal(10, First.Locations.Count);
 		Assert.True(First.Locations[0].m_ToUnlock);
 		Assert.True(Second.Locked);
 
 		// A locked or missing location is not started.
 		First.ContinueAtIndex(1);
-		First.ContinueAtIndex(9);
+		First.ContinueAtIndex(10);
 		Assert.Equal(-1, First.CurrentLocationIndex);
 
 		First.Locations[0].m_Locked = false;
@@ -226,8 +239,8 @@ public class MysteryTests : GameTest
 
 		Mystery _opened = null;
 		Mysteries.OnMysteryUnlocked += m => _opened = m;
-		First.Locations[8].m_Locked = false;
-		First.ContinueAtIndex(8);
+		First.Locations[9].m_Locked = false;
+		First.ContinueAtIndex(9);
 		Assert.Equal(SceneID.ID.CutscenePlayer, LoadingWindow.m_NextScene);
 		Mysteries.OnMinigameSuccess();
 		Assert.Same(Second, _opened);
@@ -237,7 +250,7 @@ public class MysteryTests : GameTest
 		Assert.True(First.Solved);
 		Assert.NotNull(Mysteries.CheckForMysteriesUnlockPopup());
 		Assert.Null(Mysteries.CheckForMysteriesUnlockPopup());
-		Assert.True(Until(() => SceneManager.GetActiveScene().name == "CutscenePlayer", 10f));
+		Assert.True(Loaded("CutscenePlayer"));
 	}
 
 	[Fact]
@@ -257,7 +270,7 @@ public class MysteryTests : GameTest
 		int _after = First.AmountOfFollowers;
 		Mysteries.OnMinigameSuccess();
 		Assert.Equal(_after, First.AmountOfFollowers);
-		Assert.True(Until(() => SceneManager.GetActiveScene().name == "HiddenObjects", 10f));
+		Assert.True(Loaded("HiddenObjects"));
 	}
 
 	#endregion

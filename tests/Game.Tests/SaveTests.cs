@@ -210,9 +210,11 @@ public class SaveTests : GameTest
 	[Fact]
 	public void AFirstLaunchStartsFromTheResetValuesAndWritesTheSaves()
 	{
-		StartToHub();
-		Assert.False(SaveGameManager.Instance.HadSavegames());
+		Start();
+		// Read (here: reset) at the managers' Start, before the intro ends the first launch.
 		Assert.True(ProgressionManager.Instance.FirstLaunch);
+		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 10f), Launcher.Show());
+		Assert.False(SaveGameManager.Instance.HadSavegames());
 		Assert.Equal(0, Snacks);
 		Assert.True(OptionsManager.Instance.SoundsActive && OptionsManager.Instance.MusicActive);
 		Assert.False(TutorialManager.Instance.IsTutorialCompleted(default(TutorialType)));

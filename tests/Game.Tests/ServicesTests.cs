@@ -1,8 +1,8 @@
-using System;
 using System.IO;
 using System.Linq;
 using DRAVATRO;
 using Firebase.Analytics;
+using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -22,12 +22,39 @@ public class ServicesTests : GameTest
 		Assert.True(Until(() => SceneManager.GetActiveScene().name == "Navigation", 2f));
 	}
 
+	// The object the native side answers to: the name it was given at start.
+	static string NativeObject()
+	{
+		return (string)Host.NativeCalls.First(c => c.Method == "CoreFunctionalities_Init").Args[0];
+	}
+
+	static bool AskedToRate()
+	{
+		return Host.NativeCalls.Any(c => c.Method == "CoreFunctionalities_ShowRateThisApp");
+	}
+
+	// On the hub, the first mystery downloaded and its locations all done (as when its last one was
+	// just finished), then Play: the selector solves it and tells that every mystery is open.
+	void FirstMysteryDone(bool i_Under13)
+	{
+		Start();
+		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 10f));
+		MysteryManager.Instance.OrderedMysteries[0].SetDownloaded();
+		foreach (Location l in MysteryManager.Instance.OrderedMysteries[0].Locations)
+			l.m_Completed = true;
+		// Nothing in the game marks a player 13 or over: a save from elsewhere would.
+		ProgressionManager.Instance.IsUnder13 = i_Under13;
+		Tap("MysteryVanWindow/PlayButton");
+		Assert.True(Until(() => IsOpen(WindowID.ID.UnlockMysteriesPopup), 10f));
+		Assert.True(MysteryManager.Instance.OrderedMysteries[0].Solved);
+		Tap("UnlockMysteriesPopup/OKButton");
+	}
+
 	[Fact]
 	public void ThePushTokenGoesToTheServerWhichIsRetriedWhileDown()
 	{
 		Launch(false);
-		// The native side got the object's name at start and answers to it.
-		string _object = (string)Host.NativeCalls.First(c => c.Method == "CoreFunctionalities_Init").Args[0];
+		string _object = NativeObject();
 
 		// The server is down: the request fails and is tried again on the next frames.
 		Host.SendNative(_object, "DidRegisterPushNotification", "<ab cd>");
@@ -74,5 +101,29 @@ public class ServicesTests : GameTest
 		// In Navigation the page left is the first open window.
 		Assert.Equal(new[] { "App_Section Next_Scene=MediaExplorer", "App_Section Previous_Scene=MysteryVanWindow" },
 			FirebaseAnalytics.Events.Select(e => e.Name + " " + string.Join(",", e.Parameters.Select(p => p.Key + "=" + p.Value))));
+	}
+
+	[Fact]
+	public void AfterTheFirstMysteryTheRateDialogLeadsThroughTheAgeGateToTheStore()
+	{
+		FirstMysteryDone(false);
+		Assert.True(Until(AskedToRate, 5f));
+		Assert.Equal(new object[] { "Rate this app", "Do you enjoy the game? Please rate it!", "Yes", "No", "com.example.mysterygame" }, Host.NativeCalls.Last(c => c.Method == "CoreFunctionalities_ShowRateThisApp").Args);
+
+		// The player answers Yes, then types the digits spelled out on the age gate.
+		Host.SendNative(NativeObject(), "RateThisAppResult", "YES");
+		Assert.True(Until(() => IsOpen(WindowID.ID.AgeGatePopup), 2f));
+		foreach (string _word in Launcher.Find("AgeGatePopup/Code").GetComponent<TMP_Text>().text.Split(' '))
+			Tap("AgeGatePopup/Number" + Enumerable.Range(0, 10).First(d => LocalizationManager.Instance.GetString((LocID)((int)LocID.id_External_Number0 + d)) == _word));
+		Tap("AgeGatePopup/OKButton");
+		Assert.True(Until(() => Host.OpenedUrls.Contains("market://details?id=com.example.mysterygame"), 2f));
+	}
+
+	[Fact]
+	public void APlayerUnder13IsNeverAskedToRate()
+	{
+		FirstMysteryDone(true);
+		Until(() => false, 5f);
+		Assert.False(AskedToRate());
 	}
 }

@@ -32,16 +32,16 @@ public class SnackTimeTests : GameTest
 
 	static string Text(string i_Path) { return Launcher.Find(i_Path).GetComponent<TMP_Text>().text; }
 
-	static Snack OnBelt(bool i_Bad, Snack i_Except = null)
+	static Snack OnBelt(bool i_Bad, Snack i_Except = null, float i_PastX = -100f)
 	{
-		return Object.FindObjectsOfType<Snack>().FirstOrDefault(s => s.m_BadItem == i_Bad && s.transform.parent != null && !s.IsBoxed && s != i_Except);
+		return Object.FindObjectsOfType<Snack>().FirstOrDefault(s => s.m_BadItem == i_Bad && s.transform.parent != null && !s.IsBoxed
+			&& s != i_Except && s.transform.position.x > i_PastX);
 	}
 
 	// Swipes each bad snack riding a belt off the screen, as a player does.
 	static void SwipeBadSnacks(Snack i_Except = null)
 	{
-		Snack _bad;
-		while ((_bad = OnBelt(true, i_Except)) != null)
+		foreach (Snack _bad in Object.FindObjectsOfType<Snack>().Where(s => s.m_BadItem && s.transform.parent != null && s != i_Except).ToList())
 			Host.Drag(_bad.gameObject, new Vector2(960, 540), new Vector2(1900, 1060), 2);
 	}
 
@@ -74,7 +74,7 @@ public class SnackTimeTests : GameTest
 		Assert.True(Until(() => { SwipeBadSnacks(); return Text("SnackTimeHUDWindow/Score/ScoreText") == "01"; }, 10f));
 		int _eaten = 0;
 		Assert.True(Until(() => { SwipeBadSnacks(); _eaten = System.Math.Max(_eaten, _manager.SnacksEaten); return IsOpen(WindowID.ID.ResultPopup); }, 40f));
-		Assert.True(_eaten >= 20, "eaten " + _eaten);
+		Assert.True(_eaten >= 200, "eaten " + _eaten);
 		Assert.Null(WindowManager.Instance.GetWindow(WindowID.ID.SnackTimeHUDWindow));
 		Assert.Equal("Level completed!", Text("ResultPopup/Title"));
 		Assert.Equal("Eat 20 good snacks", Text("ResultPopup/Stars/Star1/Info"));
@@ -95,7 +95,12 @@ public class SnackTimeTests : GameTest
 	public void EatingMoreBadSnacksThanAllowedLosesTheRound()
 	{
 		SnackTimeManager _manager = Play();
-		// Nothing is swiped: the fourth bad snack eaten (the loader allows three) fails the round.
+		// The first bad snack to reach the tutorial trigger stops the belts until it is swiped away.
+		Assert.True(Until(() => IsOpen(WindowID.ID.TutorialWindow), 10f));
+		Assert.Equal("Swipe the bad snacks away!", Text("TutorialWindow/TextPanel/Text"));
+		SwipeBadSnacks();
+		Assert.True(Until(() => WindowManager.Instance.GetWindow(WindowID.ID.TutorialWindow) == null, 3f));
+		// Then nothing is swiped: the fourth bad snack eaten (the loader allows three) fails the round.
 		Assert.True(Until(() => IsOpen(WindowID.ID.ResultPopup), 30f));
 		Assert.Equal("Level failed", Text("ResultPopup/Title"));
 		Assert.NotEqual("0:00", Text("SnackTimeHUDWindow/Timer/Anchor/TimeText"));
@@ -109,25 +114,29 @@ public class SnackTimeTests : GameTest
 	public void AGoodSnackCountsUpWhileABadOrStillBoxedOneCountsDownAndBreaksNoHit()
 	{
 		SnackTimeManager _manager = Play();
+		SnackBox _box = Resources.Load<SnackBox>("SnackTime/SnackBox");
+		Snack _snack = null;
 		Assert.Equal(1, Eat(_manager, OnBelt(false)));
 		Assert.Equal("01", Text("SnackTimeHUDWindow/Score/ScoreText"));
 
 		// A boxed snack the player taps open is good again.
-		Snack _snack = null;
 		Assert.True(Until(() => { SwipeBadSnacks(); return (_snack = OnBelt(false)) != null; }, 10f));
-		_snack.PutIntoBox(Resources.Load<SnackBox>("SnackTime/SnackBox"));
+		_snack.PutIntoBox(_box);
 		Host.Step(Launcher.FRAME);
 		Tap(Launcher.Path(_snack.Box.transform));
 		Assert.True(Until(() => !_snack.IsBoxed && _snack.GetComponentInChildren<SnackBox>() == null, 1f));
 		Assert.Equal(1, Eat(_manager, _snack));
 		Assert.False(_manager.StarManager.Stars[StarType.NoHit][0].Disabled);
 
-		// Eaten still in its box, a good snack counts as bad.
-		Assert.True(Until(() => { SwipeBadSnacks(); return (_snack = OnBelt(false)) != null; }, 10f));
-		_snack.PutIntoBox(Resources.Load<SnackBox>("SnackTime/SnackBox"));
+		// Eaten still in its box (boxed past the tutorial trigger), a good snack counts as bad.
+		Assert.True(Until(() => { SwipeBadSnacks(); return (_snack = OnBelt(false, null, 2.5f)) != null; }, 10f));
+		_snack.PutIntoBox(_box);
 		Assert.Equal(-1, Eat(_manager, _snack));
 		Assert.True(_manager.StarManager.Stars[StarType.NoHit][0].Disabled);
 
+		// Once the first bad snack is swiped in its tutorial, a bad snack eaten counts down.
+		Assert.True(Until(() => IsOpen(WindowID.ID.TutorialWindow) && TutorialSystem.TutorialManager.Instance.IsTutorialPlaying(TutorialSystem.TutorialType.SnackTimeDangerousItem), 15f));
+		SwipeBadSnacks();
 		Assert.True(Until(() => (_snack = OnBelt(true)) != null, 15f));
 		Assert.Equal(-1, Eat(_manager, _snack));
 		Assert.Equal(_manager.SnacksEaten.ToString("00"), Text("SnackTimeHUDWindow/Score/ScoreText"));

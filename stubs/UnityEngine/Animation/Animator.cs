@@ -41,7 +41,8 @@ namespace UnityEngine
     }
 
     // A controller asset: its parameters, the behaviours on its states, and the animation events
-    // its clips would send (a function sent to the animator's object on the frame after its trigger).
+    // its clips would send (a function sent to the animator's object on the frame after its trigger;
+    // with no trigger, the default state's clip, started when the animator is enabled).
     public class RuntimeAnimatorController : Object
     {
         [Serializable]
@@ -182,6 +183,12 @@ namespace UnityEngine
                 if (b != null) b.OnStateExit(this, old, 0);
             foreach (StateMachineBehaviour b in behaviours)
                 if (b != null) b.OnStateEnter(this, now, 0);
+        }
+
+        // Enabled, the animator starts in its default state: that clip's events come as a trigger's.
+        private void OnEnable()
+        {
+            QueueEvents("");
         }
 
         // Animation events of the clip a trigger starts: sent on the next frame (see Update).
