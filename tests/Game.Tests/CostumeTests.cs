@@ -299,14 +299,4 @@ public class CostumeTests : GameTest
 	}
 
 	#endregion
-
-	[Fact]
-	public void ZZScratch()
-	{
-		var _log = new System.IO.StringWriter(); System.Console.SetOut(_log); System.Console.SetError(_log);
-		WornCostumesGiveTheirBonusesInALevelAndEarnTheCostumeStar();
-		Host.Wait(2);
-
-		Assert.Fail(string.Join("\n", _log.ToString().Split('\n').Where(l => !l.StartsWith("   at System.") && !l.StartsWith("   at UnityEngine."))));
-	}
 }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using DRAVATRO;
 using TMPro;
@@ -13,7 +12,8 @@ public class PuzzleTests : GameTest
 	PuzzleManager m_Game;
 
 	// From the hub, the puzzle location through the game's own calls (as the level map makes
-	// them), until the countdown has run and the pieces are in the tray.
+	// them), until the countdown has run and the pieces are in the tray. The snap tutorial of the
+	// first puzzle can be marked done first, as the game's HUDs do with theirs.
 	void Play(bool i_TutorialDone = false)
 	{
 		Start();
@@ -158,6 +158,7 @@ public class PuzzleTests : GameTest
 		Assert.True(MysteryManager.Instance.CurrentMystery.CurrentLocation.IsStarUnlocked(0));
 		// The finished picture has moved to its place: its top-left corner on the anchor.
 		Assert.True(Vector2.Distance(new Vector2(-3.328f, 2.496f), m_Game.Pieces[0].GetSnapPointById(0).Position) < 0.01f);
+		// A puzzle finds no snacks of its own: the result shows the total unchanged.
 		Assert.Equal(_snacks.ToString(), Shown("ResultPopup/SnackPanel/Snacks"));
 	}
 

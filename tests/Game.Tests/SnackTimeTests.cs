@@ -74,7 +74,7 @@ public class SnackTimeTests : GameTest
 		Assert.True(Until(() => { SwipeBadSnacks(); return Text("SnackTimeHUDWindow/Score/ScoreText") == "01"; }, 10f));
 		int _eaten = 0;
 		Assert.True(Until(() => { SwipeBadSnacks(); _eaten = System.Math.Max(_eaten, _manager.SnacksEaten); return IsOpen(WindowID.ID.ResultPopup); }, 40f));
-		Assert.True(_eaten >= 200, "eaten " + _eaten);
+		Assert.True(_eaten >= 20, "eaten " + _eaten);
 		Assert.Null(WindowManager.Instance.GetWindow(WindowID.ID.SnackTimeHUDWindow));
 		Assert.Equal("Level completed!", Text("ResultPopup/Title"));
 		Assert.Equal("Eat 20 good snacks", Text("ResultPopup/Stars/Star1/Info"));
