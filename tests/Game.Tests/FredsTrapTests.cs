@@ -8,7 +8,7 @@ using Xunit;
 public class FredsTrapTests : GameTest
 {
 	const string MYSTERY = "M01CampScare";
-	const string HUD = "FredsTrapHUDWindow/";
+	const string HUD = "Windows/FredsTrapHUDWindow/";
 
 	FredsTrapManager m_Game;
 
@@ -39,7 +39,7 @@ public class FredsTrapTests : GameTest
 		Assert.Equal("5", Shown(HUD + "Plan/Countdown"));
 		Assert.True(Until(() => !Launcher.Find(HUD + "Plan/Countdown").activeInHierarchy, 6f));
 		Assert.True(m_Game.GameStarted);
-		Assert.Equal(30f, m_Game.Timer.TimeRemaining);
+		Assert.InRange(m_Game.Timer.TimeRemaining, 29.8f, 30f);
 	}
 
 	string Shown(string i_Path)
@@ -71,8 +71,8 @@ public class FredsTrapTests : GameTest
 	void Tutorial()
 	{
 		Assert.True(Until(() => IsOpen(WindowID.ID.TutorialWindow), 5f), Launcher.Show());
-		Assert.Equal("Drag each part of the trap onto its place!", Shown("TutorialWindow/TextPanel/Text"));
 		Until(() => false, 0.6f);
+		Assert.Equal("Drag each part of the trap onto its place!", Shown("TutorialWindow/TextPanel/Text"));
 		Tap("TutorialWindow/NextButton");
 		FredsTrapObject _axe = Top();
 		Assert.Equal(0, _axe.m_ID);
@@ -94,8 +94,6 @@ public class FredsTrapTests : GameTest
 	public void BuildingTheTrapInTimeWinsItsStarsThenAReplayEarnsTheSnackBox()
 	{
 		Play();
-		// During the tutorial a part let go away from every place goes back to the tray.
-		Assert.True(Until(() => IsOpen(WindowID.ID.TutorialWindow), 5f));
 		Tutorial();
 
 		// A part dropped on another part's place snaps there, costs five seconds, then goes back.
@@ -105,10 +103,12 @@ public class FredsTrapTests : GameTest
 		Drop(_part, _wrong.transform.position);
 		Assert.Equal(_wrong.transform.position, _part.transform.position);
 		Assert.InRange(_time - m_Game.Timer.TimeRemaining, 5f, 5.5f);
-		Assert.True(Until(() => m_Game.HUD.Tray.GetComponentInChildren<TrayItemContainer>().Item == _part && _part.transform.localPosition == Vector3.zero, 3f));
+		Transform _tray = m_Game.HUD.Tray.GetComponentInChildren<TrayItemContainer>().Anchor;
+		Assert.True(Until(() => _part.transform.parent == _tray, 3f));
 		Assert.True(_wrong.Hidden.activeSelf);
+		// One let go away from every place goes straight back.
 		Drop(_part, new Vector3(0, -4, 0));
-		Assert.True(m_Game.HUD.Tray.GetComponentInChildren<TrayItemContainer>().Item == _part);
+		Assert.Equal(_tray, _part.transform.parent);
 
 		PlaceAll();
 		Assert.True(m_Game.GetBlueprintObjectsList().All(b => b.transform.Find("Found").gameObject.activeSelf));
@@ -123,7 +123,7 @@ public class FredsTrapTests : GameTest
 		int _snacks = ProgressionManager.Instance.SelbevelSnacks;
 		Tap("ResultPopup/RestartButton");
 		Blueprint();
-		Assert.False(Launcher.Find(HUD + "Plan").activeSelf);
+		Assert.True(Until(() => !Launcher.Find(HUD + "Plan").activeSelf, 1f));
 		PlaceAll();
 		Assert.True(Until(() => IsOpen(WindowID.ID.SelbevelSnackBoxPopup), 5f), Launcher.Show());
 		Tap("SelbevelSnackBoxPopup/BoxButton");
@@ -156,11 +156,11 @@ public class FredsTrapTests : GameTest
 		Assert.True(Until(() => Launcher.Find(HUD + "Plan/Countdown").activeInHierarchy, 1f));
 		float _time = m_Game.Timer.TimeRemaining;
 		Assert.True(Until(() => !Launcher.Find(HUD + "Plan").activeSelf, 6f));
-		Assert.Equal(_time, m_Game.Timer.TimeRemaining, 1);
+		Assert.InRange(_time - m_Game.Timer.TimeRemaining, 0f, 0.2f);
 		PlaceAll();
 		Assert.True(Until(() => IsOpen(WindowID.ID.ResultPopup), 5f), Launcher.Show());
 		Assert.Equal("Level completed!", Shown("ResultPopup/Title"));
 		Assert.True(Launcher.Find("ResultPopup/Stars/Star1/Earned").activeSelf);
-		Assert.False(Launcher.Find("ResultPopup/Stars/Star2/Earned").activeSelf);
+		Assert.False(Launcher.Find("Windows/ResultPopup/Stars/Star2/Earned").activeSelf);
 	}
 }

@@ -46,16 +46,10 @@ public class MysteryTests : GameTest
 		Assert.True(Until(() => IsOpen(WindowID.ID.PreLoadingPopup), 5f), Launcher.Show());
 	}
 
-	// Until the level map of the first mystery is open (frames paced for the download's real time)
-	// and takes taps (its opening unlocks done).
+	// Until the level map of the first mystery is open and takes taps (its opening unlocks done).
 	static bool MapReady()
 	{
-		for (int i = 0; i < 300 && !IsOpen(WindowID.ID.M01CampScareLocationSelector); ++i)
-		{
-			Host.Step(Launcher.FRAME);
-			System.Threading.Thread.Sleep(20);
-		}
-		return Until(() => IsOpen(WindowID.ID.M01CampScareLocationSelector) && !Launcher.Find(MAP + "InputBlocker").activeSelf, 10f);
+		return Until(() => IsOpen(WindowID.ID.M01CampScareLocationSelector) && !Launcher.Find(MAP + "InputBlocker").activeSelf, 15f);
 	}
 
 	// Until that scene is loaded and its loading window gone (which runs the callbacks it holds).

@@ -11,8 +11,8 @@ public class SnackTimeTests : GameTest
 {
 	const int LOCATION = 4;
 
-	// From the hub into the level through the game's own calls (as the level map does), until play runs.
-	SnackTimeManager Play()
+	// The start to the hub, then the mystery's bundle and data, as the mystery selector loads them.
+	void Hub()
 	{
 		Start();
 		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 10f));
@@ -20,6 +20,12 @@ public class SnackTimeTests : GameTest
 		Assert.True(Until(() => AssetbundleManager.Instance.GetAssetBundle("m01campscare") != null, 10f));
 		MysteryManager.Instance.SelectMystery("M01CampScare");
 		Mystery().LoadData();
+	}
+
+	// Into the level through the game's own calls (as the level map does), until play runs.
+	SnackTimeManager Play()
+	{
+		Hub();
 		Mystery().Locations[LOCATION].m_Locked = false;
 		Mystery().ContinueAtIndex(LOCATION);
 		SnackTimeManager _manager = null;
@@ -94,7 +100,7 @@ public class SnackTimeTests : GameTest
 	[Fact]
 	public void EatingMoreBadSnacksThanAllowedLosesTheRound()
 	{
-		SnackTimeManager _manager = Play();
+		Play();
 		// The first bad snack to reach the tutorial trigger stops the belts until it is swiped away.
 		Assert.True(Until(() => IsOpen(WindowID.ID.TutorialWindow), 10f));
 		Assert.Equal("Swipe the bad snacks away!", Text("TutorialWindow/TextPanel/Text"));
@@ -145,12 +151,7 @@ public class SnackTimeTests : GameTest
 	[Fact]
 	public void TheEatGoodSnacksStarNeedsTheLevelsCountAndNoHitIsLostForGood()
 	{
-		Start();
-		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 10f));
-		AssetbundleManager.Instance.LoadAssetBundle("m01campscare");
-		Assert.True(Until(() => AssetbundleManager.Instance.GetAssetBundle("m01campscare") != null, 10f));
-		MysteryManager.Instance.SelectMystery("M01CampScare");
-		Mystery().LoadData();
+		Hub();
 		MinigameDataWrapper _data = Mystery().Locations[LOCATION].Data;
 		Assert.Equal(new[] { "CompleteLevel", "EatGoodSnacks", "NoHit" }, new[] { _data.m_Star1.m_Type, _data.m_Star2.m_Type, _data.m_Star3.m_Type });
 
