@@ -36,15 +36,42 @@ public class SandwichTowerTests : GameTest
 		Assert.Equal("SandwichTower", SceneManager.GetActiveScene().name);
 	}
 
+	static void Log(string i_Text) { System.IO.File.AppendAllText("/tmp/st-explore.log", i_Text + "\n"); }
+
+	// The player slides the plate sideways by that many world units (a drag's pixels become world
+	// units through the camera, as SandwichPlatform.OnDrag does).
+	static void Slide(float i_Dx)
+	{
+		float _perPixel = 2f * Camera.main.orthographicSize * Camera.main.aspect / Screen.width;
+		int _steps = Mathf.Max(1, Mathf.CeilToInt(Mathf.Abs(i_Dx) / 0.5f));
+		float _pixels = i_Dx / _perPixel + 0.5f * _steps;
+		Vector2 _from = new Vector2(960, 200);
+		Host.Drag(Launcher.Find("SandwichPlatform"), _from, _from + new Vector2(_pixels, 0), _steps);
+	}
+
+	// The ingredient falling (or hanging) above the tower, if any.
+	Ingredient Falling()
+	{
+		return Object.FindObjectsOfType<Ingredient>().FirstOrDefault(i => i.transform.position.y > m_Game.CurrentTopIngredient.transform.position.y + 0.2f);
+	}
+
 	[Fact]
 	public void Explore()
 	{
 		Play();
-		System.Console.WriteLine(Launcher.Show());
-		for (int i = 0; i < 20; ++i)
+		System.IO.File.AppendAllText("/tmp/st-explore.log", Launcher.Show() + "\n");
+		Slide(1f);
+		Log("after slide " + Launcher.Find("SandwichPlatform").transform.position + Launcher.Show());
+		for (int i = 0; i < 80; ++i)
 		{
+			Ingredient _f = Falling();
+			if (_f != null && Mathf.Abs(_f.transform.position.x - m_Game.CurrentTopIngredient.transform.position.x) > 0.1f)
+			{
+				Log("slide to " + _f.name + " " + _f.transform.position.x);
+				Slide(_f.transform.position.x - m_Game.CurrentTopIngredient.transform.position.x);
+			}
 			Until(() => false, 0.5f);
-			System.Console.WriteLine(Time.time + " stacked " + m_Game.NumberOfStackedIngredients + " " + string.Join(" ", Object.FindObjectsOfType<Ingredient>().Select(g => g.name + "@" + g.transform.position)));
+			System.IO.File.AppendAllText("/tmp/st-explore.log", Time.time + " stacked " + m_Game.NumberOfStackedIngredients + " " + string.Join(" ", Object.FindObjectsOfType<Ingredient>().Select(g => g.name + "@" + g.transform.position)) + "\n");
 		}
 	}
 }

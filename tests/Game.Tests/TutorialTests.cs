@@ -1,0 +1,75 @@
+using System.Linq;
+using DRAVATRO;
+using TMPro;
+using TutorialSystem;
+using UnityEngine;
+using Xunit;
+
+// Issue 18: the tutorials a new player meets in the first mystery's levels; then the manager's rules.
+public class TutorialTests : GameTest
+{
+	static TutorialManager Tutorials { get { return TutorialManager.Instance; } }
+
+	static HiddenObjectManager Game { get { return Object.FindObjectsOfType<HiddenObjectManager>().FirstOrDefault(); } }
+
+	// At the hub (started or restarted), a location of the first mystery as the level map opens it.
+	static void Play(string i_Type)
+	{
+		Assert.True(ToHub(), Launcher.Show());
+		AssetbundleManager.Instance.LoadAssetBundle("m01campscare");
+		Assert.True(Until(() => AssetbundleManager.Instance.GetAssetBundle("m01campscare") != null, 10f));
+		MysteryManager.Instance.UnlockAllMysteriesAndLevels();
+		MysteryManager.Instance.SelectMystery("M01CampScare");
+		Mystery _mystery = MysteryManager.Instance.CurrentMystery;
+		_mystery.LoadData();
+		_mystery.ContinueAtIndex(_mystery.Data.m_Minigames.FindIndex(m => m.m_Type == i_Type));
+	}
+
+	static string Shown() { return Launcher.Find("TutorialWindow/TextPanel/Text").GetComponent<TMP_Text>().text; }
+
+	static bool Shows(string i_Path) { return Host.Find("Windows/TutorialWindow/" + i_Path).activeInHierarchy; }
+
+	static bool AtState(TutorialType i_Type, int i_State, float i_Seconds = 5f)
+	{
+		return Until(() => Tutorials.IsTutorialPlaying(i_Type) && Tutorials.CurrentTutorial.CurrentState == i_State, i_Seconds);
+	}
+
+	// The first Hidden Object level's tutorial, step by step, as the player follows it.
+	void FirstHiddenObjectTutorial()
+	{
+		Start();
+		Play("HIDDEN_OBJECTS");
+		Assert.True(AtState(TutorialType.HiddenObject1, 0, 20f), Launcher.Show());
+		Assert.True(IsOpen(WindowID.ID.TutorialWindow));
+		// The finger is on the ice-cream float, lifted above the fade; a tap elsewhere does nothing.
+		HiddenObject _float = Object.FindObjectsOfType<HiddenObject>().First(o => o.name == "item_icecreamfloat");
+		Assert.True(Shows("Fade") && Shows("Finger"));
+		Assert.Equal(_float.transform.position, Launcher.Find("TutorialWindow/Finger").transform.position);
+		Assert.True(_float.transform.IsChildOf(Launcher.Find("TutorialWindow/Interactive").transform));
+		Tap("TutorialWindow/Fade");
+		Assert.Equal(0, Tutorials.CurrentTutorial.CurrentState);
+		Host.Tap(_float.gameObject);
+		// Its card leaves the tray; then the player finds one more object alone.
+		Assert.True(AtState(TutorialType.HiddenObject1, 2), Launcher.Show());
+		Assert.False(Shows("Fade") || Shows("Finger") || Shows("InputBlocker"));
+		HiddenObject _next = Object.FindObjectsOfType<HiddenObject>().First(o => o.TrayItem != null && o.TrayItem.m_IsInTray && !o.IsFound);
+		Host.Tap(_next.gameObject);
+		if (_next.IsClue && Until(() => IsOpen(WindowID.ID.ShowLootPopup), 3f))
+			Tap("ShowLootPopup/AcceptButton");
+		Assert.True(Until(() => Tutorials.IsTutorialCompleted(TutorialType.HiddenObject1), 5f), Launcher.Show());
+	}
+
+	[Fact]
+	public void TheFirstHiddenObjectLevelTeachesTheTapOnceAndIsSaved()
+	{
+		FirstHiddenObjectTutorial();
+		Host.Focus(false);
+		Host.Pause(true);
+		Launcher.Start(Data);
+		Play("HIDDEN_OBJECTS");
+		Assert.True(Until(() => Game != null && Game.GameStarted, 20f), Launcher.Show());
+		Until(() => false, 2f);
+		Assert.True(Tutorials.IsTutorialCompleted(TutorialType.HiddenObject1));
+		Assert.False(Tutorials.IsAnyTutorialPlaying());
+	}
+}
