@@ -71,7 +71,16 @@ public class SandwichTowerTests : GameTest
 				Slide(_f.transform.position.x - m_Game.CurrentTopIngredient.transform.position.x);
 			}
 			Until(() => false, 0.5f);
+			if (m_Game.GameEnded) break;
 			System.IO.File.AppendAllText("/tmp/st-explore.log", Time.time + " stacked " + m_Game.NumberOfStackedIngredients + " " + string.Join(" ", Object.FindObjectsOfType<Ingredient>().Select(g => g.name + "@" + g.transform.position)) + "\n");
 		}
+		Log("ended " + m_Game.NumberOfStackedIngredients);
+		Log("result " + Until(() => IsOpen(WindowID.ID.ResultPopup), 20f) + Time.time + Launcher.Show());
+		Until(() => false, 3f);
+		Log(Launcher.Show());
+		Tap("ResultPopup/RestartButton");
+		Started();
+		Log("restarted " + Time.time + Launcher.Show());
+		Log("box " + Until(() => IsOpen(WindowID.ID.SelbevelSnackBoxPopup), 50f) + Time.time + Launcher.Show());
 	}
 }

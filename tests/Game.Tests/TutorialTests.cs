@@ -45,7 +45,7 @@ public class TutorialTests : GameTest
 		HiddenObject _float = Object.FindObjectsOfType<HiddenObject>().First(o => o.name == "item_icecreamfloat");
 		Assert.True(Shows("Fade") && Shows("Finger"));
 		Assert.Equal(_float.transform.position, Launcher.Find("TutorialWindow/Finger").transform.position);
-		Assert.True(_float.transform.IsChildOf(Launcher.Find("TutorialWindow/Interactive").transform));
+		Assert.Contains(_float, Launcher.Find("TutorialWindow/Interactive").GetComponentsInChildren<HiddenObject>());
 		Tap("TutorialWindow/Fade");
 		Assert.Equal(0, Tutorials.CurrentTutorial.CurrentState);
 		Host.Tap(_float.gameObject);
