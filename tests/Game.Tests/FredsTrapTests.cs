@@ -163,4 +163,26 @@ public class FredsTrapTests : GameTest
 		Assert.True(Launcher.Find("ResultPopup/Stars/Star1/Earned").activeSelf);
 		Assert.False(Launcher.Find("Windows/ResultPopup/Stars/Star2/Earned").activeSelf);
 	}
+
+	// A place's pull on a part (the best pull takes the part): full on the place, falling off in a
+	// straight line to none at the snap distance; a built place pulls no more.
+	[Fact]
+	public void APlacePullsAPartLessTheFartherItIsAndNotOnceBuilt()
+	{
+		string _bundle = System.IO.Path.Combine(System.AppContext.BaseDirectory, "Assets", "ServerData", "123456", "android", MYSTERY.ToLower());
+		GameObject _axe = AssetBundle.LoadFromFileAsync(_bundle).assetBundle.LoadAsset<GameObject>("Assets/Prefabs/FredsTrap/Levels/M01FredsTrap/Axe.prefab");
+		Place _place = Object.Instantiate(_axe).GetComponent<Place>();
+		_place.Init(0, 0.5f, null);
+		FredsTrapObject _part = new GameObject("Part").AddComponent<FredsTrapObject>();
+		float[] _pulls = new[] { 0f, 0.25f, 0.5f, 1f }.Select(d =>
+		{
+			_part.transform.position = _place.transform.position + new Vector3(0.6f * d, 0.8f * d, 5f);
+			return _place.Match(_part);
+		}).ToArray();
+		Assert.Equal(new[] { 1f, 0.5f, 0f, 0f }, _pulls.Select(w => (float)System.Math.Round(w, 3)));
+		_part.transform.position = _place.transform.position;
+		_place.Complete();
+		Assert.Equal(0f, _place.Match(_part));
+		Assert.True(_place.transform.Find("Found").gameObject.activeSelf);
+	}
 }

@@ -58,6 +58,7 @@ public class SandwichTowerTests : GameTest
 	[Fact]
 	public void Explore()
 	{
+		System.Console.SetError(new System.IO.StreamWriter("/tmp/st-err.log") { AutoFlush = true });
 		Play();
 		System.IO.File.AppendAllText("/tmp/st-explore.log", Launcher.Show() + "\n");
 		Slide(1f);

@@ -22,10 +22,15 @@ public class SnackTimeTests : GameTest
 		Mystery().LoadData();
 	}
 
-	// Into the level through the game's own calls (as the level map does), until play runs.
 	SnackTimeManager Play()
 	{
 		Hub();
+		return Launch();
+	}
+
+	// Into the level through the game's own calls (as the level map does), until play runs.
+	SnackTimeManager Launch()
+	{
 		Mystery().Locations[LOCATION].m_Locked = false;
 		Mystery().ContinueAtIndex(LOCATION);
 		SnackTimeManager _manager = null;
@@ -95,6 +100,26 @@ public class SnackTimeTests : GameTest
 		Assert.True(Mystery().CurrentLocation.m_Completed);
 		Assert.True(File.Exists(Path.Combine(Data, "savegame", "MysteryManager.svg")));
 		BackToTheMap();
+	}
+
+	[Fact]
+	public void AReplayWithAllThreeStarsEndsOnTheSnackBoxThatAddsSnacks()
+	{
+		Hub();
+		for (int i = 0; i < 3; ++i)
+			Mystery().Locations[LOCATION].m_Stars[i] = 1;
+		Launch();
+		int _snacks = ProgressionManager.Instance.SelbevelSnacks;
+		Assert.True(Until(() => { SwipeBadSnacks(); return IsOpen(WindowID.ID.SelbevelSnackBoxPopup); }, 40f));
+		Assert.Null(WindowManager.Instance.GetWindow(WindowID.ID.ResultPopup));
+		Tap("SelbevelSnackBoxPopup/BoxButton");
+		Assert.True(Until(() => Launcher.Find("SelbevelSnackBoxPopup/NextButton").activeInHierarchy, 5f));
+		int _added = ProgressionManager.Instance.SelbevelSnacks - _snacks;
+		Assert.Contains(_added, new[] { 25, 30, 35 });
+		Assert.Equal("+ " + _added, Text("SelbevelSnackBoxPopup/SnacksEarned"));
+		Assert.Equal(1, Mystery().CurrentLocation.m_SelbevelSnackMode);
+		Tap("SelbevelSnackBoxPopup/NextButton");
+		Assert.True(Until(() => IsOpen(WindowID.ID.M01CampScareLocationSelector), 10f), Launcher.Show());
 	}
 
 	[Fact]

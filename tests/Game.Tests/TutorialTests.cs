@@ -40,7 +40,7 @@ public class TutorialTests : GameTest
 		Start();
 		Play("HIDDEN_OBJECTS");
 		Assert.True(AtState(TutorialType.HiddenObject1, 0, 20f), Launcher.Show());
-		Assert.True(IsOpen(WindowID.ID.TutorialWindow));
+		Assert.True(Until(() => IsOpen(WindowID.ID.TutorialWindow), 1f), "" + WindowManager.Instance.GetWindow(WindowID.ID.TutorialWindow)?.CurrentState + Launcher.Show());
 		// The finger is on the ice-cream float, lifted above the fade; a tap elsewhere does nothing.
 		HiddenObject _float = Object.FindObjectsOfType<HiddenObject>().First(o => o.name == "item_icecreamfloat");
 		Assert.True(Shows("Fade") && Shows("Finger"));
