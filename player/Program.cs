@@ -1,6 +1,6 @@
 // The start: the host's part of the program. It sets the data folder, loads the first scene
 // (ApplicationLauncher), steps frames and reads typed commands as the device's input:
-//   tap <object path>   key escape   wait <seconds>   show   quit
+//   tap <object path>   drag <object path> <target object path>   key escape   wait <seconds>   show   quit
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -50,6 +50,13 @@ public static class Launcher
 				if (Path(_t).EndsWith("/" + i_Path))
 					return _t.gameObject;
 		return null;
+	}
+
+	// Where an object of the world stands on the screen, through the main camera.
+	static Vector2 ScreenPoint(GameObject i_Object)
+	{
+		Vector3 _viewport = Camera.main.WorldToViewportPoint(i_Object.transform.position);
+		return new Vector2(_viewport.x * Screen.width, _viewport.y * Screen.height);
 	}
 
 	public static string Path(Transform i_T)
@@ -111,6 +118,16 @@ public static class Launcher
 					i_Out.WriteLine("unknown key " + _arg);
 				Host.Step(FRAME);
 				break;
+			case "drag":
+				string[] _paths = _arg.Split(' ');
+				GameObject _from = Find(_paths[0]);
+				GameObject _to = _paths.Length > 1 ? Find(_paths[1]) : null;
+				if (_from == null || _to == null)
+					i_Out.WriteLine("nothing at " + _arg);
+				else
+					Host.Drag(_from, ScreenPoint(_from), ScreenPoint(_to), 5);
+				Host.Step(FRAME);
+				break;
 			case "tap":
 				GameObject _target = Find(_arg);
 				if (_target == null)
@@ -120,7 +137,7 @@ public static class Launcher
 				Host.Step(FRAME);
 				break;
 			default:
-				i_Out.WriteLine("commands: tap <object path>, key escape, wait <seconds>, show, quit");
+				i_Out.WriteLine("commands: tap <object path>, drag <object path> <target object path>, key escape, wait <seconds>, show, quit");
 				break;
 		}
 		return true;

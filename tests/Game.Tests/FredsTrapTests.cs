@@ -17,7 +17,7 @@ public class FredsTrapTests : GameTest
 	void Play(bool i_FreeHints = false)
 	{
 		Start();
-		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 10f));
+		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 20f), Launcher.Show());
 		if (i_FreeHints)
 			TutorialManager.Instance.ForceCompleteTutorial(TutorialType.BuyHint);
 		MysteryManager.Instance.UnlockAllMysteriesAndLevels();

@@ -40,7 +40,7 @@ public class TutorialTests : GameTest
 		Start();
 		Play("HIDDEN_OBJECTS");
 		Assert.True(AtState(TutorialType.HiddenObject1, 0, 20f), Launcher.Show());
-		Assert.True(Until(() => IsOpen(WindowID.ID.TutorialWindow), 1f), "" + WindowManager.Instance.GetWindow(WindowID.ID.TutorialWindow)?.CurrentState + Launcher.Show());
+		Assert.True(Until(() => IsOpen(WindowID.ID.TutorialWindow), 1f));
 		// The finger is on the ice-cream float, lifted above the fade; a tap elsewhere does nothing.
 		HiddenObject _float = Object.FindObjectsOfType<HiddenObject>().First(o => o.name == "item_icecreamfloat");
 		Assert.True(Shows("Fade") && Shows("Finger"));
@@ -71,5 +71,30 @@ public class TutorialTests : GameTest
 		Until(() => false, 2f);
 		Assert.True(Tutorials.IsTutorialCompleted(TutorialType.HiddenObject1));
 		Assert.False(Tutorials.IsAnyTutorialPlaying());
+	}
+
+	// Right after it, the hint tutorial: the first hint, with no free one, goes through the buy popup.
+	[Fact]
+	public void TheFirstHintGoesThroughTheBuyPopupAsTheTutorialLeads()
+	{
+		FirstHiddenObjectTutorial();
+		Assert.True(AtState(TutorialType.BuyHint, 0), Launcher.Show());
+		Assert.Equal("Stuck? Tap the hint button and Fred will point out an object!", Shown());
+		Assert.Equal(0, HintManager.Instance.RemainingHints);
+		Tap("TutorialWindow/NextButton");
+		Assert.True(AtState(TutorialType.BuyHint, 1));
+		Assert.Equal(Launcher.Find("HiddenObjectHUDWindow/HintButton").transform.position, Launcher.Find("TutorialWindow/Finger").transform.position);
+		Tap("HiddenObjectHUDWindow/HintButton");
+		Assert.True(AtState(TutorialType.BuyHint, 2));
+		Assert.True(IsOpen(WindowID.ID.BuyHintPopup));
+		Assert.Equal("Hints cost Selbevel Snacks. Here are some to get you started!", Shown());
+		Tap("TutorialWindow/NextButton");
+		// The snacks given show, then the finger goes on the buy button.
+		Assert.True(AtState(TutorialType.BuyHint, 4, 3f));
+		Assert.Equal("3", Launcher.Find("BuyHintPopup/SnackPanelContainer/Snacks").GetComponent<TMP_Text>().text);
+		Assert.Equal(Launcher.Find("BuyHintPopup/BuyButton").transform.position, Launcher.Find("TutorialWindow/Finger").transform.position);
+		Tap("BuyHintPopup/BuyButton");
+		Assert.True(Until(() => Tutorials.IsTutorialCompleted(TutorialType.BuyHint) && !IsOpen(WindowID.ID.TutorialWindow) && !IsOpen(WindowID.ID.BuyHintPopup), 3f), Launcher.Show());
+		Assert.Fail("snacks " + ProgressionManager.Instance.SelbevelSnacks + " hints " + HintManager.Instance.RemainingHints + " timer " + Game.Timer.IsRunning + Launcher.Show());
 	}
 }
