@@ -26,6 +26,14 @@ public class BonanzaTests : GameTest
 
 	void After() { StartWithEvent(DateTime.Now.AddDays(-40), DateTime.Now.AddDays(-10)); }
 
+	// The player leaves the app (it saves) and comes back.
+	static void Restart(Action i_Start)
+	{
+		Host.Focus(false);
+		Host.Pause(true);
+		i_Start();
+	}
+
 	static string Text(string i_Path)
 	{
 		return Launcher.Find(i_Path).GetComponent<TMPro.TMP_Text>().text;
@@ -81,9 +89,7 @@ public class BonanzaTests : GameTest
 
 		// Saved: back in the app, the coins buy the coin-priced collar in the costume window.
 		int _coins = ProgressionManager.Instance.BonanzaCoins;
-		Host.Focus(false);
-		Host.Pause(true);
-		During();
+		Restart(During);
 		Assert.Equal(_coins, ProgressionManager.Instance.BonanzaCoins);
 		Tap("MysteryVanWindow/CostumesButton");
 		Assert.True(Until(() => IsOpen(WindowID.ID.CostumeWindow), 5f), Launcher.Show());
@@ -178,7 +184,8 @@ public class BonanzaTests : GameTest
 		TutorialSystem.TutorialManager.Instance.SkipTutorials();
 		ProgressionManager.Instance.BonanzaCoins = 7;
 		ProgressionManager.Instance.SelbevelSnacks = 10;
-		CostumeManager.Instance.GetCostume("InflatableDuck").Unlock();
+		// Back in the app with these, the costumes button unlocked.
+		Restart(After);
 		Tap("MysteryVanWindow/CostumesButton");
 		Assert.True(Until(() => IsOpen(WindowID.ID.CostumeWindow), 5f), Launcher.Show());
 		// The coin costume is not offered outside the event.

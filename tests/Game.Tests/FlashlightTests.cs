@@ -76,7 +76,7 @@ public class FlashlightTests : GameTest
 		float _left = HUD.BatteryGauge.TimeRemaining;
 		Until(() => false, 1f);
 		Assert.InRange(HUD.BatteryGauge.TimeRemaining, _left - 1.05f, _left - 0.95f);
-		Assert.Equal(HUD.BatteryGauge.Progress, Launcher.Find("FlashlightSearchHUDWindow/BatteryGauge/Anchor/Fill").GetComponent<UnityEngine.UI.Image>().fillAmount, 2);
+		Assert.Equal(HUD.BatteryGauge.Progress, Launcher.Find("FlashlightSearchHUDWindow/BatteryGauge/Fill").GetComponent<UnityEngine.UI.Image>().fillAmount, 2);
 		Assert.Equal(8f * HUD.BatteryGauge.Progress + 2f, Beam.spotAngle, 1);
 
 		// A tap on a listed object out of the beam does nothing (no penalty either); in the beam it is found.
@@ -103,7 +103,7 @@ public class FlashlightTests : GameTest
 		Assert.Equal(2f, Beam.spotAngle);
 		Assert.False(Game.GameEnded);
 		Assert.Null(WindowManager.Instance.GetWindow(WindowID.ID.ResultPopup));
-		Assert.Equal("0:00", Launcher.Find("FlashlightSearchHUDWindow/BatteryGauge/Anchor/TimeText").GetComponent<TMPro.TMP_Text>().text);
+		Assert.Equal("0:00", Launcher.Find("FlashlightSearchHUDWindow/BatteryGauge/TimeText").GetComponent<TMPro.TMP_Text>().text);
 
 		// A battery tapped in the beam flies to the flashlight, then the gauge fills up and drains again.
 		Battery _battery = Object.FindObjectsOfType<Battery>().First();

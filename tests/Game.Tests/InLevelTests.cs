@@ -185,10 +185,11 @@ public class InLevelTests : GameTest
 		Start(false);
 		Assert.True(Until(() => ProgressionManager.Exists() && TutorialSystem.TutorialManager.Exists(), 5f));
 		HintManager _hints = new GameObject("HintManager").AddComponent<HintManager>();
+		Object.DontDestroyOnLoad(_hints.gameObject);
 		foreach (var _f in new[] { ("m_NumberOfHints", 2), ("m_StartCost", 10), ("m_CostProgression", 5) })
 			typeof(HintManager).GetField(_f.Item1, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(_hints, _f.Item2);
 		TutorialSystem.TutorialManager.Instance.SkipTutorials();
-		Host.Step(Launcher.FRAME);
+		Host.Step();
 		Assert.Equal(2, _hints.RemainingHints);
 		ProgressionManager.Instance.SelbevelSnacks = 30;
 		int _short = 0;

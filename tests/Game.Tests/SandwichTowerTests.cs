@@ -106,7 +106,7 @@ public class SandwichTowerTests : GameTest
 		Assert.Equal(_before - 2, m_Game.NumberOfStackedIngredients);
 
 		Assert.True(Until(() => Steer(false), 30f));
-		Assert.Equal("0:00", Text("SandwichTowerHUDWindow/Timer/Anchor/TimeText"));
+		Assert.Null(WindowManager.Instance.GetWindow(WindowID.ID.SandwichTowerHUDWindow));
 		int _height = m_Game.NumberOfStackedIngredients - 1;
 		Assert.True(Until(() => IsOpen(WindowID.ID.ResultPopup), 10f), Launcher.Show());
 		Assert.Equal("Level completed!", Text("ResultPopup/Title"));
