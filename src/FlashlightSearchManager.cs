@@ -41,7 +41,7 @@ public class FlashlightSearchManager : HiddenObjectManager, ITutoriable
 	[UnityEngine.SerializeField]
 	private float m_BatteryTime = 30f;
 	/// <summary>
-	/// Negative, so the sign is flipped on use: -10 adds 10 seconds of charge per second.
+	/// Negative, as the gauge takes added charge as negative seconds: -10 adds 10 seconds of charge per second.
 	/// </summary>
 	[UnityEngine.SerializeField]
 	private float m_RefillSpeed = -10f;
@@ -223,7 +223,7 @@ public class FlashlightSearchManager : HiddenObjectManager, ITutoriable
 
 	private void UpdateRefill()
 	{
-		this.m_BatteryGauge.ForceAddSecondsToTimer(-this.m_RefillSpeed * UnityEngine.Time.deltaTime);
+		this.m_BatteryGauge.ForceAddSecondsToTimer(this.m_RefillSpeed * UnityEngine.Time.deltaTime);
 		// Stops at 99% rather than 100%, as frame steps may never land exactly on full; it keeps
 		// refilling while the HUD is missing.
 		if (this.m_BatteryGauge.Progress >= 0.99f)

@@ -95,6 +95,27 @@ public class TutorialTests : GameTest
 		Assert.Equal(Launcher.Find("BuyHintPopup/BuyButton").transform.position, Launcher.Find("TutorialWindow/Finger").transform.position);
 		Tap("BuyHintPopup/BuyButton");
 		Assert.True(Until(() => Tutorials.IsTutorialCompleted(TutorialType.BuyHint) && !IsOpen(WindowID.ID.TutorialWindow) && !IsOpen(WindowID.ID.BuyHintPopup), 3f), Launcher.Show());
-		Assert.Fail("snacks " + ProgressionManager.Instance.SelbevelSnacks + " hints " + HintManager.Instance.RemainingHints + " timer " + Game.Timer.IsRunning + Launcher.Show());
+		// The timer shows and runs; the snacks given are the player's.
+		Assert.True(Until(() => Game.Timer.IsRunning, 1f));
+		Assert.True(Host.Find("Windows/HiddenObjectHUDWindow/PauseButton").activeSelf);
+		Assert.Equal(3, ProgressionManager.Instance.SelbevelSnacks);
+	}
+
+	// Each other playable minigame's first play starts its own tutorial, with its text.
+	[Fact]
+	public void EachMinigamesFirstPlayStartsItsOwnTutorial()
+	{
+		Start();
+		foreach ((string _level, TutorialType _type, string _text) in new[] {
+			("DOOR_SHUFFLE", TutorialType.CupsShuffleDoor, "Watch closely where each character hides!"),
+			("PUZZLE", TutorialType.PuzzleSnap, "Drag the piece next to its neighbour!"),
+			("SNACK_TIME", TutorialType.SnackTimeDangerousItem, "Swipe the bad snacks away!") })
+		{
+			Play(_level);
+			Assert.True(AtState(_type, 0, 30f), _level + Launcher.Show());
+			Assert.True(Until(() => IsOpen(WindowID.ID.TutorialWindow) && Shows("TextPanel"), 2f), _level);
+			Assert.Equal(_text, Shown());
+			Launcher.Start(Data);
+		}
 	}
 }
