@@ -62,6 +62,7 @@ public class FlashlightTests : GameTest
 		Assert.Equal(new[] { StarType.CompleteLevel.ToString(), StarType.NoBattery.ToString(), StarType.NoHints.ToString() },
 			new[] { Mystery.CurrentLocation.Data.m_Star1.m_Type, Mystery.CurrentLocation.Data.m_Star2.m_Type, Mystery.CurrentLocation.Data.m_Star3.m_Type });
 		Assert.Equal(i_Stars, Mystery.CurrentLocation.m_Stars.Take(3));
+		Assert.Equal(LocalizationManager.Instance.GetString(LocID.id_LevelCompleted), Launcher.Find("ResultPopup/Title").GetComponent<TMPro.TMP_Text>().text);
 		for (int i = 0; i < 3; ++i)
 			Assert.Equal(i_Stars[i] == 1, Host.Find("Windows/ResultPopup/Stars/Star" + i + "/Earned").activeSelf);
 	}

@@ -32,18 +32,17 @@ public class InLevelTests : GameTest
 	}
 
 	// The map's first level, until its timer runs (through PreLocationPopup, or the box popup given).
-	void PlayTheLevel(string i_Popup = "PreLocationPopup/PlayButton")
+	void PlayTheLevel()
 	{
 		ToTheMap();
-		TapLevel(i_Popup);
+		TapLevel(WindowID.ID.PreLocationPopup);
 	}
 
-	static void TapLevel(string i_Popup)
+	static void TapLevel(WindowID.ID i_Popup)
 	{
 		Tap("M01CampScareLocationSelector/Map/Content/Node0/LevelNode(Clone)");
-		Assert.True(Until(() => Launcher.Find(i_Popup) != null, 5f), Launcher.Show());
-		Until(() => false, 0.5f);
-		Tap(i_Popup);
+		Assert.True(Until(() => IsOpen(i_Popup), 5f), Launcher.Show());
+		Tap(i_Popup + "/PlayButton");
 		Assert.True(Until(() => Game != null && Game.GameStarted && Game.Timer.IsRunning, 15f), Launcher.Show());
 	}
 
@@ -138,7 +137,7 @@ public class InLevelTests : GameTest
 		// The level was won with its three stars (HiddenObjectTests plays that).
 		Mystery.Locations[0].m_Stars = new[] { 1, 1, 1, 0 };
 		Mystery.Locations[0].m_Completed = true;
-		TapLevel("SelbevelBoxAvailablePopup/PlayButton");
+		TapLevel(WindowID.ID.SelbevelBoxAvailablePopup);
 		Assert.True(Game.SelbevelSnackMode);
 		int _snacks = ProgressionManager.Instance.SelbevelSnacks;
 

@@ -22,6 +22,8 @@ public class TutorialTests : GameTest
 		MysteryManager.Instance.SelectMystery("M01CampScare");
 		Mystery _mystery = MysteryManager.Instance.CurrentMystery;
 		_mystery.LoadData();
+		// A draw that lists the tutorial's ice-cream float on the tray (the level's own draw is random).
+		UnityEngine.Random.InitState(2);
 		_mystery.ContinueAtIndex(_mystery.Data.m_Minigames.FindIndex(m => m.m_Type == i_Type));
 	}
 
@@ -118,4 +120,48 @@ public class TutorialTests : GameTest
 			Launcher.Start(Data);
 		}
 	}
+
+	#region Rules
+
+	// A requester whose tutorials have two steps, the second one final.
+	class TwoSteps : ITutoriable
+	{
+		public void OnTutorial_Started(TutorialType i_Type) { }
+		public void OnTutorial_NextState(TutorialType i_Type, TutorialState i_State) { i_State.m_FinalState = i_State.State == 1; }
+		public void OnTutorial_Ended(TutorialType i_Type) { }
+	}
+
+	[Fact]
+	public void OnlyTheCurrentStateOfThePlayingTutorialMovesItOnAndItsEndIsSaved()
+	{
+		Start(false);
+		Assert.True(Until(() => TutorialManager.Exists() && WindowManager.Exists(), 5f));
+		TwoSteps _requester = new TwoSteps();
+		Tutorials.TryStartTutorial(_requester, TutorialType.PuzzleSnap);
+		// A second tutorial waits for the first.
+		Tutorials.TryStartTutorial(_requester, TutorialType.SnackTimeBox);
+		Assert.True(Tutorials.IsTutorialPlaying(TutorialType.PuzzleSnap));
+
+		Tutorials.TryCompleteState(TutorialType.PuzzleSnap, 1);
+		Tutorials.TryCompleteState(TutorialType.SnackTimeBox, 0);
+		Assert.Equal(0, Tutorials.CurrentTutorial.CurrentState);
+		Tutorials.TryCompleteState(TutorialType.PuzzleSnap, 0);
+		Tutorials.TryCompleteState(TutorialType.PuzzleSnap, 0);
+		Assert.Equal(1, Tutorials.CurrentTutorial.CurrentState);
+		Tutorials.TryCompleteState(TutorialType.PuzzleSnap, 1);
+		Assert.True(Tutorials.IsTutorialCompleted(TutorialType.PuzzleSnap));
+		Assert.True(Until(() => Tutorials.IsTutorialPlaying(TutorialType.SnackTimeBox), 1f));
+
+		// Done, it is not offered again, even after the player leaves and comes back.
+		Tutorials.TryStartTutorial(_requester, TutorialType.PuzzleSnap);
+		Assert.False(Tutorials.IsTutorialPlaying(TutorialType.PuzzleSnap));
+		Host.Focus(false);
+		Host.Pause(true);
+		Launcher.Start(Data);
+		Until(() => false, 1f);
+		Assert.True(Tutorials.IsTutorialCompleted(TutorialType.PuzzleSnap));
+		Assert.False(Tutorials.IsTutorialCompleted(TutorialType.SnackTimeBox));
+	}
+
+	#endregion
 }
