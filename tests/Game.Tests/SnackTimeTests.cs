@@ -147,7 +147,8 @@ public class SnackTimeTests : GameTest
 		SnackTimeManager _manager = Play();
 		SnackBox _box = Resources.Load<SnackBox>("SnackTime/SnackBox");
 		Snack _snack = null;
-		Assert.Equal(1, Eat(_manager, OnBelt(false)));
+		Assert.True(Until(() => (_snack = OnBelt(false)) != null, 10f));
+		Assert.Equal(1, Eat(_manager, _snack));
 		Assert.Equal("01", Text("SnackTimeHUDWindow/Score/ScoreText"));
 
 		// A boxed snack the player taps open is good again.

@@ -67,6 +67,7 @@ namespace UnityEngine
             Input.Reset();
             Time.Reset();
             Physics2D.Reset();
+            Random.InitState(0);
             EventSystem.current = null;
             OpenedUrls.Clear();
             NativeCalls.Clear();
