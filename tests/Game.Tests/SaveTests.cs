@@ -157,7 +157,7 @@ public class SaveTests : GameTest
 		DravatroSerializer<uint>.Write(_w, 0xdeadbeef);
 		DravatroSerializer<long>.Write(_w, long.MaxValue);
 		DravatroSerializer<float>.Write(_w, 1.5f);
-		DravatroSerializer<string>.Write(_w, "Scooby é");
+		DravatroSerializer<string>.Write(_w, "Selbevel é");
 		DravatroSerializer<string>.Write(_w, null);
 		DravatroSerializer<int[]>.Write(_w, new[] { 3, -1 });
 		DravatroSerializer<int[]>.Write(_w, null);
@@ -196,7 +196,7 @@ public class SaveTests : GameTest
 		Dictionary<string, OptionsManager.OptionsSaveInfo> _dict;
 		DravatroSerializerClass<Dictionary<string, OptionsManager.OptionsSaveInfo>, string, OptionsManager.OptionsSaveInfo>.Read(_r, out _dict);
 
-		Assert.Equal((true, -42, 0xdeadbeef, long.MaxValue, 1.5f, "Scooby é", ""), (_b, _i, _u, _l, _f, _s, _empty));
+		Assert.Equal((true, -42, 0xdeadbeef, long.MaxValue, 1.5f, "Selbevel é", ""), (_b, _i, _u, _l, _f, _s, _empty));
 		Assert.Equal(new[] { 3, -1 }, _a);
 		Assert.Null(_null);
 		Assert.Equal(new Dictionary<int, bool> { { 1, true }, { 4, false } }, _d);
