@@ -46,23 +46,11 @@ public class BonanzaTests : GameTest
 	static void PlayTheHiddenObjectLevel()
 	{
 		TutorialSystem.TutorialManager.Instance.SkipTutorials();
-		AssetbundleManager.Instance.LoadAssetBundle("m01campscare");
-		Assert.True(Until(() => AssetbundleManager.Instance.GetAssetBundle("m01campscare") != null, 10f));
-		MysteryManager.Instance.SelectMystery("M01CampScare");
-		Mystery _mystery = MysteryManager.Instance.CurrentMystery;
-		_mystery.LoadData();
+		Mystery _mystery = OpenMystery();
 		_mystery.Locations[0].m_Locked = false;
 		_mystery.ContinueAtIndex(0);
 		Assert.True(Until(() => Level != null && Level.GameStarted && Level.Timer.IsRunning, 20f), Launcher.Show());
-		Func<HiddenObject> _listed = () => Object.FindObjectsOfType<HiddenObject>().FirstOrDefault(o => o.TrayItem != null && o.TrayItem.m_IsInTray && !o.IsFound);
-		for (HiddenObject _object = _listed(); _object != null; _object = _listed())
-		{
-			Tap("Hidden Objects Container/" + _object.name);
-			if (_object.IsClue && Until(() => IsOpen(WindowID.ID.ShowLootPopup), 3f))
-				Tap("ShowLootPopup/AcceptButton");
-			Assert.True(Until(() => _object.IsFound && !Level.IsAnyItemMoving(), 3f));
-		}
-		Assert.True(Until(() => IsOpen(WindowID.ID.ResultPopup), 10f), Launcher.Show());
+		FindEveryListedObject();
 	}
 
 	static int HiddenCoins { get { return ((HiddenObjectsMinigameData)MysteryManager.Instance.CurrentMystery.CurrentMinigameData).NumberOfHiddenBonanzaCoins; } }

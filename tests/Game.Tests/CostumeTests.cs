@@ -145,11 +145,7 @@ public class CostumeTests : GameTest
 
 		// The Hidden Object level of the first mystery, as the level map starts it; its last star
 		// asks for the chef hat.
-		AssetbundleManager.Instance.LoadAssetBundle("m01campscare");
-		Assert.True(Until(() => AssetbundleManager.Instance.GetAssetBundle("m01campscare") != null, 10f));
-		MysteryManager.Instance.SelectMystery("M01CampScare");
-		Mystery _mystery = MysteryManager.Instance.CurrentMystery;
-		_mystery.LoadData();
+		Mystery _mystery = OpenMystery();
 		_mystery.Locations[0].m_Locked = false;
 		_mystery.Locations[0].Data.m_Star3 = new StarInfo { m_Type = StarType.CompleteCostume.ToString(), m_Argument = "ChefHat" };
 		_mystery.ContinueAtIndex(0);
@@ -163,15 +159,7 @@ public class CostumeTests : GameTest
 		Assert.Equal((_hints + 1).ToString(), Text("HiddenObjectHUDWindow/HintButton/HintAmount/Count"));
 
 		// Every listed object found: the level's snacks come doubled by the chef hat, and its star.
-		System.Func<HiddenObject> _listed = () => Object.FindObjectsOfType<HiddenObject>().FirstOrDefault(o => o.TrayItem != null && o.TrayItem.m_IsInTray && !o.IsFound);
-		for (HiddenObject _object = _listed(); _object != null; _object = _listed())
-		{
-			Tap("Hidden Objects Container/" + _object.name);
-			if (_object.IsClue && Until(() => IsOpen(WindowID.ID.ShowLootPopup), 3f))
-				Tap("ShowLootPopup/AcceptButton");
-			Assert.True(Until(() => _object.IsFound && !Level.IsAnyItemMoving(), 3f));
-		}
-		Assert.True(Until(() => IsOpen(WindowID.ID.ResultPopup), 10f), Launcher.Show());
+		FindEveryListedObject();
 		int _found = Level.SelbevelSnacksFound;
 		Assert.True(Until(() => ProgressionManager.Instance.SelbevelSnacks == 2 * _found, 5f));
 		Assert.Equal("+" + 2 * _found, Text("ResultPopup/SnackPanel/Reward/RewardLabel"));

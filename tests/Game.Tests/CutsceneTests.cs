@@ -23,11 +23,7 @@ public class CutsceneTests : GameTest
 	{
 		Start();
 		Assert.True(ToHub());
-		AssetbundleManager.Instance.LoadAssetBundle(i_Mystery.ToLower());
-		Assert.True(Until(() => AssetbundleManager.Instance.GetAssetBundle(i_Mystery.ToLower()) != null, 10f));
-		MysteryManager.Instance.SelectMystery(i_Mystery);
-		Mystery _mystery = MysteryManager.Instance.CurrentMystery;
-		_mystery.LoadData();
+		Mystery _mystery = OpenMystery(i_Mystery);
 		if (i_Location < 0)
 			i_Location = _mystery.Locations.Count - 1;
 		_mystery.Locations[i_Location].m_Locked = false;

@@ -21,11 +21,7 @@ public class DoorShuffleTests : GameTest
 		Start();
 		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 10f));
 		MysteryManager.Instance.UnlockAllMysteriesAndLevels();
-		MysteryManager.Instance.SelectMystery(MYSTERY);
-		AssetbundleManager.Instance.LoadAssetBundle(MYSTERY.ToLower());
-		Assert.True(Until(() => AssetbundleManager.Instance.GetAssetBundle(MYSTERY.ToLower()) != null, 10f));
-		Mystery _mystery = MysteryManager.Instance.CurrentMystery;
-		_mystery.LoadData();
+		Mystery _mystery = OpenMystery(MYSTERY);
 		_mystery.ContinueAtIndex(_mystery.Data.m_Minigames.FindIndex(m => m.m_Type == i_Type));
 		Started();
 	}

@@ -20,10 +20,7 @@ public class FlashlightTests : GameTest
 		Start();
 		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 10f));
 		TutorialSystem.TutorialManager.Instance.SkipTutorials();
-		AssetbundleManager.Instance.LoadAssetBundle("m01campscare");
-		Assert.True(Until(() => AssetbundleManager.Instance.GetAssetBundle("m01campscare") != null, 10f));
-		MysteryManager.Instance.SelectMystery("M01CampScare");
-		Mystery.LoadData();
+		OpenMystery();
 		Mystery.Locations[1].m_Locked = false;
 		Mystery.ContinueAtIndex(1);
 		Assert.True(Until(() => Game != null && Game.GameStarted && HUD.FlashlightHandle.gameObject.activeSelf, 15f), Launcher.Show());

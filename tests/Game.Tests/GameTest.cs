@@ -6,6 +6,8 @@ using System.Net;
 using System.Net.Sockets;
 using DRAVATRO;
 using UnityEngine;
+using Object = UnityEngine.Object;
+using Xunit;
 
 // Base of the tests: each test gets its own data folder and a cleared world; a test that needs the
 // servers starts its own on a free port and points the hosts the code names at it.
@@ -90,6 +92,49 @@ public abstract class GameTest : IDisposable
 		if (Until(() => IsOpen(WindowID.ID.MysteryVanWindow) || IsOpen(WindowID.ID.DailyRewardPopup), i_Seconds) && IsOpen(WindowID.ID.DailyRewardPopup))
 			Tap("DailyRewardPopup/CloseButton");
 		return Until(() => IsOpen(WindowID.ID.MysteryVanWindow), i_Seconds);
+	}
+
+	// A mystery's bundle and data, loaded as the mystery selector loads them; the mystery is selected.
+	protected static Mystery OpenMystery(string i_Name = "M01CampScare")
+	{
+		AssetbundleManager.Instance.LoadAssetBundle(i_Name.ToLower());
+		Assert.True(Until(() => AssetbundleManager.Instance.GetAssetBundle(i_Name.ToLower()) != null, 10f));
+		MysteryManager.Instance.SelectMystery(i_Name);
+		MysteryManager.Instance.CurrentMystery.LoadData();
+		return MysteryManager.Instance.CurrentMystery;
+	}
+
+	// From the start through the hub, the mystery list and the first mystery's download to its map,
+	// once the map takes taps (the tutorials done: they are their own issue's).
+	protected void ToTheMap()
+	{
+		Start();
+		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 20f));
+		TutorialSystem.TutorialManager.Instance.SkipTutorials();
+		Tap("MysteryVanWindow/PlayButton");
+		Assert.True(Until(() => IsOpen(WindowID.ID.MysterySelectorWindow), 5f));
+		Tap("MysterySelectorWindow/DownloadButton");
+		Assert.True(Until(() => IsOpen(WindowID.ID.PreLoadingPopup), 5f));
+		Tap("PreLoadingPopup/AcceptButton");
+		// The mystery's bundle downloads; the map plays the first level's unlock, then takes taps.
+		Assert.True(Until(() => IsOpen(WindowID.ID.M01CampScareLocationSelector)
+			&& !Host.Find("Windows/M01CampScareLocationSelector/InputBlocker").activeSelf, 30f), Launcher.Show());
+	}
+
+	// In a Hidden Object level, taps every object listed on the tray (accepting a clue's loot) until
+	// none is left, then waits for the result.
+	protected static void FindEveryListedObject()
+	{
+		HiddenObjectManager _level = Object.FindObjectsOfType<HiddenObjectManager>().FirstOrDefault();
+		Func<HiddenObject> _listed = () => Object.FindObjectsOfType<HiddenObject>().FirstOrDefault(o => o.TrayItem != null && o.TrayItem.m_IsInTray && !o.IsFound);
+		for (HiddenObject _object = _listed(); _object != null; _object = _listed())
+		{
+			Tap("Hidden Objects Container/" + _object.name);
+			if (_object.IsClue && Until(() => IsOpen(WindowID.ID.ShowLootPopup), 3f))
+				Tap("ShowLootPopup/AcceptButton");
+			Assert.True(Until(() => _object.IsFound && !_level.IsAnyItemMoving(), 3f));
+		}
+		Assert.True(Until(() => IsOpen(WindowID.ID.ResultPopup), 10f), Launcher.Show());
 	}
 
 	protected static bool Tap(string i_Path)

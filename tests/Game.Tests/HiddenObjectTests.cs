@@ -19,17 +19,7 @@ public class HiddenObjectTests : GameTest
 	// the timer runs. The player has been through the tutorials (their own issue's).
 	void PlayTheLevel()
 	{
-		Start();
-		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 20f));
-		TutorialSystem.TutorialManager.Instance.SkipTutorials();
-		Tap("MysteryVanWindow/PlayButton");
-		Assert.True(Until(() => IsOpen(WindowID.ID.MysterySelectorWindow), 5f));
-		Tap("MysterySelectorWindow/DownloadButton");
-		Assert.True(Until(() => IsOpen(WindowID.ID.PreLoadingPopup), 5f));
-		Tap("PreLoadingPopup/AcceptButton");
-		// The mystery's bundle downloads; the map plays the first level's unlock, then takes taps.
-		Assert.True(Until(() => IsOpen(WindowID.ID.M01CampScareLocationSelector)
-			&& !Host.Find("Windows/M01CampScareLocationSelector/InputBlocker").activeSelf, 30f), Launcher.Show());
+		ToTheMap();
 		Tap("M01CampScareLocationSelector/Map/Content/Node0/LevelNode(Clone)");
 		Assert.True(Until(() => IsOpen(WindowID.ID.PreLocationPopup), 5f), Launcher.Show());
 		Tap("PreLocationPopup/PlayButton");

@@ -16,21 +16,6 @@ public class InLevelTests : GameTest
 
 	static int Hinted() { return Object.FindObjectsOfType<HiddenObject>().Count(o => o.HintMode); }
 
-	// From the hub to the mystery's map (the tutorials done, their own issue's).
-	void ToTheMap()
-	{
-		Start();
-		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 10f));
-		TutorialSystem.TutorialManager.Instance.SkipTutorials();
-		Tap("MysteryVanWindow/PlayButton");
-		Assert.True(Until(() => IsOpen(WindowID.ID.MysterySelectorWindow), 5f));
-		Tap("MysterySelectorWindow/DownloadButton");
-		Assert.True(Until(() => IsOpen(WindowID.ID.PreLoadingPopup), 5f));
-		Tap("PreLoadingPopup/AcceptButton");
-		Assert.True(Until(() => IsOpen(WindowID.ID.M01CampScareLocationSelector)
-			&& !Host.Find("Windows/M01CampScareLocationSelector/InputBlocker").activeSelf, 15f), Launcher.Show());
-	}
-
 	// The map's first level, until its timer runs (through PreLocationPopup, or the box popup given).
 	void PlayTheLevel()
 	{

@@ -73,10 +73,7 @@ public class MysteryTests : GameTest
 	{
 		Start();
 		Assert.True(ToHub());
-		AssetbundleManager.Instance.LoadAssetBundle(BUNDLE);
-		Assert.True(Until(() => AssetbundleManager.Instance.GetAssetBundle(BUNDLE) != null, 10f));
-		Mysteries.SelectMystery("M01CampScare");
-		First.LoadData();
+		OpenMystery();
 	}
 
 	#region Jobs

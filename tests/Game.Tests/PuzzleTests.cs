@@ -21,11 +21,7 @@ public class PuzzleTests : GameTest
 		if (i_TutorialDone)
 			TutorialManager.Instance.ForceCompleteTutorial(TutorialType.PuzzleSnap);
 		MysteryManager.Instance.UnlockAllMysteriesAndLevels();
-		MysteryManager.Instance.SelectMystery(MYSTERY);
-		AssetbundleManager.Instance.LoadAssetBundle(MYSTERY.ToLower());
-		Assert.True(Until(() => AssetbundleManager.Instance.GetAssetBundle(MYSTERY.ToLower()) != null, 10f));
-		Mystery _mystery = MysteryManager.Instance.CurrentMystery;
-		_mystery.LoadData();
+		Mystery _mystery = OpenMystery(MYSTERY);
 		_mystery.ContinueAtIndex(_mystery.Data.m_Minigames.FindIndex(m => m.m_Type == "PUZZLE"));
 		Started();
 	}

@@ -22,10 +22,7 @@ public class SandwichTowerTests : GameTest
 	{
 		Start();
 		Assert.True(ToHub());
-		AssetbundleManager.Instance.LoadAssetBundle("m01campscare");
-		Assert.True(Until(() => AssetbundleManager.Instance.GetAssetBundle("m01campscare") != null, 10f));
-		MysteryManager.Instance.SelectMystery("M01CampScare");
-		Mystery().LoadData();
+		OpenMystery();
 		Mystery().Locations[LOCATION].m_Locked = false;
 		Mystery().ContinueAtIndex(LOCATION);
 		Started();

@@ -16,10 +16,7 @@ public class SnackTimeTests : GameTest
 	{
 		Start();
 		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 10f));
-		AssetbundleManager.Instance.LoadAssetBundle("m01campscare");
-		Assert.True(Until(() => AssetbundleManager.Instance.GetAssetBundle("m01campscare") != null, 10f));
-		MysteryManager.Instance.SelectMystery("M01CampScare");
-		Mystery().LoadData();
+		OpenMystery();
 	}
 
 	SnackTimeManager Play()

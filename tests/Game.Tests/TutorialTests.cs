@@ -16,12 +16,8 @@ public class TutorialTests : GameTest
 	static void Play(string i_Type)
 	{
 		Assert.True(ToHub(), Launcher.Show());
-		AssetbundleManager.Instance.LoadAssetBundle("m01campscare");
-		Assert.True(Until(() => AssetbundleManager.Instance.GetAssetBundle("m01campscare") != null, 10f));
 		MysteryManager.Instance.UnlockAllMysteriesAndLevels();
-		MysteryManager.Instance.SelectMystery("M01CampScare");
-		Mystery _mystery = MysteryManager.Instance.CurrentMystery;
-		_mystery.LoadData();
+		Mystery _mystery = OpenMystery();
 		// A draw that lists the tutorial's ice-cream float on the tray (the level's own draw is random).
 		UnityEngine.Random.InitState(2);
 		_mystery.ContinueAtIndex(_mystery.Data.m_Minigames.FindIndex(m => m.m_Type == i_Type));
