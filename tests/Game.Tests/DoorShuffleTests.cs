@@ -8,7 +8,6 @@ using Xunit;
 
 public class DoorShuffleTests : GameTest
 {
-	const string MYSTERY = "M01CampScare";
 	const string HUD = "CupsShuffleHUDWindow/BottomPanel/";
 
 	CupsShuffleManager m_Game;
@@ -20,9 +19,7 @@ public class DoorShuffleTests : GameTest
 	{
 		Start();
 		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 10f));
-		MysteryManager.Instance.UnlockAllMysteriesAndLevels();
-		Mystery _mystery = OpenMystery(MYSTERY);
-		_mystery.ContinueAtIndex(_mystery.Data.m_Minigames.FindIndex(m => m.m_Type == i_Type));
+		PlayLocation(i_Type);
 		Started();
 	}
 

@@ -20,9 +20,7 @@ public class FredsTrapTests : GameTest
 		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 20f), Launcher.Show());
 		if (i_FreeHints)
 			TutorialManager.Instance.ForceCompleteTutorial(TutorialType.BuyHint);
-		MysteryManager.Instance.UnlockAllMysteriesAndLevels();
-		Mystery _mystery = OpenMystery(MYSTERY);
-		_mystery.ContinueAtIndex(_mystery.Data.m_Minigames.FindIndex(m => m.m_Type == "TRAP"));
+		PlayLocation("TRAP");
 		Blueprint();
 	}
 

@@ -104,6 +104,15 @@ public abstract class GameTest : IDisposable
 		return MysteryManager.Instance.CurrentMystery;
 	}
 
+	// The first mystery's location of that kind, as its level map starts it, every level unlocked by
+	// the game's own unlock-all.
+	protected static void PlayLocation(string i_Type)
+	{
+		MysteryManager.Instance.UnlockAllMysteriesAndLevels();
+		Mystery _mystery = OpenMystery();
+		_mystery.ContinueAtIndex(_mystery.Data.m_Minigames.FindIndex(m => m.m_Type == i_Type));
+	}
+
 	// From the start through the hub, the mystery list and the first mystery's download to its map,
 	// once the map takes taps (the tutorials done: they are their own issue's).
 	protected void ToTheMap()

@@ -7,7 +7,6 @@ using Xunit;
 
 public class PuzzleTests : GameTest
 {
-	const string MYSTERY = "M01CampScare";
 
 	PuzzleManager m_Game;
 
@@ -20,9 +19,7 @@ public class PuzzleTests : GameTest
 		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 10f));
 		if (i_TutorialDone)
 			TutorialManager.Instance.ForceCompleteTutorial(TutorialType.PuzzleSnap);
-		MysteryManager.Instance.UnlockAllMysteriesAndLevels();
-		Mystery _mystery = OpenMystery(MYSTERY);
-		_mystery.ContinueAtIndex(_mystery.Data.m_Minigames.FindIndex(m => m.m_Type == "PUZZLE"));
+		PlayLocation("PUZZLE");
 		Started();
 	}
 
