@@ -75,7 +75,7 @@ public class FlashlightTests : GameTest
 		Until(() => false, 1f);
 		Assert.InRange(HUD.BatteryGauge.TimeRemaining, _left - 1.05f, _left - 0.95f);
 		Assert.Equal(HUD.BatteryGauge.Progress, Launcher.Find("FlashlightSearchHUDWindow/BatteryGauge/Fill").GetComponent<UnityEngine.UI.Image>().fillAmount, 2);
-		Assert.Equal(8f * HUD.BatteryGauge.Progress + 2f, Beam.spotAngle, 1);
+		Assert.Equal(8f * HUD.BatteryGauge.Progress + 2f, Beam.spotAngle, 0.05);
 
 		// A tap on a listed object out of the beam does nothing (no penalty either); in the beam it is found.
 		HiddenObject _object = Listed()[0];
