@@ -19,4 +19,10 @@ public class DailyRewardPopup : BaseWindow
 		Close();
 		Singleton<WindowManager>.Instance.AddWindow(WindowID.ID.MysteryVanWindow);
 	}
+
+	public override bool OnBackButton()
+	{
+		OnClick_Close();
+		return true;
+	}
 }

@@ -4,6 +4,7 @@
 //
 // servedDir (default: the Assets/ServerData folder found walking up from the working folder):
 // GET answers a file's bytes by URL path, HEAD its Content-Length; a missing file is 404.
+// api/getcontent answers only the catalogue items whose contentType the query's contentType lists.
 // Any path ending in save.php or main.php: the request is stored in storeDir (default:
 // ./server-store) as <n>-<save|main>.body (the body) and <n>-<save|main>.query (method, path and
 // query), and the answer is computed from the request:
@@ -100,6 +101,8 @@ internal static class Program
                 {
                     answer = File.ReadAllBytes(file);
                     type = ContentType(file);
+                    if (path.EndsWith("api/getcontent", StringComparison.Ordinal))
+                        answer = AnswerContent(answer, req.QueryString["contentType"]);
                 }
                 else
                 {
@@ -185,6 +188,18 @@ internal static class Program
         JsonValue v = n as JsonValue;
         string s;
         return v != null && v.TryGetValue(out s) ? s : null;
+    }
+
+    // The media portal's api/getcontent: the catalogue's items whose contentType is one the query asks for.
+    private static byte[] AnswerContent(byte[] catalogue, string types)
+    {
+        HashSet<string> asked = new HashSet<string>((types ?? "").Split(','), StringComparer.OrdinalIgnoreCase);
+        JsonObject o = JsonNode.Parse(catalogue).AsObject();
+        JsonArray items = new JsonArray();
+        foreach (JsonNode item in o["items"].AsArray())
+            if (asked.Contains(Str(item.AsObject(), "contentType"))) items.Add(item.DeepClone());
+        o["items"] = items;
+        return Encoding.UTF8.GetBytes(o.ToJsonString());
     }
 
     private static byte[] AnswerMain(byte[] body, int binary)

@@ -54,13 +54,21 @@ public class DailyRewardTests : GameTest
 		return _n;
 	}
 
-	[Fact]
-	public void CloseGoesToTheHubWithNothingWon()
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void CloseOrTheBackKeyGoesToTheHubWithNothingWon(bool i_BackKey)
 	{
 		StartOnANewDay();
 		int _before = ProgressionManager.Instance.SelbevelSnacks;
-		Tap("DailyRewardPopup/CloseButton");
-		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 5f));
+		if (i_BackKey)
+		{
+			Until(() => false, 1f);
+			Host.Key(KeyCode.Escape);
+		}
+		else
+			Tap("DailyRewardPopup/CloseButton");
+		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 5f), Launcher.Show());
 		Assert.Equal(_before, ProgressionManager.Instance.SelbevelSnacks);
 		Assert.True(ProgressionManager.Instance.LastLogin.Date < DateTime.Now.Date);
 	}

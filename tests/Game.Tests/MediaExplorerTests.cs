@@ -30,7 +30,7 @@ public class MediaExplorerTests : GameTest
 	static List<string> Shown()
 	{
 		return Host.Roots.SelectMany(r => r.GetComponentsInChildren<MediaData>(false))
-			.Select(m => m.GetComponentInChildren<TextMeshProUGUI>(true).text)
+			.Where(m => m.m_MediaType != MediaData.eMediaType.NONE).Select(m => m.GetComponentInChildren<TextMeshProUGUI>(true).text)
 			.Where(t => !string.IsNullOrEmpty(t)).ToList();
 	}
 
@@ -53,19 +53,19 @@ public class MediaExplorerTests : GameTest
 		// All: videos and comics in a shuffled order, more than the tiles hold.
 		Assert.All(Shown(), t => Assert.Contains(t, VIDEOS.Concat(COMICS)));
 
-		// The server answers both catalogue requests with the same file, so each item comes twice.
+		// Each item once: the portal answers each request with the kinds it asks for.
 		Tap(CANVAS + "VideosButton");
-		Assert.Equal(VIDEOS, Shown().Distinct().OrderBy(t => t));
+		Assert.Equal(VIDEOS, Shown().OrderBy(t => t));
 		// The featured tile holds the item with a wide thumbnail, loaded at the image's size.
 		Texture _featured = Launcher.Find(CANVAS + "VideosScroller/Featured/FeaturedTile/Thumbnail").GetComponent<RawImage>().texture;
 		Assert.Equal("The Phantom Lighthouse", Text(CANVAS + "VideosScroller/Featured/FeaturedTile/Title"));
 		Assert.Equal(12, _featured.width);
 
 		Tap(CANVAS + "ComicsButton");
-		Assert.Equal(COMICS, Shown().Distinct().OrderBy(t => t));
+		Assert.Equal(COMICS, Shown().OrderBy(t => t));
 
 		Tap(CANVAS + "BiosButton");
-		Assert.Equal(new[] { "Shaggy Rogers", "Velma Dinkley" }, Shown().Distinct().OrderBy(t => t));
+		Assert.Equal(new[] { "Shaggy Rogers", "Velma Dinkley" }, Shown().OrderBy(t => t));
 	}
 
 	[Fact]
