@@ -1,5 +1,9 @@
+using System;
 using System.Globalization;
+using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using DRAVATRO;
 using DRAVATRO.Audio;
@@ -143,6 +147,24 @@ public class SettingsTests : GameTest
 	{
 		Start(false);
 		Assert.Equal("id_WGL_Amazon", LocalizationManager.Instance.GetString(LocID.id_WGL_Amazon));
+	}
+
+	// Every text the code names as LocID.id_… under src/ has an entry in each language's table.
+	[Fact]
+	public void EveryTextTheCodeNamesHasAnEntryInEachLanguage()
+	{
+		DirectoryInfo _root = new DirectoryInfo(AppContext.BaseDirectory);
+		while (!File.Exists(Path.Combine(_root.FullName, "src", "Game.csproj")))
+			_root = _root.Parent;
+		string[] _ids = Directory.GetFiles(Path.Combine(_root.FullName, "src"), "*.cs", SearchOption.AllDirectories)
+			.SelectMany(f => Regex.Matches(File.ReadAllText(f), @"\bLocID\.(id_\w+)").Select(m => m.Groups[1].Value)).Distinct().ToArray();
+		Assert.NotEmpty(_ids);
+		Start(false);
+		foreach (LanguageCode _language in new[] { LanguageCode.FR, LanguageCode.EN })
+		{
+			LocalizationManager.Instance.CurrentLang = _language;
+			Assert.Empty(_ids.Where(id => LocalizationManager.Instance.GetString(id) == id).Select(id => _language + " " + id));
+		}
 	}
 
 	public override void Dispose()
