@@ -112,16 +112,40 @@ public class BonanzaTests : GameTest
 	public void SolvingTheShortMysteryDuringTheEventAwardsItsCoins()
 	{
 		During();
+		TutorialSystem.TutorialManager.Instance.SkipTutorials();
+		// Camp Scare solved (its popup seen); the short mystery's first two locations won, its last opened by them.
+		MysteryManager.Instance.OrderedMysteries[0].Solve();
+		MysteryManager.Instance.UnlockAllMysteries();
+		ProgressionManager.Instance.MysteriesUnlockedPopup = true;
+		Mystery _short = MysteryManager.Instance.OrderedMysteries[MysteryManager.Instance.TalvivoIndex];
+		for (int i = 0; i < 2; ++i)
+		{
+			_short.Locations[i].m_ToUnlock = false;
+			_short.Locations[i].m_Locked = false;
+			_short.Locations[i].m_Completed = true;
+		}
+		_short.Locations[2].m_ToUnlock = true;
+		DownloadFromTheList("The Transforming Van", WindowID.ID.TalvivoLocationSelector);
+
+		// Its last location, a Hidden Object level with coins.
+		Tap("TalvivoLocationSelector/Map/Content/Node2/LevelNode(Clone)");
+		Assert.True(Until(() => IsOpen(WindowID.ID.PreLocationPopup), 2f), Launcher.Show());
+		Tap("PreLocationPopup/PlayButton");
+		Assert.True(Until(() => Level != null && Level.GameStarted && Level.Timer.IsRunning, 20f), Launcher.Show());
+		FindEveryListedObject();
+		Assert.True(Until(() => ProgressionManager.Instance.BonanzaCoins == HiddenCoins, 6f), Launcher.Show());
+		int _coins = ProgressionManager.Instance.BonanzaCoins;
 		int _snacks = ProgressionManager.Instance.SelbevelSnacks;
-		// As the mystery selector solves a mystery whose last location is done.
-		MysteryManager.Instance.SelectMystery("Talvivo");
-		MysteryManager.Instance.CurrentMystery.Solve();
-		Assert.True(Until(() => IsOpen(WindowID.ID.TalvivoBonanzaCoinsAward), 2f), Launcher.Show());
+
+		// Back on its map, the stars stamped, it leaves for the list by itself, whose solved sequence awards.
+		Tap("ResultPopup/NextButton");
+		Assert.True(Until(() => IsOpen(WindowID.ID.TalvivoBonanzaCoinsAward), 30f), Launcher.Show());
 		Assert.NotNull(WindowManager.Instance.GetWindow(WindowID.ID.BonanzaIntroPopup));
-		Assert.Equal("0", Text("TalvivoBonanzaCoinsAward/BonanzaPanel/Coins"));
-		Assert.True(Until(() => Text("TalvivoBonanzaCoinsAward/BonanzaPanel/Coins") == "20", 4f));
+		Assert.True(_short.Solved);
+		Assert.Equal(_coins.ToString(), Text("TalvivoBonanzaCoinsAward/BonanzaPanel/Coins"));
+		Assert.True(Until(() => Text("TalvivoBonanzaCoinsAward/BonanzaPanel/Coins") == (_coins + 20).ToString(), 4f));
 		Assert.Equal("+20", Text("TalvivoBonanzaCoinsAward/BonanzaPanel/BonanzaReward/BonanzaRewardLabel"));
-		Assert.Equal(20, ProgressionManager.Instance.BonanzaCoins);
+		Assert.Equal(_coins + 20, ProgressionManager.Instance.BonanzaCoins);
 		Assert.Equal(_snacks, ProgressionManager.Instance.SelbevelSnacks);
 		Assert.True(ProgressionManager.Instance.TalvivoMysteryCompleted);
 		// It closes itself; the intro stays until closed.

@@ -120,14 +120,27 @@ public abstract class GameTest : IDisposable
 		Start();
 		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 20f));
 		TutorialSystem.TutorialManager.Instance.SkipTutorials();
+		DownloadFromTheList("Camp Scare", WindowID.ID.M01CampScareLocationSelector);
+	}
+
+	// From the hub, the mystery list's Download of the mystery of that title (Next until it shows),
+	// accepted, until its map takes taps; the download popup's text it accepted.
+	protected static string DownloadFromTheList(string i_Title, WindowID.ID i_Map)
+	{
 		Tap("MysteryVanWindow/PlayButton");
-		Assert.True(Until(() => IsOpen(WindowID.ID.MysterySelectorWindow), 5f));
+		Assert.True(Until(() => IsOpen(WindowID.ID.MysterySelectorWindow) && Host.Find("Windows/MysterySelectorWindow/BackButton").activeInHierarchy, 10f), Launcher.Show());
+		for (int i = 0; i < 5 && Launcher.Find("MysterySelectorWindow/Title").GetComponent<TMPro.TMP_Text>().text != i_Title; ++i)
+		{
+			Tap("MysterySelectorWindow/NextButton");
+			Until(() => false, 0.5f);
+		}
 		Tap("MysterySelectorWindow/DownloadButton");
-		Assert.True(Until(() => IsOpen(WindowID.ID.PreLoadingPopup), 5f));
+		Assert.True(Until(() => IsOpen(WindowID.ID.PreLoadingPopup), 5f), Launcher.Show());
+		string _asked = Launcher.Find("PreLoadingPopup/DownloadText").GetComponent<TMPro.TMP_Text>().text;
 		Tap("PreLoadingPopup/AcceptButton");
-		// The mystery's bundle downloads; the map plays the first level's unlock, then takes taps.
-		Assert.True(Until(() => IsOpen(WindowID.ID.M01CampScareLocationSelector)
-			&& !Host.Find("Windows/M01CampScareLocationSelector/InputBlocker").activeSelf, 30f), Launcher.Show());
+		// The mystery's bundle downloads; the map plays its level unlock, then takes taps.
+		Assert.True(Until(() => IsOpen(i_Map) && !Host.Find("Windows/" + i_Map + "/InputBlocker").activeSelf, 30f), Launcher.Show());
+		return _asked;
 	}
 
 	// In a Hidden Object level, taps every object listed on the tray (accepting a clue's loot) until

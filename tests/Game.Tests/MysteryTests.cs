@@ -16,6 +16,7 @@ public class MysteryTests : GameTest
 	static MysteryManager Mysteries { get { return MysteryManager.Instance; } }
 	static Mystery First { get { return Mysteries.OrderedMysteries[0]; } }
 	static Mystery Second { get { return Mysteries.OrderedMysteries[1]; } }
+	static Mystery Phantosaur { get { return Mysteries.OrderedMysteries[2]; } }
 
 	static string Text(string i_Path)
 	{
@@ -90,7 +91,7 @@ public class MysteryTests : GameTest
 		Assert.True(Launcher.Find(SELECTOR + "PreviousButton").GetComponent<DRAVATRO.UI.EventButton>().disabled);
 
 		Tap(SELECTOR + "NextButton");
-		Assert.True(Until(() => Text(SELECTOR + "Title") == "Legend of the Phantosaur", 2f), Launcher.Show());
+		Assert.True(Until(() => Text(SELECTOR + "Title") == "The Transforming Van", 2f), Launcher.Show());
 		Assert.True(Shown(SELECTOR + "Lock"));
 		Assert.False(Shown(SELECTOR + "PlayButton"));
 		Assert.False(Shown(SELECTOR + "DownloadButton"));
@@ -184,7 +185,8 @@ public class MysteryTests : GameTest
 		Assert.True(Shown(SELECTOR + "SolvedMark"));
 		Assert.Equal("MysterySolved_Check", Launcher.Find(SELECTOR + "SolvedMark").GetComponent<UnityEngine.UI.Image>().sprite.name);
 		Tap("UnlockMysteriesPopup/OKButton");
-		Assert.True(Until(() => Text(SELECTOR + "Title") == "Legend of the Phantosaur" && Shown(SELECTOR + "DownloadButton"), 5f), Launcher.Show());
+		// The list steps over the short mystery to the next full one; every mystery is open.
+		Assert.True(Until(() => Text(SELECTOR + "Title") == "Legend of the Phantosaur" && !Phantosaur.Locked, 5f), Launcher.Show());
 		Assert.True(First.Solved);
 
 		// Next time: the mark stays, no popup.
@@ -195,6 +197,49 @@ public class MysteryTests : GameTest
 		Assert.Null(WindowManager.Instance.GetWindow(WindowID.ID.UnlockMysteriesPopup));
 		Assert.Equal("Camp Scare", Text(SELECTOR + "Title"));
 		Assert.Equal("MysterySolved_Check", Launcher.Find(SELECTOR + "SolvedMark").GetComponent<UnityEngine.UI.Image>().sprite.name);
+	}
+
+	[Fact]
+	public void TheSecondMysteryDownloadsItsSizeAndPlayedToItsEndIsSolvedOnTheList()
+	{
+		const string MAP2 = "Windows/M02PhantosaurLegendLocationSelector/Map/Content/Node";
+		Start();
+		Assert.True(ToHub());
+		TutorialSystem.TutorialManager.Instance.SkipTutorials();
+		// Camp Scare solved (its popup seen); the second mystery's wins up to its last location, which they opened.
+		First.Solve();
+		Mysteries.UnlockAllMysteries();
+		ProgressionManager.Instance.MysteriesUnlockedPopup = true;
+		for (int i = 0; i < 9; ++i)
+		{
+			Phantosaur.Locations[i].m_ToUnlock = false;
+			Phantosaur.Locations[i].m_Locked = false;
+			Phantosaur.Locations[i].m_Completed = true;
+		}
+		Phantosaur.Locations[9].m_ToUnlock = true;
+
+		string _asked = DownloadFromTheList("Legend of the Phantosaur", WindowID.ID.M02PhantosaurLegendLocationSelector);
+		string _size = (new FileInfo(Path.Combine(AppContext.BaseDirectory, "Assets", "ServerData", "123456", "android", "m02phantosaurlegend")).Length / 1024f / 1024f).ToString("###.##");
+		Assert.NotEqual("", _size);
+		Assert.Contains(" " + _size + " MB", _asked);
+		Assert.Equal("HIDDEN_OBJECTS", Text(MAP2 + "0/LevelNode(Clone)/Active/Type"));
+		Assert.Equal("CUTSCENE", Text(MAP2 + "9/LevelNode(Clone)/Active/Type"));
+
+		// The last location: its cutscene, the polaroid, the DVD popup, then the list's solved sequence.
+		Tap(MAP2 + "9/LevelNode(Clone)");
+		Assert.True(Until(() => IsOpen(WindowID.ID.ShowLootPopup), 20f), Launcher.Show());
+		Tap("ShowLootPopup/AcceptButton");
+		Assert.True(Until(() => IsOpen(WindowID.ID.BuyOnDVDPopup), 5f), Launcher.Show());
+		Tap("BuyOnDVDPopup/CloseButton");
+		Assert.True(Until(() => IsOpen(WindowID.ID.MysterySelectorWindow) && Shown(SELECTOR + "SolvedMark")
+			&& Launcher.Find(SELECTOR + "SolvedMark").GetComponent<UnityEngine.UI.Image>().sprite.name == "MysterySolved_Check", 15f), Launcher.Show());
+		Assert.Equal("Legend of the Phantosaur", Text(SELECTOR + "Title"));
+
+		// The sequence ends by saving: a new start finds the mystery solved.
+		Until(() => false, 2f);
+		Start();
+		Assert.True(ToHub());
+		Assert.True(Phantosaur.Solved);
 	}
 
 	#endregion
