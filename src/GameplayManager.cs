@@ -45,9 +45,10 @@ public class GameplayManager : DRAVATRO.Singleton<GameplayManager>
         }
         LoadingWindow.m_NextBundlesToLoad.AddRange(new[] { "generic", "audio", "interactiveobjects" });
         LoadingWindow.m_NumberOfAssetBundlesToLoad = LoadingWindow.m_NextBundlesToLoad.Count;
-        // The first visit of a day (since the last daily reward) goes through the daily reward.
+        // The first visit of a day (since the last daily reward) goes through the daily reward;
+        // otherwise the age is asked in the hub's place until it is answered.
         bool l_NewDay = !Singleton<ProgressionManager>.Instance.FirstLaunch && Singleton<ProgressionManager>.Instance.LastLogin.Date < System.DateTime.Now.Date;
-        LoadingWindow.m_NextWindow = l_NewDay ? WindowID.ID.DailyRewardPopup : WindowID.ID.MysteryVanWindow;
+        LoadingWindow.m_NextWindow = l_NewDay ? WindowID.ID.DailyRewardPopup : !Singleton<ProgressionManager>.Instance.IsAgeInputAsked ? WindowID.ID.AgeInputPopup : WindowID.ID.MysteryVanWindow;
         Singleton<WindowManager>.Instance.AddWindow(WindowID.ID.IntroLoadingWindow);
         LoadingWindow.WaitForLoad(() => Singleton<ProgressionManager>.Instance.FirstLaunch = false);
     }

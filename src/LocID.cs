@@ -785,4 +785,5 @@ public enum LocID
 	id_WGL_GetFull,
 	id_WGL_Google,
 	id_WGL_INTRO_1,
+	id_AgeInput_Title,
 }

@@ -16,10 +16,13 @@ public abstract class GameTest : IDisposable
 	protected readonly string Data = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
 	Process m_Server;
 	protected int Port;
+	// The age the player answers when the start asks it (none: the test answers it itself).
+	protected static string Age;
 
 	protected GameTest()
 	{
 		Host.Reset();
+		Age = "30";
 		Port = FreePort();
 		Environment.SetEnvironmentVariable("GAME_HOSTS", "*=" + Port);
 	}
@@ -73,6 +76,9 @@ public abstract class GameTest : IDisposable
 		{
 			if (i_Condition())
 				return true;
+			if (Age != null && IsOpen(WindowID.ID.AgeInputPopup))
+				foreach (string _key in Age.Select(c => "Number" + c).Append("OKButton"))
+					Tap("AgeInputPopup/" + _key);
 			Host.Step(Launcher.FRAME);
 			// Web requests run on their own tasks: give them real time too.
 			System.Threading.Thread.Sleep(1);

@@ -37,13 +37,12 @@ public class ServicesTests : GameTest
 	// just finished), then Play: the selector solves it and tells that every mystery is open.
 	void FirstMysteryDone(bool i_Under13)
 	{
+		Age = i_Under13 ? "9" : "30";
 		Start();
 		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 10f));
 		MysteryManager.Instance.OrderedMysteries[0].SetDownloaded();
 		foreach (Location l in MysteryManager.Instance.OrderedMysteries[0].Locations)
 			l.m_Completed = true;
-		// Nothing in the game marks a player 13 or over: a save from elsewhere would.
-		ProgressionManager.Instance.IsUnder13 = i_Under13;
 		Tap("MysteryVanWindow/PlayButton");
 		Assert.True(Until(() => IsOpen(WindowID.ID.UnlockMysteriesPopup), 10f));
 		Assert.True(MysteryManager.Instance.OrderedMysteries[0].Solved);

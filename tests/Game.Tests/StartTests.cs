@@ -32,7 +32,27 @@ public class StartTests : GameTest
 		// Without the server, the cached bundles still lead to the hub.
 		StopServer();
 		Launcher.Start(Data);
-		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 10f));
+		Assert.True(ToHub());
+	}
+
+	[Fact]
+	public void TheFirstStartAsksTheAgeOnceInTheHubsPlaceAndRefusesAnEmptyEntry()
+	{
+		Age = null;
+		Start();
+		Assert.True(Until(() => IsOpen(WindowID.ID.AgeInputPopup), 10f));
+		Assert.Equal("How old are you?", Launcher.Find("AgeInputPopup/Title").GetComponent<TMPro.TMP_Text>().text);
+		Tap("AgeInputPopup/OKButton");
+		Until(() => false, 1f);
+		Assert.True(IsOpen(WindowID.ID.AgeInputPopup));
+		Tap("AgeInputPopup/Number3");
+		Tap("AgeInputPopup/Number0");
+		Tap("AgeInputPopup/OKButton");
+		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 2f));
+
+		// Saved: the next start goes on without asking.
+		Launcher.Start(Data);
+		Assert.True(ToHub(), Launcher.Show());
 	}
 
 	[Fact]
