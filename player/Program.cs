@@ -1,6 +1,8 @@
 // The start: the host's part of the program. It sets the data folder, loads the first scene
 // (ApplicationLauncher), steps frames and reads typed commands as the device's input:
-//   tap <object path>   drag <object path> <target object path>   key escape   wait <seconds>   show   quit
+//   tap <object path>   drag <object path> <target object path or X,Y>   key escape   wait <seconds>
+//   native <object> <method> <message>   show   quit
+// The device's outputs (scene loaded, address opened, native plug-in call, analytics event) print a line each.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,6 +21,7 @@ public static class Launcher
 		Host.Reset();
 		Host.DataPath = i_DataFolder;
 		Host.SceneLoading = LoadSceneContent;
+		Host.Output = Console.WriteLine;
 		SceneManager.LoadSceneAsync("ApplicationLauncher");
 		Host.Step(FRAME);
 	}
@@ -47,21 +50,47 @@ public static class Launcher
 			return _found;
 		foreach (GameObject _root in Host.Roots)
 			foreach (Transform _t in _root.GetComponentsInChildren<Transform>(false))
-				if (Path(_t).EndsWith("/" + i_Path))
+				if (Path(_t).EndsWith("/" + i_Path) || ("/" + Path(_t, true)).EndsWith("/" + i_Path))
 					return _t.gameObject;
 		return null;
 	}
 
-	// Where an object of the world stands on the screen, through the main camera.
-	static Vector2 ScreenPoint(GameObject i_Object)
+	// Where an object stands on the screen: under a screen-space canvas as the canvas fills the
+	// screen, else through its canvas's camera or the main camera.
+	public static Vector2 ScreenPoint(GameObject i_Object)
 	{
-		Vector3 _viewport = Camera.main.WorldToViewportPoint(i_Object.transform.position);
+		Canvas[] _canvases = i_Object.GetComponentsInParent<Canvas>(true);
+		Canvas _canvas = _canvases.Length > 0 ? _canvases[_canvases.Length - 1] : null;
+		if (_canvas != null && _canvas.renderMode != RenderMode.WorldSpace)
+		{
+			RectTransform _root = _canvas.GetComponent<RectTransform>();
+			Vector3 _local = _root.InverseTransformPoint(i_Object.transform.position);
+			Rect _rect = _root.rect;
+			return new Vector2((_local.x - _rect.x) / _rect.width * Screen.width, (_local.y - _rect.y) / _rect.height * Screen.height);
+		}
+		Camera _camera = _canvas != null && _canvas.worldCamera != null ? _canvas.worldCamera : Camera.main;
+		Vector3 _viewport = _camera.WorldToViewportPoint(i_Object.transform.position);
 		return new Vector2(_viewport.x * Screen.width, _viewport.y * Screen.height);
 	}
 
-	public static string Path(Transform i_T)
+	// An object's path from its root; indexed, a name that siblings share gets its place, from 1: Name[2].
+	public static string Path(Transform i_T, bool i_Indexed = false)
 	{
-		return i_T.parent == null ? i_T.name : Path(i_T.parent) + "/" + i_T.name;
+		string _name = i_T.name;
+		if (i_Indexed)
+		{
+			List<Transform> _same = new List<Transform>();
+			if (i_T.parent == null)
+				foreach (GameObject _root in Host.Roots)
+					_same.Add(_root.transform);
+			else
+				for (int i = 0; i < i_T.parent.childCount; ++i)
+					_same.Add(i_T.parent.GetChild(i));
+			_same.RemoveAll(t => t.name != i_T.name);
+			if (_same.Count > 1)
+				_name += "[" + (_same.IndexOf(i_T) + 1) + "]";
+		}
+		return i_T.parent == null ? _name : Path(i_T.parent, i_Indexed) + "/" + _name;
 	}
 
 	// The open windows with their texts and buttons, as a person would read the screen.
@@ -85,11 +114,22 @@ public static class Launcher
 				string _s = _tmp != null ? _tmp.text : _text != null ? _text.text : null;
 				if (!string.IsNullOrEmpty(_s))
 					_out.AppendLine("  text   " + _t.name + ": " + _s);
+				UnityEngine.UI.Image _image = _t.GetComponent<UnityEngine.UI.Image>();
+				if (_image != null && _image.sprite != null)
+					_out.AppendLine("  image  " + _t.name + ": " + _image.sprite.name);
 				DRAVATRO.UI.EventButton _button = _t.GetComponent<DRAVATRO.UI.EventButton>();
 				if (_button != null)
-					_out.AppendLine("  button " + Path(_t) + (_button.disabled ? " (disabled)" : ""));
+					_out.AppendLine("  button " + Path(_t, true) + (_button.disabled ? " (disabled)" : ""));
 			}
 		}
+		// What else takes a tap or a drag: a pointer handler or a 2D collider, with its screen point.
+		foreach (GameObject _root in Host.Roots)
+			foreach (Transform _t in _root.GetComponentsInChildren<Transform>(false))
+				if (_t.GetComponent<DRAVATRO.UI.EventButton>() == null && (_t.GetComponent<UnityEngine.EventSystems.IEventSystemHandler>() != null || _t.GetComponent<Collider2D>() != null))
+				{
+					Vector2 _point = ScreenPoint(_t.gameObject);
+					_out.AppendLine("touch  " + Path(_t, true) + " at " + (int)_point.x + "," + (int)_point.y);
+				}
 		return _out.ToString();
 	}
 
@@ -121,11 +161,24 @@ public static class Launcher
 			case "drag":
 				string[] _paths = _arg.Split(' ');
 				GameObject _from = Find(_paths[0]);
-				GameObject _to = _paths.Length > 1 ? Find(_paths[1]) : null;
-				if (_from == null || _to == null)
+				string[] _xy = _paths.Length > 1 ? _paths[1].Split(',') : new string[0];
+				GameObject _to = _xy.Length == 1 ? Find(_paths[1]) : null;
+				if (_from == null || (_to == null && _xy.Length != 2))
 					i_Out.WriteLine("nothing at " + _arg);
 				else
-					Host.Drag(_from, ScreenPoint(_from), ScreenPoint(_to), 5);
+				{
+					System.Globalization.CultureInfo _c = System.Globalization.CultureInfo.InvariantCulture;
+					Vector2 _point = _to != null ? ScreenPoint(_to) : new Vector2(float.Parse(_xy[0], _c), float.Parse(_xy[1], _c));
+					Host.Drag(_from, ScreenPoint(_from), _point, 5);
+				}
+				Host.Step(FRAME);
+				break;
+			case "native":
+				string[] _native = _arg.Split(new[] { ' ' }, 3);
+				if (_native.Length < 2)
+					i_Out.WriteLine("native <object> <method> <message>");
+				else
+					Host.SendNative(_native[0], _native[1], _native.Length > 2 ? _native[2] : "");
 				Host.Step(FRAME);
 				break;
 			case "tap":
@@ -137,7 +190,7 @@ public static class Launcher
 				Host.Step(FRAME);
 				break;
 			default:
-				i_Out.WriteLine("commands: tap <object path>, drag <object path> <target object path>, key escape, wait <seconds>, show, quit");
+				i_Out.WriteLine("commands: tap <object path>, drag <object path> <target object path or X,Y>, key escape, wait <seconds>, native <object> <method> <message>, show, quit");
 				break;
 		}
 		return true;

@@ -45,6 +45,7 @@ namespace Firebase.Analytics
             e.Name = name;
             e.Parameters[parameterName] = parameterValue;
             lock (Events) Events.Add(e);
+            UnityEngine.Host.Output?.Invoke("analytics " + name + " " + parameterName + "=" + parameterValue);
         }
     }
 }

@@ -33,6 +33,10 @@ public class DailyRewardTests : GameTest
 		}
 		Assert.NotNull(Launcher.Find("Monster(Clone)"));
 		Assert.True(_snackDoors > 0);
+		// Input is off once the monster shows: the doors left open no more.
+		for (int i = 0; i < 9; ++i)
+			Tap("DailyRewardsManager/Door" + i);
+		Assert.Equal(_snackDoors, CountSnacks());
 		Assert.True(Until(() => IsOpen(WindowID.ID.MysteryVanWindow), 10f), Launcher.Show());
 		Assert.Equal(_before + _snackDoors, ProgressionManager.Instance.SelbevelSnacks);
 		Assert.Equal(DateTime.Now.Date, ProgressionManager.Instance.LastLogin.Date);

@@ -134,6 +134,8 @@ public abstract class GameTest : IDisposable
 	// none is left, then waits for the result.
 	protected static void FindEveryListedObject()
 	{
+		// The level takes taps once its tray is shown.
+		Assert.True(Until(() => UnityEngine.EventSystems.EventSystem.current != null, 3f));
 		HiddenObjectManager _level = Object.FindObjectsOfType<HiddenObjectManager>().FirstOrDefault();
 		Func<HiddenObject> _listed = () => Object.FindObjectsOfType<HiddenObject>().FirstOrDefault(o => o.TrayItem != null && o.TrayItem.m_IsInTray && !o.IsFound);
 		for (HiddenObject _object = _listed(); _object != null; _object = _listed())

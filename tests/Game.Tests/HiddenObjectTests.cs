@@ -23,7 +23,7 @@ public class HiddenObjectTests : GameTest
 		Tap("M01CampScareLocationSelector/Map/Content/Node0/LevelNode(Clone)");
 		Assert.True(Until(() => IsOpen(WindowID.ID.PreLocationPopup), 5f), Launcher.Show());
 		Tap("PreLocationPopup/PlayButton");
-		Assert.True(Until(() => Game != null && Game.GameStarted && Game.Timer.IsRunning, 15f), Launcher.Show());
+		Assert.True(Until(() => Game != null && Game.GameStarted && Game.Timer.IsRunning && UnityEngine.EventSystems.EventSystem.current != null, 15f), Launcher.Show());
 	}
 
 	// The names on the tray's cards, as the player reads them.

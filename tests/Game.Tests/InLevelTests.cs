@@ -28,7 +28,7 @@ public class InLevelTests : GameTest
 		Tap("M01CampScareLocationSelector/Map/Content/Node0/LevelNode(Clone)");
 		Assert.True(Until(() => IsOpen(i_Popup), 5f), Launcher.Show());
 		Tap(i_Popup + "/PlayButton");
-		Assert.True(Until(() => Game != null && Game.GameStarted && Game.Timer.IsRunning, 15f), Launcher.Show());
+		Assert.True(Until(() => Game != null && Game.GameStarted && Game.Timer.IsRunning && UnityEngine.EventSystems.EventSystem.current != null, 15f), Launcher.Show());
 	}
 
 	#region Jobs
@@ -100,7 +100,8 @@ public class InLevelTests : GameTest
 		Assert.Equal("HiddenObjects", SceneManager.GetActiveScene().name);
 		Assert.Equal(Game.Timer.TotalNumberOfSeconds, Game.Timer.TimeRemaining, 0);
 
-		// Losing focus pauses too; Quit asks first.
+		// Losing focus pauses too (once the level takes taps); Quit asks first.
+		Assert.True(Until(() => UnityEngine.EventSystems.EventSystem.current != null, 3f));
 		int _snacks = ProgressionManager.Instance.SelbevelSnacks;
 		Host.Focus(false);
 		Assert.True(Until(() => IsOpen(WindowID.ID.PausePopup), 2f), Launcher.Show());

@@ -26,7 +26,11 @@ namespace UnityEngine
 
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 
-        public static void OpenURL(string url) { Host.OpenedUrls.Add(url); }
+        public static void OpenURL(string url)
+        {
+            Host.OpenedUrls.Add(url);
+            Host.Output?.Invoke("url " + url);
+        }
     }
 
     // Kept in <DataPath>/playerprefs.json as {"strings":{..},"ints":{..},"floats":{..}}, written on every change.

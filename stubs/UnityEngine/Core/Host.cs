@@ -38,6 +38,10 @@ namespace UnityEngine
         // The calls made to the native side (AndroidJavaClass/AndroidJavaObject.CallStatic), oldest first.
         public static readonly List<(string ClassName, string Method, object[] Args)> NativeCalls = new List<(string, string, object[])>();
 
+        // Told each of the device's outputs as it happens, a line each (an opened address, a native
+        // plug-in call, an analytics event); a setting, kept by Reset.
+        public static Action<string> Output { get; set; }
+
         // All root objects: the scene's and the DontDestroyOnLoad ones.
         public static IEnumerable<GameObject> Roots { get { return World.s_Roots.ToArray(); } }
 
@@ -55,7 +59,7 @@ namespace UnityEngine
 
         // Clears the world: every object (DontDestroyOnLoad ones too), the scene, time, input, pending
         // coroutines/invokes/loads, the PlayerPrefs cache, the loaded templates, OpenedUrls and NativeCalls.
-        // DataPath, AssetsPath and SceneLoading are settings and are kept.
+        // DataPath, AssetsPath, SceneLoading and Output are settings and are kept.
         public static void Reset()
         {
             Scheduler.Reset();
@@ -180,9 +184,28 @@ namespace UnityEngine
             return e;
         }
 
+        // As Unity's input module: nothing is reached while the scene's EventSystem is disabled, and a
+        // world object (a 2D collider under no canvas) only through an enabled camera's Physics2DRaycaster
+        // where the cameras have one.
+        private static bool Reaches(GameObject go)
+        {
+            foreach (EventSystem es in Object.FindObjectsOfType<EventSystem>())
+                if (!es.enabled) return false;
+            if (go.GetComponent<Collider2D>() == null || go.GetComponentInParent<Canvas>() != null) return true;
+            bool raycasters = false;
+            foreach (Camera c in Camera.allCameras)
+            {
+                Physics2DRaycaster r = c.GetComponent<Physics2DRaycaster>();
+                if (r == null) continue;
+                if (r.enabled) return true;
+                raycasters = true;
+            }
+            return !raycasters;
+        }
+
         private static bool Deliver<T>(GameObject go, PointerEventData e, Action<T, PointerEventData> call) where T : class, IEventSystemHandler
         {
-            if (Object.IsNull(go)) return false;
+            if (Object.IsNull(go) || !Reaches(go)) return false;
             for (Transform t = go.m_Transform; t != null; t = t.m_Parent)
             {
                 List<T> handlers = new List<T>();

@@ -10,10 +10,14 @@ namespace UnityEngine
         public AndroidJavaObject(string className, params object[] args) { m_ClassName = className; }
 
         // Nothing runs here: the call is recorded for the host; results are the type's default.
-        public void CallStatic(string methodName, params object[] args) { Host.NativeCalls.Add((m_ClassName, methodName, args)); }
-        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
+        public void CallStatic(string methodName, params object[] args)
         {
             Host.NativeCalls.Add((m_ClassName, methodName, args));
+            Host.Output?.Invoke("native " + methodName + " " + string.Join(" | ", args));
+        }
+        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
+        {
+            CallStatic(methodName, args);
             return default(ReturnType);
         }
 
