@@ -137,6 +137,17 @@ public class CutsceneTests : GameTest
 		Assert.True(Until(() => SceneManager.GetActiveScene().name == "Navigation" && IsOpen(WindowID.ID.MysterySelectorWindow), 10f), Launcher.Show());
 	}
 
+	[Fact]
+	public void TheLastCampScareCutsceneGoesOnOnceTheWoodsmanIsUnmaskedByASwipeUp()
+	{
+		Play(M01, -1);
+		Assert.True(Says("FRED", "Gang, we've got every clue. The trap worked!", 10f), Launcher.Show());
+		Next();
+		Assert.True(Says(null, "Swipe up to unmask the Woodsman!"), Launcher.Show());
+		Host.Drag(Launcher.Find(WINDOW + "Input"), new Vector2(960, 540), new Vector2(960, 840), 5);
+		Assert.True(Says("WOODSMAN", "Okay, okay! I'm the camp's caretaker. I wanted the campers gone!"), Launcher.Show());
+	}
+
 	#endregion
 
 	#region Rules
