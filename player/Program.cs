@@ -55,13 +55,13 @@ public static class Launcher
 		return null;
 	}
 
-	// Where an object stands on the screen: under a screen-space canvas as the canvas fills the
-	// screen, else through its canvas's camera or the main camera.
+	// Where an object stands on the screen: a rect under a screen-space canvas as the canvas fills
+	// the screen, else through its canvas's camera or the main camera.
 	public static Vector2 ScreenPoint(GameObject i_Object)
 	{
 		Canvas[] _canvases = i_Object.GetComponentsInParent<Canvas>(true);
 		Canvas _canvas = _canvases.Length > 0 ? _canvases[_canvases.Length - 1] : null;
-		if (_canvas != null && _canvas.renderMode != RenderMode.WorldSpace)
+		if (_canvas != null && _canvas.renderMode != RenderMode.WorldSpace && i_Object.transform is RectTransform)
 		{
 			RectTransform _root = _canvas.GetComponent<RectTransform>();
 			Vector3 _local = _root.InverseTransformPoint(i_Object.transform.position);

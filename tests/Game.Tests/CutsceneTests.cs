@@ -144,6 +144,8 @@ public class CutsceneTests : GameTest
 		Assert.True(Says("FRED", "Gang, we've got every clue. The trap worked!", 10f), Launcher.Show());
 		Next();
 		Assert.True(Says(null, "Swipe up to unmask the Woodsman!"), Launcher.Show());
+		// The finger shows where to swipe.
+		Assert.True(Until(() => Launcher.Find(WINDOW + "Elements/SwipeFinger(Clone)") != null, 2f), Launcher.Show());
 		Host.Drag(Launcher.Find(WINDOW + "Input"), new Vector2(960, 540), new Vector2(960, 840), 5);
 		Assert.True(Says("WOODSMAN", "Okay, okay! I'm the camp's caretaker. I wanted the campers gone!"), Launcher.Show());
 	}
