@@ -93,13 +93,15 @@ public static class Launcher
 		return i_T.parent == null ? _name : Path(i_T.parent, i_Indexed) + "/" + _name;
 	}
 
-	// The open windows with their texts and buttons, as a person would read the screen.
+	// The open windows with their texts, set sprites and buttons, then what else takes a tap or a
+	// drag, as a person would read the screen.
 	public static string Show()
 	{
 		System.Text.StringBuilder _out = new System.Text.StringBuilder();
 		_out.AppendLine("scene " + SceneManager.GetActiveScene().name);
 		if (!WindowManager.Exists())
 			return _out.ToString();
+		HashSet<Transform> _listed = new HashSet<Transform>();
 		WindowID.ID[] _ids = WindowManager.Instance.GetAllWindowIDs();
 		BaseWindow[] _windows = WindowManager.Instance.GetAllWindows();
 		for (int i = 0; i < _windows.Length; ++i)
@@ -118,14 +120,14 @@ public static class Launcher
 				if (_image != null && _image.sprite != null)
 					_out.AppendLine("  image  " + _t.name + ": " + _image.sprite.name);
 				DRAVATRO.UI.EventButton _button = _t.GetComponent<DRAVATRO.UI.EventButton>();
-				if (_button != null)
+				if (_button != null && _listed.Add(_t))
 					_out.AppendLine("  button " + Path(_t, true) + (_button.disabled ? " (disabled)" : ""));
 			}
 		}
 		// What else takes a tap or a drag: a pointer handler or a 2D collider, with its screen point.
 		foreach (GameObject _root in Host.Roots)
 			foreach (Transform _t in _root.GetComponentsInChildren<Transform>(false))
-				if (_t.GetComponent<DRAVATRO.UI.EventButton>() == null && (_t.GetComponent<UnityEngine.EventSystems.IEventSystemHandler>() != null || _t.GetComponent<Collider2D>() != null))
+				if (!_listed.Contains(_t) && (_t.GetComponent<UnityEngine.EventSystems.IEventSystemHandler>() != null || _t.GetComponent<Collider2D>() != null))
 				{
 					Vector2 _point = ScreenPoint(_t.gameObject);
 					_out.AppendLine("touch  " + Path(_t, true) + " at " + (int)_point.x + "," + (int)_point.y);
