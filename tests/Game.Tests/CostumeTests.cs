@@ -58,35 +58,50 @@ public class CostumeTests : GameTest
 		Assert.True(ToHub(), Launcher.Show());
 	}
 
+	// A new player sent to the costumes by the level map's tutorial, with the 37 snacks of the first
+	// level and its snack box: the window's tutorial leads to buying the 10-snack duck and wearing it.
 	[Fact]
-	public void BuyingACostumeTakesItsPriceAndKeepsItOrShowsItIsTooDear()
+	public void TheCostumeTutorialBuysTheDuckAndATooDearPriceCanBeTappedAgain()
 	{
-		OpenCostumes(35);
-		Tap(Panel("InflatableDuck").CostPanelObject);
-		Assert.True(Until(() => IsOpen(WindowID.ID.BuyCostumePopup), 2f));
-		Assert.Equal("10", Text("BuyCostumePopup/Cost"));
-		Assert.Equal("35", Text("BuyCostumePopup/SnackPanel/Snacks"));
-		Tap("BuyCostumePopup/BuyButton");
-		Assert.True(Until(() => WindowManager.Instance.GetWindow(WindowID.ID.BuyCostumePopup) == null, 2f));
-		Assert.Equal(25, ProgressionManager.Instance.SelbevelSnacks);
-		Assert.Equal("25", Text("CostumeWindow/SnackPanel/Snacks"));
-		Assert.False(Panel("InflatableDuck").CostPanelObject.activeSelf);
-		Assert.True(Panel("InflatableDuck").StatPanel.activeSelf);
-
-		// 25 snacks do not buy the 30-snack hat: its price shows red and Buy changes nothing.
-		Tap(Panel("CowboyHat").CostPanelObject);
-		Assert.True(Until(() => IsOpen(WindowID.ID.BuyCostumePopup), 2f));
-		Assert.Equal(Color.red, Launcher.Find("BuyCostumePopup/Cost").GetComponent<TMPro.TMP_Text>().color);
-		Tap("BuyCostumePopup/BuyButton");
-		Assert.True(IsOpen(WindowID.ID.BuyCostumePopup));
-		Tap("BuyCostumePopup/CancelButton");
-		Assert.True(Until(() => WindowManager.Instance.GetWindow(WindowID.ID.BuyCostumePopup) == null, 2f));
-		Assert.Equal(25, ProgressionManager.Instance.SelbevelSnacks);
-		Assert.True(Panel("CowboyHat").CostPanelObject.activeSelf);
-
+		Start();
+		Assert.True(ToHub(), Launcher.Show());
+		TutorialSystem.TutorialManager.Instance.ForceCompleteTutorial(TutorialSystem.TutorialType.ToCostume);
+		ProgressionManager.Instance.SelbevelSnacks = 37;
 		Restart();
-		Assert.Equal(25, ProgressionManager.Instance.SelbevelSnacks);
+		OpenWindow();
+		Assert.True(Until(() => Launcher.Find("TutorialWindow/NextButton") != null, 2f), Launcher.Show());
+		Tap("TutorialWindow/NextButton");
+		Tap(Panel("InflatableDuck").CostPanelObject);
+		Assert.True(Until(() => IsOpen(WindowID.ID.BuyCostumePopup), 2f), Launcher.Show());
+		Assert.Equal("10", Text("BuyCostumePopup/Cost"));
+		Assert.Equal("37", Text("BuyCostumePopup/SnackPanel/Snacks"));
+		Tap("BuyCostumePopup/BuyButton");
+		Assert.True(Until(() => WindowManager.Instance.GetWindow(WindowID.ID.BuyCostumePopup) == null, 2f));
+		Assert.Equal("27", Text("CostumeWindow/SnackPanel/Snacks"));
+		Assert.False(Panel("InflatableDuck").CostPanelObject.activeSelf);
+		Assert.True(Until(() => Launcher.Find("TutorialWindow/NextButton") != null, 3f), Launcher.Show());
+		Tap("TutorialWindow/NextButton");
+		DragOnto("InflatableDuck", "Shaggy");
+		Assert.True(Worn("Shaggy", "InflatableDuck").activeSelf);
+		Assert.True(TutorialSystem.TutorialManager.Instance.IsTutorialCompleted(TutorialSystem.TutorialType.EquipCostume));
+
+		// Back in the app: the duck is kept; the 30-snack hat shows its price red and Buy changes
+		// nothing; cancelled, its price opens the popup again.
+		Restart();
+		Assert.Equal(27, ProgressionManager.Instance.SelbevelSnacks);
 		Assert.True(CostumeManager.Instance.GetCostume("InflatableDuck").Bought);
+		OpenWindow();
+		for (int i = 0; i < 2; ++i)
+		{
+			Tap(Panel("CowboyHat").CostPanelObject);
+			Assert.True(Until(() => IsOpen(WindowID.ID.BuyCostumePopup), 2f), Launcher.Show());
+			Assert.Equal(Color.red, Launcher.Find("BuyCostumePopup/Cost").GetComponent<TMPro.TMP_Text>().color);
+			Tap("BuyCostumePopup/BuyButton");
+			Assert.True(IsOpen(WindowID.ID.BuyCostumePopup));
+			Tap("BuyCostumePopup/CancelButton");
+			Assert.True(Until(() => WindowManager.Instance.GetWindow(WindowID.ID.BuyCostumePopup) == null, 2f));
+		}
+		Assert.Equal(27, ProgressionManager.Instance.SelbevelSnacks);
 		Assert.False(CostumeManager.Instance.GetCostume("CowboyHat").Bought);
 	}
 
