@@ -116,4 +116,13 @@ public class FlashlightTests : GameTest
 		FindAll();
 		AssertStars(1, 0, 1);
 	}
+
+	// The level gives its hints as the other hint levels do; the button shows how many are left.
+	[Fact]
+	public void TheHintButtonShowsTheLevelsThreeHints()
+	{
+		PlayTheLevel();
+		Assert.Equal(3, HintManager.Instance.RemainingHints);
+		Assert.Equal("3", Launcher.Find("FlashlightSearchHUDWindow/HintButton/HintAmount/Count").GetComponent<TMPro.TMP_Text>().text);
+	}
 }
