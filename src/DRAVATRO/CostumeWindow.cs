@@ -521,8 +521,9 @@ namespace DRAVATRO
 						}
 
 						// The golden tutorial chains straight after the basic one only if the
-						// player could afford it when the window opened.
-						if (m_CanStartGoldenTuto)
+						// player could afford it when the window opened and still can after the
+						// basic one's purchase; its buy step can't be completed otherwise.
+						if (m_CanStartGoldenTuto && Singleton<CostumeManager>.Instance.CanBuyCostume(m_Costumes[1]))
 						{
 							Singleton<TutorialManager>.Instance.TryStartTutorial(this, TutorialType.EquipGoldenCostume);
 						}

@@ -84,6 +84,10 @@ public class CostumeTests : GameTest
 		DragOnto("InflatableDuck", "Shaggy");
 		Assert.True(Worn("Shaggy", "InflatableDuck").activeSelf);
 		Assert.True(TutorialSystem.TutorialManager.Instance.IsTutorialCompleted(TutorialSystem.TutorialType.EquipCostume));
+		// The 30-snack golden costume's tutorial does not follow with 27 snacks: Back leaves the window.
+		Until(() => false, 1f);
+		Tap("CostumeWindow/BackButton");
+		Assert.True(Until(() => WindowManager.Instance.GetWindow(WindowID.ID.CostumeWindow) == null, 5f), Launcher.Show());
 
 		// Back in the app: the duck is kept; the 30-snack hat shows its price red and Buy changes
 		// nothing; cancelled, its price opens the popup again.
