@@ -44,12 +44,10 @@ public abstract class GameTest : IDisposable
 		_info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Assets", "ServerData"));
 		_info.ArgumentList.Add(Path.Combine(Data, "server"));
 		m_Server = Process.Start(_info);
-		for (int i = 0; i < 100; ++i)
-		{
-			try { using (TcpClient _c = new TcpClient("127.0.0.1", Port)) return; }
-			catch (SocketException) { System.Threading.Thread.Sleep(100); }
-		}
-		throw new Exception("the server did not start");
+		// Its first line says it listens. (A connection made while HttpListener.Start runs can
+		// crash the listener, so the port is not probed.)
+		if (m_Server.StandardOutput.ReadLine() == null)
+			throw new Exception("the server did not start: " + m_Server.StandardError.ReadToEnd());
 	}
 
 	protected void StopServer()
