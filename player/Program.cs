@@ -57,7 +57,7 @@ public static class Launcher
 
 	// Where an object stands on the screen: a rect under a screen-space canvas as the canvas fills
 	// the screen, else through its canvas's camera or the main camera.
-	public static Vector2 ScreenPoint(GameObject i_Object)
+	static Vector2 ScreenPoint(GameObject i_Object)
 	{
 		Canvas[] _canvases = i_Object.GetComponentsInParent<Canvas>(true);
 		Canvas _canvas = _canvases.Length > 0 ? _canvases[_canvases.Length - 1] : null;
