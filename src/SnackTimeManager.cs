@@ -575,7 +575,9 @@ public class SnackTimeManager : Minigame, ITutoriable
                 snackItem.m_Convert = true;
                 snackItem.m_AnimationTrigger = "SwipeSnack";
 
-                m_TutorialSnack.OnSnackRemoved += OnSwipe_Item;
+                // Called before the snack is shelved: the tutorial gives the snack back to its tray
+                // first, so shelving empties that tray as for any swiped snack.
+                m_TutorialSnack.OnSnackRemoved = OnSwipe_Item + m_TutorialSnack.OnSnackRemoved;
             }
         }
 

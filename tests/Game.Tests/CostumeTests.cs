@@ -282,13 +282,17 @@ public class CostumeTests : GameTest
 	{
 		Start();
 		Assert.True(ToHub());
-		CostumeButton _button = Launcher.Find("MysteryVanWindow/CostumesButton").GetComponent<CostumeButton>();
-		System.Func<bool> _locked = () => { _button.UpdateButton(); return _button.GetComponent<DRAVATRO.UI.EventButton>().disabled; };
-		GameObject _reflect = Host.Find("Windows/MysteryVanWindow/CostumesButton/ReflectFX");
-		Assert.True(_locked());
-		Assert.False(_reflect.activeSelf);
 		Tap("MysteryVanWindow/CostumesButton");
 		Assert.False(Until(() => IsOpen(WindowID.ID.CostumeWindow), 2f));
+		// The level map's button is locked as the hub's is.
+		DownloadFromTheList("Camp Scare", WindowID.ID.M01CampScareLocationSelector);
+		Tap("M01CampScareLocationSelector/CostumeButton");
+		Assert.False(Until(() => IsOpen(WindowID.ID.CostumeWindow), 2f));
+		CostumeButton _button = Launcher.Find("M01CampScareLocationSelector/CostumeButton").GetComponent<CostumeButton>();
+		System.Func<bool> _locked = () => { _button.UpdateButton(); return _button.GetComponent<DRAVATRO.UI.EventButton>().disabled; };
+		GameObject _reflect = Host.Find("Windows/M01CampScareLocationSelector/CostumeButton/ReflectFX");
+		Assert.True(_locked());
+		Assert.False(_reflect.activeSelf);
 
 		CostumeManager.Instance.GetCostume("InflatableDuck").Unlock();
 		Assert.False(_locked());

@@ -126,8 +126,11 @@ public class SnackTimeTests : GameTest
 		// The first bad snack to reach the tutorial trigger stops the belts until it is swiped away.
 		Assert.True(Until(() => IsOpen(WindowID.ID.TutorialWindow), 10f));
 		Assert.Equal("Swipe the bad snacks away!", Text("TutorialWindow/TextPanel/Text"));
+		Snack _swiped = Launcher.Find("TutorialWindow/Interactive").GetComponentInChildren<Snack>();
 		SwipeBadSnacks();
 		Assert.True(Until(() => WindowManager.Instance.GetWindow(WindowID.ID.TutorialWindow) == null, 3f));
+		// The swiped snack left its tray as any swiped snack does: no belt brings it to be eaten.
+		Assert.DoesNotContain(Object.FindObjectsOfType<TrayItemContainer>(), c => c.Item == _swiped);
 		// Then nothing is swiped: the fourth bad snack eaten (the loader allows three) fails the round.
 		Assert.True(Until(() => IsOpen(WindowID.ID.ResultPopup), 30f));
 		Assert.Equal("Level failed", Text("ResultPopup/Title"));
