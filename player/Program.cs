@@ -124,14 +124,24 @@ public static class Launcher
 					_out.AppendLine("  button " + Path(_t, true) + (_button.disabled ? " (disabled)" : ""));
 			}
 		}
-		// What else takes a tap or a drag: a pointer handler or a 2D collider, with its screen point.
+		// What else takes a tap or a drag (a pointer handler or a 2D collider), then what else the
+		// scene draws (a renderer on, outside the windows and not part of one of those): what a person
+		// aims at or follows, with its screen point.
+		HashSet<Transform> _touched = new HashSet<Transform>();
 		foreach (GameObject _root in Host.Roots)
 			foreach (Transform _t in _root.GetComponentsInChildren<Transform>(false))
-				if (!_listed.Contains(_t) && (_t.GetComponent<UnityEngine.EventSystems.IEventSystemHandler>() != null || _t.GetComponent<Collider2D>() != null))
+			{
+				bool _touch = !_listed.Contains(_t) && (_t.GetComponent<UnityEngine.EventSystems.IEventSystemHandler>() != null || _t.GetComponent<Collider2D>() != null);
+				bool _part = _t.parent != null && _touched.Contains(_t.parent);
+				if (_touch || _part)
+					_touched.Add(_t);
+				Renderer _renderer = _t.GetComponent<Renderer>();
+				if (_touch || (!_part && _renderer != null && _renderer.enabled && _t.GetComponentInParent<BaseWindow>() == null))
 				{
 					Vector2 _point = ScreenPoint(_t.gameObject);
-					_out.AppendLine("touch  " + Path(_t, true) + " at " + (int)_point.x + "," + (int)_point.y);
+					_out.AppendLine((_touch ? "touch  " : "seen   ") + Path(_t, true) + " at " + (int)_point.x + "," + (int)_point.y);
 				}
+			}
 		return _out.ToString();
 	}
 
