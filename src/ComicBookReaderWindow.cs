@@ -24,6 +24,7 @@ public class ComicBookReaderWindow : DRAVATRO.BaseWindow
     private Dictionary<string, object> m_Data;
     private int m_CurrentPage;
     private bool m_HasSwiped;
+    private Coroutine m_LoadPageRoutine;
     /// <summary>
     /// The close button shows for 2 seconds after opening or after any finger release, then hides.
     /// </summary>
@@ -107,7 +108,11 @@ public class ComicBookReaderWindow : DRAVATRO.BaseWindow
         // An index out of range loads nothing and leaves the buttons unchanged.
         if (m_CurrentPage >= 0 && m_CurrentPage < Pages.Count)
         {
-            StartCoroutine(LoadPageContent());
+            if (m_LoadPageRoutine != null)
+            {
+                StopCoroutine(m_LoadPageRoutine);
+            }
+            m_LoadPageRoutine = StartCoroutine(LoadPageContent());
             m_PreviousButton.disabled = m_CurrentPage == 0;
             m_NextButton.disabled = m_CurrentPage == (Pages.Count - 1);
         }
