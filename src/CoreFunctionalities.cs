@@ -133,9 +133,10 @@ public class CoreFunctionalities : Singleton<CoreFunctionalities>
     {
         DravatroSerializer<string>.Read(ao_InputStream, ref m_CurrentPushNotificationToken);
 
-        // Older saves may lack the second string, so it is read only if the stream still allows
-        // reading.
-        if (ao_InputStream.BaseStream.CanRead)
+        // Older saves may lack the second string, so it is read only if the stream still has data
+        // left.
+        if (!ao_InputStream.BaseStream.CanSeek
+            || ao_InputStream.BaseStream.Position < ao_InputStream.BaseStream.Length)
         {
             DravatroSerializer<string>.Read(ao_InputStream, ref m_ConfirmingPushNotificationToken);
         }
