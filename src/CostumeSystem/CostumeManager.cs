@@ -508,7 +508,7 @@ namespace CostumeSystem
 
         private void ReplaceRubberDuckBuoy()
         {
-            if (m_Equipments.ContainsKey("SelbevelDoo"))
+            if (m_Equipments.ContainsKey("SelbevelDoo") && m_RegisteredCharacters.ContainsKey("SelbevelDoo"))
             {
                 string costumeName = m_Equipments["SelbevelDoo"].m_Costumes[(int)CostumeType.Body];
 
