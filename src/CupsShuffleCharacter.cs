@@ -36,6 +36,7 @@ public class CupsShuffleCharacter : MonoBehaviour {
 
 	private CupsShuffleDoor		m_CurrentDoor   = null;
 	private bool				m_HasRan		= false;
+	private GameObject			m_RunningVFX	= null;
 
 
 	public System.Action<CupsShuffleCharacter> OnRunEnd			= null;
@@ -251,12 +252,16 @@ public class CupsShuffleCharacter : MonoBehaviour {
 	}
 	//------------------------------------------------------------------------//
 	private void InitRunningVFX() {
+		if (m_RunningVFX != null) {
+			return;
+		}
 		// The effect is attached under the rootNODE child so it follows the animated body, and
 		// placed on the Cutscene layer to render with the character.
 		Transform t			= GenericFunctions.FindNode(this.transform, "rootNODE");
 		GameObject obj		= AssetbundleManager.Instance.GetAssetBundle("generic").LoadAsset<GameObject>(RUNNING_VFX_PATH);
 
 		obj = GameObject.Instantiate(obj);
+		m_RunningVFX = obj;
 		obj.transform.SetParent(t);
 		obj.transform.localPosition = Vector3.zero;
 
