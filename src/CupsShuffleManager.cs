@@ -840,7 +840,7 @@ public class CupsShuffleManager : Minigame, ITutoriable
         }
 
         // Only follows when the pursuer starts on the side opposite to the runner's target door.
-        if (pursuiver != null && pursuiver.CurrentDoor.Side != runner.CurrentDoor.Side)
+        if (pursuiver != null && !pursuiver.Running && pursuiver.CurrentDoor.Side != runner.CurrentDoor.Side)
         {
             if (m_MoveType == MoveType.HorizontalsOnly)
             {
