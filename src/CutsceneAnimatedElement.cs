@@ -72,6 +72,7 @@ public class CutsceneAnimatedElement : MonoBehaviour
         else if (OnAnimationEnded != null)
         {
             OnAnimationEnded();
+            OnAnimationEnded = null;
         }
     }
 
