@@ -183,8 +183,9 @@ namespace CutsceneSystem
 
                     if (OnFadeEnded != null)
                     {
-                        OnFadeEnded();
+                        FadeEnded fadeEnded = OnFadeEnded;
                         OnFadeEnded = null;
+                        fadeEnded();
                     }
 
                     // Materials always return to white afterwards, so a finished fade to black
