@@ -124,7 +124,7 @@ namespace CutsceneSystem
         /// </summary>
         private void SetupLocalVideo(string i_Name)
         {
-            m_VideoPlayer.source = VideoSource.VideoClip;
+            m_VideoPlayer.source = VideoSource.Url;
             m_VideoPlayer.targetMaterialRenderer = m_LocalVideoRenderer;
 
             m_VideoPlayer.url = VideoManager.Instance.GetVideoUrl(i_Name);
@@ -228,6 +228,10 @@ namespace CutsceneSystem
 
         private void OnVideo_Error(VideoPlayer i_Source, string i_Message)
         {
+            m_VideoPlayer.prepareCompleted -= OnLocalVideoReady;
+            m_VideoPlayer.prepareCompleted -= OnRemoteVideoReady;
+            OnVideoEnded(null);
+            OnVideo_Hidden();
         }
 
         #region UI Actions

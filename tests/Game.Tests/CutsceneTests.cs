@@ -95,6 +95,24 @@ public class CutsceneTests : GameTest
 		Assert.True(MysteryManager.Instance.OrderedMysteries[0].Locations[8].m_Completed);
 	}
 
+	// The video can't be had (the server went down): the cutscene goes on past it.
+	[Fact]
+	public void AVideoThatCannotLoadIsPassedOver()
+	{
+		Play(M01, 8);
+		Assert.True(Says("FRED", "Gang, the tracks lead straight to the old boathouse."), Launcher.Show());
+		Assert.True(Until(() => Emojis().SequenceEqual(new[] { "Idea" }), 5f), Launcher.Show());
+		Next();
+		Assert.True(Says("VELMA", "Wait, Fred! Daphne is texting us from the lake."));
+		Next();
+		Assert.True(Until(() => Elements<CutsceneSMS>().Length == 2 && Emojis().Length == 3, 3f), Launcher.Show());
+		StopServer();
+		Next();
+		Assert.True(Says("VELMA", "Jinkies! That's the clue we needed."), Launcher.Show());
+		Next();
+		Assert.True(Until(() => SceneManager.GetActiveScene().name == "Navigation" && IsOpen(WindowID.ID.M01CampScareLocationSelector), 10f), Launcher.Show());
+	}
+
 	[Fact]
 	public void ASkippableCutsceneEndsAtOnceOnSkip()
 	{
