@@ -27,7 +27,7 @@ namespace CutsceneSystem
         public override void OnEnd()
         {
             CutsceneWindow view = m_Cutscene.View;
-            view.OnResume -= OnEnd;
+            view.OnVideoHidden -= OnEnd;
             base.OnEnd();
         }
     }
