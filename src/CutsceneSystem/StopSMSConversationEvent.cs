@@ -13,8 +13,14 @@ namespace CutsceneSystem
             base.OnStart();
 
             // Subscribe before hiding, so the event ends even if hiding completes during the call.
-            m_Cutscene.View.OnSMSConversationHidden += OnEnd;
+            m_Cutscene.View.OnSMSConversationHidden += OnConversationHidden;
             m_Cutscene.View.HideSMSCellphone();
+        }
+
+        private void OnConversationHidden()
+        {
+            m_Cutscene.View.OnSMSConversationHidden -= OnConversationHidden;
+            OnEnd();
         }
     }
 }
