@@ -204,6 +204,7 @@ public class CutsceneWindow : BaseWindow
         m_Video.Hide();
         // Hidden is subscribed after Hide is requested; the window learns of completion through
         // OnVideo_Hidden.
+        m_Video.OnVideoHidden -= OnVideo_Hidden;
         m_Video.OnVideoHidden += OnVideo_Hidden;
     }
 
