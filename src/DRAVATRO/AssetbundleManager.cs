@@ -127,7 +127,7 @@ namespace DRAVATRO
                 AssetBundleCreateRequest bundleLoadRequest = AssetBundle.LoadFromFileAsync(m_LocalPath + m_Platform);
                 yield return bundleLoadRequest;
                 var myLoadedAssetBundle = bundleLoadRequest.assetBundle;
-                m_Manifest = myLoadedAssetBundle.LoadAsset<AssetBundleManifest>("AssetBundleManifest");
+                m_Manifest = myLoadedAssetBundle != null ? myLoadedAssetBundle.LoadAsset<AssetBundleManifest>("AssetBundleManifest") : null;
                 if (m_Manifest == null)
                 {
                     FailurePopup();
@@ -136,7 +136,10 @@ namespace DRAVATRO
                 {
                     m_IsReady = true;
                 }
-                myLoadedAssetBundle.Unload(false);
+                if (myLoadedAssetBundle != null)
+                {
+                    myLoadedAssetBundle.Unload(false);
+                }
             }
             else
             {
@@ -333,7 +336,7 @@ namespace DRAVATRO
                 }
                 ++i;
                 // Bundle not currently loaded so load it from the server
-                if (!m_Bundles.ContainsKey(dependency) || !m_Bundles[dependency].m_IsLoaded)
+                if (!m_Bundles.ContainsKey(dependency))
                 {
                     if (!m_Bundles.ContainsKey(dependency))
                     {
@@ -341,6 +344,10 @@ namespace DRAVATRO
                     }
                     string urlDep = m_ServerPath + dependency;
                     // Background download.
+                    while (m_WebRequest != null)
+                    {
+                        yield return null;
+                    }
                     yield return StartCoroutine(DownloadAssetBundle(urlDep, m_Manifest.GetAssetBundleHash(dependency)));
                     
                     m_Bundles[dependency].m_AssetBundle = DownloadHandlerAssetBundle.GetContent(m_WebRequest);
@@ -356,13 +363,14 @@ namespace DRAVATRO
                     {
                         m_Bundles[dependency].m_AssetBundle = null;
                         m_Bundles[dependency].m_IsLoaded = false;
+                        m_Bundles.Remove(dependency);
                     }
                     m_WebRequest = null;
                 }
                 else
                 {
                     ++m_Bundles[dependency].m_ReferencedCount;
-                    while (!m_Bundles[dependency].m_IsLoaded)
+                    while (m_Bundles.ContainsKey(dependency) && !m_Bundles[dependency].m_IsLoaded)
                     {
                         yield return null;
                     }
@@ -482,6 +490,18 @@ namespace DRAVATRO
                 m_WebRequest = null;
             }
             StopAllCoroutines();
+            var t_Pending = new List<string>();
+            foreach (var t_Pair in m_Bundles)
+            {
+                if (!t_Pair.Value.m_IsLoaded)
+                {
+                    t_Pending.Add(t_Pair.Key);
+                }
+            }
+            foreach (var t_Key in t_Pending)
+            {
+                m_Bundles.Remove(t_Key);
+            }
             m_InitLaunched = false;
             m_IsReady = false;
             Initialize();
