@@ -47,8 +47,8 @@ namespace DRAVATRO.Audio
         }
 
         /// <summary>
-        /// With no layers yet cached this rescans the groups, so it reports true as soon as any
-        /// group holds a layer, even if nothing was started.
+        /// With no layers yet cached this rescans the groups first, then reports whether the
+        /// container was started and is not paused.
         /// </summary>
         public override bool IsPlaying()
         {
@@ -58,7 +58,7 @@ namespace DRAVATRO.Audio
                 // Play resumes it.
                 return (!this.Paused && this.m_IsPlaying);
             }
-            return CheckForAudioSource();
+            return (CheckForAudioSource() && !this.Paused && this.m_IsPlaying);
         }
 
         public override void Mute(bool i_Enable)
@@ -191,7 +191,7 @@ namespace DRAVATRO.Audio
                 {
                     if (this.m_AudioEventGroupList[i].m_BlendAudioEvents[j].m_AudioEvent != null)
                     {
-                        this.m_AudioEventGroupList[i].m_BlendAudioEvents[j].m_AudioEvent.SetVolume(i_Volume);
+                        this.m_AudioEventGroupList[i].m_BlendAudioEvents[j].m_AudioEvent.SetVolume(this.m_Mute ? 0f : i_Volume);
                     }
                 }
             }
