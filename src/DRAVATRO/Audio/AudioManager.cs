@@ -73,8 +73,8 @@ namespace DRAVATRO.Audio
             }          
         }
         /// <summary>
-        /// Removes every id of this bank from the global map, including ids that another bank
-        /// registered first. Those ids stop resolving until that bank registers again.
+        /// Removes every id this bank owns from the global map. Ids that another bank
+        /// registered first stay mapped to that bank.
         /// </summary>
         public void Unregister(string i_BankName)
         {
@@ -83,7 +83,9 @@ namespace DRAVATRO.Audio
             {
                 foreach (var pair in m_AudioHandler[eBankName].m_controller.m_AudioEvents)
                 {
-                    m_UnifyAudioID.Remove(pair.Key);
+                    AudioBankID eOwner;
+                    if (m_UnifyAudioID.TryGetValue(pair.Key, out eOwner) && eOwner == eBankName)
+                        m_UnifyAudioID.Remove(pair.Key);
                 }
 
                 m_AudioHandler.Remove(eBankName);
