@@ -101,7 +101,7 @@ namespace DRAVATRO.Audio
             base.Stop();
             for (int i = 0; i < m_AudioEventList.Count; ++i)
             {
-                if (m_AudioEventList[i].m_AudioEvent.IsPlaying())
+                if (m_AudioEventList[i].m_AudioEvent != null && m_AudioEventList[i].m_AudioEvent.IsPlaying())
                     m_AudioEventList[i].m_AudioEvent.Stop();
             }
             Paused = false;
