@@ -98,9 +98,9 @@ namespace DRAVATRO.Audio
                         // The index wraps modulo the buffer length, so the four passes repeat
                         // forever in the same order.
                         m_CurrentPlayedAudio = m_AudioEventList[m_RandomShuttle[m_RandomShuttleIndex++ % m_RandomShuttle.Length]];
-                        // The handler is added both before and after Play, so it is subscribed
-                        // twice. Each end callback removes only one of the two subscriptions.
-                        m_CurrentPlayedAudio.m_AudioEvent.m_AudioEnded += CallbackAudioEnded;
+                        // Any earlier subscription is removed before Play and the handler is added
+                        // after it, so it is subscribed once. The end callback removes it.
+                        m_CurrentPlayedAudio.m_AudioEvent.m_AudioEnded -= CallbackAudioEnded;
                         m_CurrentPlayedAudio.m_AudioEvent.Play(i_Transform);
                         m_CurrentPlayedAudio.m_AudioEvent.m_AudioEnded += CallbackAudioEnded;
                     }
@@ -166,7 +166,7 @@ namespace DRAVATRO.Audio
                         i = ++i % m_AudioEventList.Count;
 
                     m_CurrentPlayedAudio = m_AudioEventList[i];
-                    m_CurrentPlayedAudio.m_AudioEvent.m_AudioEnded += CallbackAudioEnded;
+                    m_CurrentPlayedAudio.m_AudioEvent.m_AudioEnded -= CallbackAudioEnded;
                     m_CurrentPlayedAudio.m_AudioEvent.Play(i_Transform);
                     m_CurrentPlayedAudio.m_AudioEvent.m_AudioEnded += CallbackAudioEnded;
                     break;
