@@ -53,7 +53,8 @@ namespace DRAVATRO.Audio
                     // during the countdown just resumes the countdown.
                     m_AudioEvent.Play();
                 }
-                enabled = true;
+                else
+                    enabled = true;
                 return;
             }
             
