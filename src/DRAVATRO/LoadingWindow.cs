@@ -244,6 +244,8 @@ namespace DRAVATRO
         {
             m_IsWaitingStep = true;
             yield return StartCoroutine(m_OperationsToExcecute.First.Value());
+            // A failed bundle load emptied the queue: the window waits for the retry that replaces it.
+            if (m_OperationsToExcecute.Count == 0) yield break;
             m_OperationsToExcecute.RemoveFirst();
 
             m_IsWaitingStep = false;
