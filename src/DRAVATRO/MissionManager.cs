@@ -84,9 +84,8 @@ namespace DRAVATRO
 
 		public string GetMissionName(int i_Index)
 		{
-			// Only the upper bound is checked; a negative index, such as an empty slot's -1,
-			// throws.
-			if(i_Index >= m_SaveMissions.Count) return "NULL MISSION :-(";
+			// A negative index, such as an empty slot's -1, also gets the placeholder text.
+			if(i_Index < 0 || i_Index >= m_SaveMissions.Count) return "NULL MISSION :-(";
 			return m_UseLocalisation?LocalizationManager.Instance.GetString(m_SaveMissions[i_Index].m_Name):m_SaveMissions[i_Index].m_Name;
 		}
 
@@ -219,18 +218,18 @@ namespace DRAVATRO
 			m_SaveMissions = null;
 			
 			m_SaveMissions = new List<MissionInfo>();
+			m_TierMissions.Clear();
 			for(int i=0; i<m_InitialMissions.Count; ++i)
 			{
-				// The pool holds one copy and m_SaveMissions a second, so progress on a current
-				// mission never reaches the pool entry.
+				// The pool and m_SaveMissions share the same copy, so the in-use flag reaches
+				// the saved entry.
 				MissionInfo _copyInfo = new MissionInfo(m_InitialMissions[i]);
 				_copyInfo.m_Index = i;
-				m_SaveMissions.Add(new MissionInfo(_copyInfo));
+				m_SaveMissions.Add(_copyInfo);
 				
 				if(!m_TierMissions.ContainsKey((int)_copyInfo.m_Tier))
 					m_TierMissions.Add((int)_copyInfo.m_Tier, new List<MissionInfo>());
-				// Pool entries are added to any tier lists left from earlier, without clearing
-				// them first.
+				// Pool entries are added to tier lists cleared above.
 				m_TierMissions[(int)_copyInfo.m_Tier].Add(_copyInfo);
 			}
 			
@@ -258,13 +257,15 @@ namespace DRAVATRO
 			DravatroSerializer<int[]>.Read(ao_InputStream, ref m_CurrentMissions);
 			DravatroSerializer<int>.Read(ao_InputStream, ref m_CurrentTier);
 			
-			// Missions added after the save was made are appended; they keep their configured
-			// index instead of getting their list position.
+			// Missions added after the save was made are appended and get their list position
+			// as index.
 			if(m_SaveMissions.Count < m_InitialMissions.Count)
 			{
 				for(int i=m_SaveMissions.Count; i<m_InitialMissions.Count; ++i)
 				{
-					m_SaveMissions.Add(new MissionInfo(m_InitialMissions[i]));
+					MissionInfo _newInfo = new MissionInfo(m_InitialMissions[i]);
+					_newInfo.m_Index = i;
+					m_SaveMissions.Add(_newInfo);
 				}
 			}
 			
