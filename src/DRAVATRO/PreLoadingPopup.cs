@@ -26,6 +26,10 @@ namespace DRAVATRO
                 {
                     Singleton<AssetbundleManager>.Instance.GetAssetBundleSize(bundle, OnBundleSizeReceived);
                 }
+                else
+                {
+                    OnBundleSizeReceived(0);
+                }
             }
             if (m_NextBundlesToLoad.Count == 0)
             {
