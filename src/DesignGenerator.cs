@@ -21,6 +21,9 @@ public class DesignGenerator : MonoBehaviour
             m_AssetInstance = GameObject.Instantiate(m_EditorAsset, transform, false) as GameObject;
             // The default "(Clone)" suffix is replaced by the source asset's name.
             m_AssetInstance.name = m_EditorAsset.name;
+            // The edit-mode copy is rebuilt on every load, so it is kept out of the saved scene.
+            if (!Application.isPlaying)
+                m_AssetInstance.hideFlags = HideFlags.DontSave;
         }
     }
 }

@@ -33,6 +33,8 @@ namespace UnityEngine
 
         public int GetInstanceID() { return m_InstanceID; }
 
+        public HideFlags hideFlags { get; set; }
+
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         public override bool Equals(object other)
@@ -130,4 +132,7 @@ namespace UnityEngine
             return World.FindObjects(type).ToArray();
         }
     }
+
+    // Editor save flags; no scene is saved here.
+    public enum HideFlags { None, DontSave }
 }
