@@ -220,7 +220,7 @@ public class FlashlightSearchHUDWindow : HiddenObjectHUDWindow
     public override bool IsObjectVisible(GameObject i_Object)
     {
         Vector2 _start = m_Light.transform.position;
-        Vector2 _end = i_Object.transform.localPosition;
+        Vector2 _end = i_Object.transform.position;
 
         float _dist = Vector2.Distance(_start, _end);
 
