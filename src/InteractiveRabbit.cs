@@ -8,10 +8,11 @@ public class InteractiveRabbit : MonoBehaviour
 {
 	void Start () 
     {
-        // Looks up the anchor by name in the scene; if none exists, SetParent throws. The world
-        // position is kept when the parent changes.
+        // Looks up the anchor by name in the scene; if none exists, SetParent throws. The object
+        // is moved to the empty's position when the parent changes.
         GameObject rabbitObject = GameObject.Find("RabbitTransform");
         transform.SetParent(rabbitObject.transform);
+        transform.localPosition = Vector3.zero;
 	}
 
 }
