@@ -17,6 +17,7 @@ public class MediaData : MonoBehaviour
 {
     private RawImage m_MediaImage = null;
     private Texture2D m_NoThumbnailTex = null;
+    private Texture2D m_LoadedTex = null;
     private TextMeshProUGUI m_TitleText = null;
     private FingerInput m_Input = null;
     /// <summary>
@@ -93,7 +94,7 @@ public class MediaData : MonoBehaviour
                 m_MediaType = eMediaType.VIDEO;
                 // A video with no videoId is cleared back to NONE. That frees the tile for the
                 // scroller to fill again, while OnMediaUpdated below still fires.
-                if (i_RawMediaData["videoId"] != null)
+                if (i_RawMediaData.ContainsKey("videoId") && i_RawMediaData["videoId"] != null)
                     m_ContentLink = i_RawMediaData["videoId"].ToString();
                 else
                     Clear();
@@ -162,16 +163,20 @@ public class MediaData : MonoBehaviour
         if (string.IsNullOrEmpty(m_ThumbnailLink))
             yield break;
 
-        WWW www = new WWW(NewMediaExplorer.m_SelbevelURLPrefix + m_ThumbnailLink);
+        string link = m_ThumbnailLink;
+        WWW www = new WWW(NewMediaExplorer.m_SelbevelURLPrefix + link);
 
         yield return www;
 
-        if (string.IsNullOrEmpty(www.error))
+        if (string.IsNullOrEmpty(www.error) && link == m_ThumbnailLink)
         {
             Texture2D newTex = new Texture2D(256, 192); //Note: Can't use www.texture. Causes leak.
             // LoadImageIntoTexture resizes the texture to the downloaded image, so 256x192 is only
             // the starting size.
             www.LoadImageIntoTexture(newTex);
+            if (m_LoadedTex != null)
+                Destroy(m_LoadedTex);
+            m_LoadedTex = newTex;
             m_MediaImage.texture = newTex;
         }
     }
