@@ -143,7 +143,7 @@ public class MediaExplorerScroller : ScrollableTray
                 {
                     if (tempList[i].RawMediaData != null)
                     {
-                        m_RightMediaDataOverflow.Add(tempList[i].RawMediaData);
+                        m_RightMediaDataOverflow.Insert(0, tempList[i].RawMediaData);
                         tempList[i].Clear();
                     }
                     if (m_LeftMediaDataOverflow.Count > 0)
