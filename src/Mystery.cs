@@ -190,12 +190,15 @@ public class Mystery : IDravatroSerializable
     }
 
     /// <summary>
-    /// Resumes one past the highest completed location. When that location is 0, this also skips a
-    /// location 0 that was never completed.
+    /// Resumes one past the highest completed location, or at location 0 when none is completed.
     /// </summary>
     public void Continue()
     {
         int l_MinigameIndex = GetHighestLocationDone() + 1;
+        if (l_MinigameIndex == 1 && Locations.Count > 0 && !Locations[0].m_Completed)
+        {
+            l_MinigameIndex = 0;
+        }
         if (l_MinigameIndex >= Locations.Count)
         {
             return;
