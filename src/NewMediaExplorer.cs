@@ -240,9 +240,9 @@ public class NewMediaExplorer : MonoBehaviour
 
     private List<Dictionary<string, object>> FilterMediaData(string i_ContentType)
     {
-        // Clearing is done here because every tab filters first; the comics scroller is not
-        // cleared here.
+        // Clearing is done here because every tab filters first.
         m_VideosScroller.Clear();
+        m_ComicsScroller.Clear();
         m_CharactersScroller.Clear();
 
         List<Dictionary<string, object>> filteredMediaItems = new List<Dictionary<string, object>>();
@@ -299,12 +299,15 @@ public class NewMediaExplorer : MonoBehaviour
 
         if (i_FilteredMediaItems.Count > 0)
         {
-            m_VideosScroller.FeedFeaturedMediaData(i_FilteredMediaItems[0]);
+            Dictionary<string, object> featuredItem = i_FilteredMediaItems[0];
+            m_VideosScroller.FeedFeaturedMediaData(featuredItem);
             if (i_Shuffle)
             {
-                // Shuffle happens after the featured tile is fed, so a shuffled list may put the
-                // featured item back in the rest and another item at index 0 is skipped.
+                // Shuffle happens after the featured tile is fed; the featured item is then moved
+                // back to index 0 so it is not repeated in the rest.
                 GenericFunctions.Shuffle(i_FilteredMediaItems);
+                i_FilteredMediaItems.Remove(featuredItem);
+                i_FilteredMediaItems.Insert(0, featuredItem);
             }
 
             for (int i = 1; i < i_FilteredMediaItems.Count; ++i)
@@ -370,14 +373,12 @@ public class NewMediaExplorer : MonoBehaviour
             return null;
         }
 
-        // orderedItems is never used, so highestPriority is simply the first valid item's
-        // priority.
-        var orderedItems = validItems.OrderBy(x => (int)x["priority"]);
-        var highestPriority = validItems[0]["priority"];
+        // highestPriority is the lowest priority value among the valid items.
+        var orderedItems = validItems.OrderBy(x => Convert.ToDouble(x["priority"]));
+        var highestPriority = Convert.ToDouble(orderedItems.First()["priority"]);
 
-        // Compares boxed objects by reference, so only entries sharing the same boxed value
-        // survive.
-        validItems.RemoveAll(x => x["priority"] != highestPriority);
+        // Compares priority values numerically, so every entry sharing that priority survives.
+        validItems.RemoveAll(x => Convert.ToDouble(x["priority"]) != highestPriority);
         if (validItems.Count <= 1)
         {
             return validItems[0];

@@ -50,8 +50,9 @@ public class MediaExplorerTests : GameTest
 	public void TheCatalogueLoadsAndEachTabShowsOnlyItsKindWithinItsDates()
 	{
 		Explore();
-		// All: videos and comics in a shuffled order, more than the tiles hold.
+		// All: videos and comics in a shuffled order, more than the tiles hold, each once.
 		Assert.All(Shown(), t => Assert.Contains(t, VIDEOS.Concat(COMICS)));
+		Assert.Equal(Shown().Distinct(), Shown());
 
 		// Each item once: the portal answers each request with the kinds it asks for.
 		Tap(CANVAS + "VideosButton");
@@ -66,6 +67,10 @@ public class MediaExplorerTests : GameTest
 
 		Tap(CANVAS + "BiosButton");
 		Assert.Equal(new[] { "Shaggy Rogers", "Velma Dinkley" }, Shown().OrderBy(t => t));
+
+		// The comics again: each once more, not twice.
+		Tap(CANVAS + "ComicsButton");
+		Assert.Equal(COMICS, Shown().OrderBy(t => t));
 	}
 
 	[Fact]
