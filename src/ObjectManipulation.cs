@@ -70,7 +70,7 @@ public class ObjectManipulation : MonoBehaviour
             switch (m_Type)
             {
                 case Type.Position:
-                    m_Object.localPosition = m_RandomVector;
+                    m_Object.localPosition = m_InitialPosition + m_RandomVector;
                     break;
                 case Type.Rotation:
                     m_Object.localRotation = Quaternion.Euler(m_RandomVector);
@@ -98,7 +98,7 @@ public class ObjectManipulation : MonoBehaviour
                     m_Object.localPosition = Vector3.Lerp(m_Object.localPosition, m_InitialPosition + m_RandomVector, m_Speed * Time.deltaTime);
                     break;
                 case Type.Rotation:
-                    m_Object.localRotation = Quaternion.Lerp(m_Object.localRotation, Quaternion.Euler(m_InitialRotation * m_RandomVector), m_Speed * Time.deltaTime);
+                    m_Object.localRotation = Quaternion.Lerp(m_Object.localRotation, m_InitialRotation * Quaternion.Euler(m_RandomVector), m_Speed * Time.deltaTime);
                     break;
                 case Type.Scale:
                     // Scale targets the random value itself, not the initial scale.
