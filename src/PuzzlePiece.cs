@@ -225,10 +225,10 @@ public class PuzzlePiece : MonoBehaviour
 
     protected void OnDrag(PointerEventData i_EventData)
     {
-        // The pointer delta in pixels goes through the viewport mapping and is then divided by the
-        // screen size to give a world-space offset.
+        // The pointer delta in pixels goes through the viewport mapping, less the mapping of the
+        // origin, and is then divided by the screen size to give a world-space offset.
         Vector3 t_Delta = new Vector3(i_EventData.delta.x, i_EventData.delta.y, 0f);
-        t_Delta = Camera.main.ViewportToWorldPoint(t_Delta);
+        t_Delta = Camera.main.ViewportToWorldPoint(t_Delta) - Camera.main.ViewportToWorldPoint(Vector3.zero);
         t_Delta = new Vector3(t_Delta.x / Screen.width, t_Delta.y / Screen.height, 0f);
         transform.position += new Vector3(t_Delta.x, t_Delta.y, 0f);
     }

@@ -43,8 +43,7 @@ public class PuzzleTests : GameTest
 		Camera _camera = Camera.main;
 		float _height = _camera.orthographicSize * 2f;
 		Vector2 _from = new Vector2(Screen.width / 2f, Screen.height / 2f);
-		Vector2 _delta = new Vector2((i_Offset.x * Screen.width - _camera.transform.position.x) / (_height * _camera.aspect) + 0.5f,
-			(i_Offset.y * Screen.height - _camera.transform.position.y) / _height + 0.5f);
+		Vector2 _delta = new Vector2(i_Offset.x * Screen.width / (_height * _camera.aspect), i_Offset.y * Screen.height / _height);
 		Host.Drag(i_Piece, _from, _from + _delta, 1);
 		Host.Step(Launcher.FRAME);
 	}
