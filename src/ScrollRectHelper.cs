@@ -94,10 +94,7 @@ public class ScrollRectHelper : MonoBehaviour, IBeginDragHandler, IEndDragHandle
             m_StartReposition = true;
 
             // Set target
-            if (m_Direction == Direction.HORIZONTAL)
-                m_TargetScrollPosition = m_Target.transform.position.x;
-            else
-                m_TargetScrollPosition = m_Target.transform.position.y;
+            m_TargetScrollPosition = m_Target.transform.GetSiblingIndex() * m_GapPercentage;
         }
 
         // -1 means no normalized target. This runs after the m_Target block, so it wins when both
@@ -397,21 +394,21 @@ public class ScrollRectHelper : MonoBehaviour, IBeginDragHandler, IEndDragHandle
             {
                 AudioManager.Instance.Play(m_SlideSound);
 
-                // Assigned directly rather than through SetCurrentPanel, so no panel-changed
-                // callback or dot update fires here.
-                m_CurrentPanel = Mathf.Clamp(Mathf.FloorToInt(CurrentApproxPanel()), 0, m_ItemCount - 1);
+                // Set through SetCurrentPanel, so the panel-changed callback and dot update fire
+                // here.
+                SetCurrentPanel(Mathf.Clamp(Mathf.FloorToInt(CurrentApproxPanel()), 0, m_ItemCount - 1));
                 SetPanelPercentage(m_CurrentPanel);
             }
             else if (m_ScrollRect.velocity.x < -m_RecenterVelocityThreshold)
             {
                 AudioManager.Instance.Play(m_SlideSound);
 
-                m_CurrentPanel = Mathf.Clamp(Mathf.CeilToInt(CurrentApproxPanel()), 0, m_ItemCount - 1);
+                SetCurrentPanel(Mathf.Clamp(Mathf.CeilToInt(CurrentApproxPanel()), 0, m_ItemCount - 1));
                 SetPanelPercentage(m_CurrentPanel);
             }
             else
             {
-                m_CurrentPanel = Mathf.Clamp(Mathf.RoundToInt(CurrentApproxPanel()), 0, m_ItemCount - 1);
+                SetCurrentPanel(Mathf.Clamp(Mathf.RoundToInt(CurrentApproxPanel()), 0, m_ItemCount - 1));
                 SetPanelPercentage(m_CurrentPanel);
             }
 

@@ -34,6 +34,8 @@ namespace UnityEngine
             World.SetParent(this, p, worldPositionStays);
         }
 
+        public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
+
         public void SetSiblingIndex(int index)
         {
             if (m_Parent == null) { World.SetRootIndex(m_GameObject, index); return; }
