@@ -60,7 +60,7 @@ public class ScrollableTray : Tray {
 		if (!m_IsUI) {
 			// World-space trays convert the pixel delta through the main camera and scale it by
 			// screen size before moving.
-			newDelta = Camera.main.ViewportToWorldPoint(newDelta);
+			newDelta = Camera.main.ViewportToWorldPoint(newDelta) - Camera.main.ViewportToWorldPoint(Vector3.zero);
 			newDelta = new Vector3(newDelta.x / Screen.width, newDelta.y / Screen.height, 0.0f);
 		}
 		if (m_IsHorizontal) {
