@@ -97,6 +97,10 @@ public class SelbevelSnackBoxPopup : BaseWindow
         }
         Singleton<FlowManager>.Instance.Resume();
         Close(false);
+        if (OnClosed != null)
+        {
+            OnClosed();
+        }
         // The rating offer is only made after the costume tutorial, only once, and never to a
         // player marked under 13.
         if (Singleton<TutorialSystem.TutorialManager>.Instance.IsTutorialCompleted(TutorialSystem.TutorialType.EquipCostume) && Singleton<ProgressionManager>.Instance.SelbevelBoxRateThisAppAsked == false && !Singleton<ProgressionManager>.Instance.IsUnder13)
