@@ -81,6 +81,10 @@ public class SelbevelSnackHiddenObject : HiddenObject
 
     protected override void OnTap(UnityEngine.EventSystems.PointerEventData i_EventData)
     {
+        if (m_Earned)
+        {
+            return;
+        }
         Earn();
     }
 

@@ -63,6 +63,15 @@ public class HiddenObjectTests : GameTest
 		Assert.True(Listed().All(o => _tray.Contains(LocalizationManager.Instance.GetString("id_" + o.name))));
 		int _snacks = ProgressionManager.Instance.SelbevelSnacks;
 
+		// A snack that shows counts once, however often it is tapped.
+		while (!Object.FindObjectsOfType<SelbevelSnackHiddenObject>().Any())
+			Find(Listed()[0]);
+		int _before = Game.SelbevelSnacksFound;
+		SelbevelSnackHiddenObject _snack = Object.FindObjectsOfType<SelbevelSnackHiddenObject>().First();
+		Host.Tap(_snack.gameObject);
+		Host.Tap(_snack.gameObject);
+		Assert.Equal(_before + 1, Game.SelbevelSnacksFound);
+
 		while (Listed().Count > 0)
 			Find(Listed()[0]);
 		Assert.True(Game.AllHiddenObjectsFound());
