@@ -109,6 +109,7 @@ public class Timer : MonoBehaviour
             {
                 // Clamps the time to 0 before notifying listeners and fading out.
                 m_TimeLeft = 0;
+                m_IsRunning = false;
                 if (OnTimerEnded != null)
                 {
                     OnTimerEnded();
