@@ -156,16 +156,16 @@ public class Tray : MonoBehaviour {
 	/// other end, making the row loop; x is tested before y, and the other axes are zeroed.
 	/// </summary>
 	void RelocateContainer(TrayItemContainer i_ItemContainer, int i_Index) {
-		if (i_ItemContainer.transform.localPosition.x > m_Collider.bounds.center.x) {
+		if (i_ItemContainer.transform.position.x > m_Collider.bounds.center.x) {
 			Vector3 next = NextContainer(i_Index).transform.localPosition;
 			i_ItemContainer.transform.localPosition = new Vector3(next.x - i_ItemContainer.NextContainerSpacing, 0, 0);
-		} else if (i_ItemContainer.transform.localPosition.x < m_Collider.bounds.center.x) {
+		} else if (i_ItemContainer.transform.position.x < m_Collider.bounds.center.x) {
 			Vector3 prev = PreviousContainer(i_Index).transform.localPosition;
 			i_ItemContainer.transform.localPosition = new Vector3(prev.x + i_ItemContainer.PreviousContainerSpacing, 0, 0);
-		} else if (i_ItemContainer.transform.localPosition.y > m_Collider.bounds.center.y) {
+		} else if (i_ItemContainer.transform.position.y > m_Collider.bounds.center.y) {
 			Vector3 prev = PreviousContainer(i_Index).transform.localPosition;
 			i_ItemContainer.transform.localPosition = new Vector3(0, prev.y - i_ItemContainer.PreviousContainerSpacing, 0);
-		} else if (i_ItemContainer.transform.localPosition.y < m_Collider.bounds.center.y) {
+		} else if (i_ItemContainer.transform.position.y < m_Collider.bounds.center.y) {
 			Vector3 next = NextContainer(i_Index).transform.localPosition;
 			i_ItemContainer.transform.localPosition = new Vector3(0, next.y + i_ItemContainer.NextContainerSpacing, 0);
 		}
