@@ -141,7 +141,7 @@ public class SandwichPlatform : MonoBehaviour
 		if (m_IsDragEnabled == true)
 		{
 			Vector3 delta = new Vector3(i_EventData.delta.x, i_EventData.delta.y, 0);
-			delta = Camera.main.ViewportToWorldPoint(delta);
+			delta = Camera.main.ViewportToWorldPoint(delta) - Camera.main.ViewportToWorldPoint(Vector3.zero);
 
 			// Only horizontal motion is kept, scaled by screen width.
 			delta = new Vector3(delta.x / Screen.width, 0, 0);

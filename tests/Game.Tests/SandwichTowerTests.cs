@@ -47,7 +47,7 @@ public class SandwichTowerTests : GameTest
 		float _perPixel = 2f * Camera.main.orthographicSize * Camera.main.aspect / Screen.width;
 		int _steps = Mathf.Max(1, Mathf.CeilToInt(Mathf.Abs(i_Dx) / 0.5f));
 		Vector2 _from = new Vector2(960, 200);
-		Host.Drag(Launcher.Find("SandwichPlatform"), _from, _from + new Vector2(i_Dx / _perPixel + 0.5f * _steps, 0), _steps);
+		Host.Drag(Launcher.Find("SandwichPlatform"), _from, _from + new Vector2(i_Dx / _perPixel, 0), _steps);
 	}
 
 	float TopX { get { return m_Game.CurrentTopIngredient.transform.position.x; } }
