@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Issue 17: the Costume Bonanza event (hub panel, coins in levels, coin-priced costumes, the short
+// The Costume Bonanza event (hub panel, coins in levels, coin-priced costumes, the short
 // mystery's award) and the Talvivo promotion. The event's dates are the launcher's data
 // (CostumeBonanzaManager), set here around the device clock's now.
 public class BonanzaTests : GameTest

@@ -4,10 +4,10 @@ using DRAVATRO;
 using UnityEngine;
 using Xunit;
 
-// Issue 16: costumes bought, worn and their bonuses, from the hub's Costumes button; then the rules.
+// Costumes bought, worn and their bonuses, from the hub's Costumes button; then the rules.
 public class CostumeTests : GameTest
 {
-	// A player who has been through the tutorials (their own issue's) and has these snacks, back at
+	// A player who has been through the tutorials (see TutorialTests) and has these snacks, back at
 	// the hub after leaving the app, opens the costume window.
 	void OpenCostumes(int i_Snacks)
 	{

@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using UnityEngine.Video;
 using Xunit;
 
-// Issue 15: cutscenes at a CUTSCENE location, skipped, before a minigame, and the last location's
+// Cutscenes at a CUTSCENE location, skipped, before a minigame, and the last location's
 // polaroid; then the rules of the cutscene events.
 public class CutsceneTests : GameTest
 {

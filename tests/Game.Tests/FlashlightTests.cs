@@ -3,7 +3,7 @@ using DRAVATRO;
 using UnityEngine;
 using Xunit;
 
-// Issue 09: the Flashlight Search level of the shipped mystery (a Hidden Object level in the dark).
+// The Flashlight Search level of the shipped mystery (a Hidden Object level in the dark).
 public class FlashlightTests : GameTest
 {
 	static FlashlightSearchManager Game { get { return Object.FindObjectsOfType<FlashlightSearchManager>().FirstOrDefault(); } }

@@ -118,7 +118,7 @@ public abstract class GameTest : IDisposable
 	}
 
 	// From the start through the hub, the mystery list and the first mystery's download to its map,
-	// once the map takes taps (the tutorials done: they are their own issue's).
+	// once the map takes taps (the tutorials done: TutorialTests plays them).
 	protected void ToTheMap()
 	{
 		Start();

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using Op = Evaluable<string>.OperationType;
 
-// Issue 07: a Hidden Object level of the shipped mystery, played from the hub; then the star rules.
+// A Hidden Object level of the shipped mystery, played from the hub; then the star rules.
 public class HiddenObjectTests : GameTest
 {
 	const string MYSTERY = "M01CampScare";
@@ -16,7 +16,7 @@ public class HiddenObjectTests : GameTest
 	static Mystery Mystery { get { return MysteryManager.Instance.CurrentMystery; } }
 
 	// From the hub through the mystery's map to its Hidden Object level, until the tray is shown and
-	// the timer runs. The player has been through the tutorials (their own issue's).
+	// the timer runs. The player has been through the tutorials (see TutorialTests).
 	void PlayTheLevel()
 	{
 		ToTheMap();

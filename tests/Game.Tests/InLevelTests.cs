@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Issue 08: hints, buying hints, pause, restart, quit and the snack-box replay, in the Hidden Object
+// Hints, buying hints, pause, restart, quit and the snack-box replay, in the Hidden Object
 // level of the shipped mystery; then the hint cost and the flow pause rules.
 public class InLevelTests : GameTest
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Issue 06: choosing a mystery on the cellphone, downloading it, picking a level on its map; then
+// Choosing a mystery on the cellphone, downloading it, picking a level on its map; then
 // the rules of a mystery's progress.
 public class MysteryTests : GameTest
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Issue 14: Sandwich Tower, location 5 of M01CampScare (stars: towers of 1, 3 and 5 ingredients).
+// Sandwich Tower, location 5 of M01CampScare (stars: towers of 1, 3 and 5 ingredients).
 public class SandwichTowerTests : GameTest
 {
 	const int LOCATION = 5;

@@ -8,7 +8,7 @@ using TutorialSystem;
 using UnityEngine;
 using Xunit;
 
-// Issue 04: progress kept in savegame/<Manager>.svg with a .bkg backup under the data folder.
+// Progress kept in savegame/<Manager>.svg with a .bkg backup under the data folder.
 public class SaveTests : GameTest
 {
 	const string PROGRESSION = "DRAVATRO.ProgressionManager";

@@ -14,7 +14,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 05: the settings popup (hub → Play → Settings): language, sound, music, credits, links.
+// The settings popup (hub → Play → Settings): language, sound, music, credits, links.
 public class SettingsTests : GameTest
 {
 	readonly CultureInfo m_Culture = Thread.CurrentThread.CurrentCulture;

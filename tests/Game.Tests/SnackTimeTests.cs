@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Issue 10: Snack Time, location 4 of M01CampScare.
+// Snack Time, location 4 of M01CampScare.
 public class SnackTimeTests : GameTest
 {
 	const int LOCATION = 4;

@@ -5,7 +5,7 @@ using TutorialSystem;
 using UnityEngine;
 using Xunit;
 
-// Issue 18: the tutorials a new player meets in the first mystery's levels; then the manager's rules.
+// The tutorials a new player meets in the first mystery's levels; then the manager's rules.
 public class TutorialTests : GameTest
 {
 	static TutorialManager Tutorials { get { return TutorialManager.Instance; } }
