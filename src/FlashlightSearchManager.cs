@@ -172,7 +172,7 @@ public class FlashlightSearchManager : HiddenObjectManager, ITutoriable
 		{
 			return;
 		}
-		bool flag = false;
+		bool tutorialBatteryFound = false;
 		if (!TutorialManager.Instance.IsTutorialCompleted(TutorialType.FlashLightBattery))
 		{
 			int i = 0;
@@ -184,13 +184,13 @@ public class FlashlightSearchManager : HiddenObjectManager, ITutoriable
 				if (flashlightSearchHUDWindow.IsObjectVisible(battery.gameObject) && !battery.IsFound)
 				{
 					this.m_TutorialBattery = battery;
-					flag = true;
+					tutorialBatteryFound = true;
 					break;
 				}
 				i++;
 			}
 		}
-		if (this.m_BatteryGauge.Progress <= this.m_BatteryTutorialShowPercent && !TutorialManager.Instance.IsTutorialPlaying(TutorialType.FlashLightBattery) && flag)
+		if (this.m_BatteryGauge.Progress <= this.m_BatteryTutorialShowPercent && !TutorialManager.Instance.IsTutorialPlaying(TutorialType.FlashLightBattery) && tutorialBatteryFound)
 		{
 			this.StartTutorial();
 		}

@@ -579,9 +579,9 @@ public class FredsTrapManager : Minigame, IHintable, ITutoriable
                 cache.transform.SetParent(transform);
                 cache.transform.position = new Vector3(0, 0, 0);
 
-                foreach (KeyValuePair<int, BlueprintObject> thing in m_BlueprintObjects)
+                foreach (KeyValuePair<int, BlueprintObject> pair in m_BlueprintObjects)
                 {
-                    thing.Value.Hidden.transform.SetParent(cache.transform);
+                    pair.Value.Hidden.transform.SetParent(cache.transform);
                 }
 
                 item1 = new TutorialInteractiveItem(cache);

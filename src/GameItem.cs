@@ -21,7 +21,7 @@ public class GameItem : MonoBehaviour
     /// </summary>
     protected void AddInIcon_Internal(Transform i_Parent, Transform i_Icon, ItemIconInfo i_Info)
     {
-        Transform time = i_Icon.parent;
+        Transform originalParent = i_Icon.parent;
 
         //Child the icon
         i_Icon.SetParent(i_Parent);
@@ -34,7 +34,7 @@ public class GameItem : MonoBehaviour
         i_Icon.localScale = i_Info.m_Scale;
 
         //Set icon back to its previous parent
-        i_Icon.SetParent(time,true);
+        i_Icon.SetParent(originalParent,true);
     }
 
     /// <summary>

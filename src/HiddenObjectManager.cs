@@ -786,13 +786,13 @@ public class HiddenObjectManager : Minigame, IHintable, ITutoriable
 
 		if (objects.Count > 0)
 		{
-			int actualValue = UnityEngine.Random.Range(0, objects.Count);
+			int randomIndex = UnityEngine.Random.Range(0, objects.Count);
 
 			// If the random pick is inactive, no hint is shown, but the no-hints star is still
 			// lost.
-			if (objects[actualValue].IsActive)
+			if (objects[randomIndex].IsActive)
 			{
-				objects[actualValue].StartHintMode(m_HintFX);
+				objects[randomIndex].StartHintMode(m_HintFX);
 			}
 
 			StarManager.TryDisable(StarType.NoHints, string.Empty);

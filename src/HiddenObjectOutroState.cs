@@ -17,10 +17,10 @@ public class HiddenObjectOutroState : HiddenObjectGameState
         m_HiddenObjectManager.Timer.Finish();
 
         // Shortens every snack still in the scene so it collects itself about 0.5 seconds later.
-        SelbevelSnackHiddenObject[] obj = GameObject.FindObjectsOfType<SelbevelSnackHiddenObject>();
-        foreach (SelbevelSnackHiddenObject itr in obj)
+        SelbevelSnackHiddenObject[] snacks = GameObject.FindObjectsOfType<SelbevelSnackHiddenObject>();
+        foreach (SelbevelSnackHiddenObject snack in snacks)
         {
-            itr.OnEndLevel();
+            snack.OnEndLevel();
         }
     }
 

@@ -506,10 +506,10 @@ namespace DRAVATRO
             m_IsReady = false;
             Initialize();
             m_RequestTimeout = 0f;
-            var ld =  WindowManager.Instance.GetWindow(WindowID.ID.IntroLoadingWindow) as LoadingWindow;
-            if (ld != null)
+            var loadingWindow =  WindowManager.Instance.GetWindow(WindowID.ID.IntroLoadingWindow) as LoadingWindow;
+            if (loadingWindow != null)
             {
-                ld.Retry();
+                loadingWindow.Retry();
             }
         }
 

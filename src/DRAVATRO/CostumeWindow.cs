@@ -138,17 +138,17 @@ namespace DRAVATRO
 		AudioID_Global GetVOToPlay()
 		{
 			AudioID_Global state = AudioID_Global.vo_various_costume_idle;
-			int count = m_CharactersPanel.SelbevelCharacter.GetEquipmentList().Count;
-			int count2 = m_CharactersPanel.ShaggyCharacter.GetEquipmentList().Count;
-			if( count > 0 || count2 > 0 )
+			int selbevelCount = m_CharactersPanel.SelbevelCharacter.GetEquipmentList().Count;
+			int shaggyCount = m_CharactersPanel.ShaggyCharacter.GetEquipmentList().Count;
+			if( selbevelCount > 0 || shaggyCount > 0 )
 			{
-				if( count > 0 && count2 > 0 )
+				if( selbevelCount > 0 && shaggyCount > 0 )
 				{
 					state = (UnityEngine.Random.Range( 0, 2 ) > 0) ? AudioID_Global.vo_various_costume_many : AudioID_Global.vo_various_costume_one;
 				}
 				else
 				{
-					state = (count > 0) ? AudioID_Global.vo_various_costume_one : AudioID_Global.vo_various_costume_many;
+					state = (selbevelCount > 0) ? AudioID_Global.vo_various_costume_one : AudioID_Global.vo_various_costume_many;
 				}
 			}
 

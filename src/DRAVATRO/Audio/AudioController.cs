@@ -34,12 +34,12 @@ namespace DRAVATRO.Audio
             // An event whose name does not parse as an AudioID_Global is skipped, and so is a
             // second event with an already used identifier, since Add throws and the catch
             // swallows it; the first one found keeps the key.
-            foreach (AudioEventBase base2 in base.GetComponentsInChildren<AudioEventBase>())
+            foreach (AudioEventBase audioEvent in base.GetComponentsInChildren<AudioEventBase>())
             {
                 try
                 {
-                    AudioID_Global key = (AudioID_Global)Enum.Parse(typeof(AudioID_Global), base2.m_EventName);
-                    this.m_AudioEvents.Add(key, base2);
+                    AudioID_Global key = (AudioID_Global)Enum.Parse(typeof(AudioID_Global), audioEvent.m_EventName);
+                    this.m_AudioEvents.Add(key, audioEvent);
                 }
                 catch
                 {
@@ -49,57 +49,57 @@ namespace DRAVATRO.Audio
 
         public bool IsLooping(AudioID_Global i_ID)
         {
-            AudioEventBase base2;
-            if (this.m_AudioEvents.TryGetValue(i_ID, out base2))
+            AudioEventBase audioEvent;
+            if (this.m_AudioEvents.TryGetValue(i_ID, out audioEvent))
             {
-                return base2.IsLooping();
+                return audioEvent.IsLooping();
             }
             return false;
         }
 
         public bool IsPlaying(AudioID_Global i_ID)
         {
-            AudioEventBase base2;
-            if (this.m_AudioEvents.TryGetValue(i_ID, out base2))
+            AudioEventBase audioEvent;
+            if (this.m_AudioEvents.TryGetValue(i_ID, out audioEvent))
             {
-                return base2.IsPlaying();
+                return audioEvent.IsPlaying();
             }
             return false;
         }
 
         public void Pause(AudioID_Global i_ID)
         {
-            AudioEventBase base2;
-            if (this.m_AudioEvents.TryGetValue(i_ID, out base2))
+            AudioEventBase audioEvent;
+            if (this.m_AudioEvents.TryGetValue(i_ID, out audioEvent))
             {
-                base2.Pause();
+                audioEvent.Pause();
             }
         }
 
         public void Play(AudioID_Global i_ID, Transform i_Transform = null)
         {
-            AudioEventBase base2;
-            if (this.m_AudioEvents.TryGetValue(i_ID, out base2))
+            AudioEventBase audioEvent;
+            if (this.m_AudioEvents.TryGetValue(i_ID, out audioEvent))
             {
-                base2.Play(i_Transform);
+                audioEvent.Play(i_Transform);
             }
         }
 
         public void PlayAtTime(AudioID_Global i_ID, Transform i_Transform = null, float i_StartTime = 0f)
         {
-            AudioEventBase base2;
-            if (this.m_AudioEvents.TryGetValue(i_ID, out base2))
+            AudioEventBase audioEvent;
+            if (this.m_AudioEvents.TryGetValue(i_ID, out audioEvent))
             {
-                base2.PlayAtTime(i_Transform, i_StartTime);
+                audioEvent.PlayAtTime(i_Transform, i_StartTime);
             }
         }
 
         public void Stop(AudioID_Global i_ID)
         {
-            AudioEventBase base2;
-            if (this.m_AudioEvents.TryGetValue(i_ID, out base2))
+            AudioEventBase audioEvent;
+            if (this.m_AudioEvents.TryGetValue(i_ID, out audioEvent))
             {
-                base2.Stop();
+                audioEvent.Stop();
             }
         }
 

@@ -126,9 +126,9 @@ namespace DRAVATRO.Audio
 
             // Only the prefix before the first '_' selects a range. Names with no known prefix
             // keep their current min and max.
-            string[] temp = m_Param.m_Name.Split('_');
+            string[] nameParts = m_Param.m_Name.Split('_');
 
-            if (m_ParameterTypes.TryGetValue(temp[0], out minMax))
+            if (m_ParameterTypes.TryGetValue(nameParts[0], out minMax))
             {
                 m_Param.m_MinValue = minMax[0];
                 m_Param.m_MaxValue = minMax[1];
