@@ -18,7 +18,7 @@ public class DesignGenerator : MonoBehaviour
     {
         if (m_EditorAsset != null)
         {
-            m_AssetInstance = GameObject.Instantiate(m_EditorAsset, transform, false) as GameObject;
+            m_AssetInstance = GameObject.Instantiate(m_EditorAsset, transform, false);
             // The default "(Clone)" suffix is replaced by the source asset's name.
             m_AssetInstance.name = m_EditorAsset.name;
             // The edit-mode copy is rebuilt on every load, so it is kept out of the saved scene.

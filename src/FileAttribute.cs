@@ -19,7 +19,6 @@ public class FileAttribute : PropertyAttribute
 	/**************************************/
 	public List<string> GetFileNames( string i_Folder, string i_Filetype, bool i_IncludeNone, string i_Separator )
 	{
-		List<string> FileNames = new List<string>();
-		return FileNames;
+		return new List<string>();
 	}
 }

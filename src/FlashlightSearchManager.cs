@@ -139,9 +139,8 @@ public class FlashlightSearchManager : HiddenObjectManager, ITutoriable
 		{
 			return;
 		}
-		int state = i_State.State;
 		// The tutorial has a single state, 0, and it is the final one.
-		if (state != 0)
+		if (i_State.State != 0)
 		{
 			return;
 		}

@@ -60,7 +60,7 @@ public class HiddenObjectLoader : ObjectLoader
         string directory = m_ObjectFolderPath + "/Background/BackgroundData";
         GameObject go = null;
 
-        go = (GameObject)this.LoadFromBundle<GameObject>(directory, ".prefab");
+        go = this.LoadFromBundle<GameObject>(directory, ".prefab");
         if(go != null)
         {
             HiddenObjectBackgroundData bacgroundData = go.GetComponent<HiddenObjectBackgroundData>();

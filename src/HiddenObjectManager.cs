@@ -519,7 +519,7 @@ public class HiddenObjectManager : Minigame, IHintable, ITutoriable
 		m_HintTutoTimer = 0;
 		// Each find restarts the idle VO countdown at 20 seconds and restarts the hint-blink
 		// timer.
-		m_TimeUntilVO = 20f;
+		m_TimeUntilVO = TIME_BETWEEN_VOS;
 
 		m_NumberOfObjectsFound++;
 
@@ -634,7 +634,7 @@ public class HiddenObjectManager : Minigame, IHintable, ITutoriable
 		// prevent infinite loop
 		while (m_CurrentHiddenObjects.Count < Loader.NumberOfObjectsToFind)
 		{
-			float randomNumber = (float)UnityEngine.Random.Range(0.0f, totalValidityRate );
+			float randomNumber = UnityEngine.Random.Range(0.0f, totalValidityRate );
 			bool added = false;
 			for (int i = i_HiddenObjects.Count - 1; i >= 0; i--)
 			{

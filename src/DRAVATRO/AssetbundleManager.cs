@@ -296,8 +296,7 @@ namespace DRAVATRO
         /// <returns>True if the input param was already in the device cache</returns>
         public bool IsAssetBundleCached(string i_AssetBundleName)
         {
-            bool isCached = m_Manifest != null && Caching.IsVersionCached(i_AssetBundleName, m_Manifest.GetAssetBundleHash(i_AssetBundleName));
-            return isCached;
+            return m_Manifest != null && Caching.IsVersionCached(i_AssetBundleName, m_Manifest.GetAssetBundleHash(i_AssetBundleName));
         }
 
         private IEnumerator LoadAssetbundleCoroutine(string bundleName, System.Action i_OnFailure = null)

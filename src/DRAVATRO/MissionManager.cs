@@ -129,8 +129,7 @@ namespace DRAVATRO
 		{
 			// Completed missions keep their progress; only the unfinished current ones restart
 			// from their initial value.
-			int[] _currMission= m_CurrentMissions;
-			foreach (int _index in _currMission)
+			foreach (int _index in m_CurrentMissions)
 			{
 				if (_index < 0)
 					continue;

@@ -137,8 +137,7 @@ namespace DRAVATRO
             {
                 // Enum.Parse throws if the stored string does not match a LanguageCode name, for
                 // example after an enum member is renamed.
-                LanguageCode language = (LanguageCode)Enum.Parse(typeof(LanguageCode), m_SaveGameInfo.m_Language);
-                return (language);
+                return (LanguageCode)Enum.Parse(typeof(LanguageCode), m_SaveGameInfo.m_Language);
             }
             set
             {

@@ -81,9 +81,8 @@ namespace DRAVATRO
                 return;
             }
 
-            var tDowload = m_DownloadSize;
             m_PopupAniamtor.SetTrigger("In");
-            float t = (float)tDowload;
+            float t = (float)m_DownloadSize;
             // Bytes to megabytes, e.g. 5,242,880 / 1024 / 1024 = 5, shown as "5"; "###.##" drops
             // trailing and leading zeros, so 0.5 shows as ".5".
             t = t / 1024 / 1024; // to MB
