@@ -14,11 +14,11 @@ public class ClueHiddenObject : HiddenObject
 	{
 		get
 		{
-			System.Collections.Generic.Dictionary<MysteryUtility.eMinigameDifficulty, float> val = new System.Collections.Generic.Dictionary<MysteryUtility.eMinigameDifficulty, float>();
-			val.Add(MysteryUtility.eMinigameDifficulty.EASY, 100f);
-			val.Add(MysteryUtility.eMinigameDifficulty.MEDIUM, 100f);
-			val.Add(MysteryUtility.eMinigameDifficulty.HARD, 100f);
-			return val;
+			System.Collections.Generic.Dictionary<MysteryUtility.eMinigameDifficulty, float> rates = new System.Collections.Generic.Dictionary<MysteryUtility.eMinigameDifficulty, float>();
+			rates.Add(MysteryUtility.eMinigameDifficulty.EASY, 100f);
+			rates.Add(MysteryUtility.eMinigameDifficulty.MEDIUM, 100f);
+			rates.Add(MysteryUtility.eMinigameDifficulty.HARD, 100f);
+			return rates;
 		}
 		set
 		{
@@ -29,11 +29,11 @@ public class ClueHiddenObject : HiddenObject
 	{
 		get
 		{
-			System.Collections.Generic.Dictionary<MysteryUtility.eMinigameDifficulty, float> val = new System.Collections.Generic.Dictionary<MysteryUtility.eMinigameDifficulty, float>();
-			val.Add(MysteryUtility.eMinigameDifficulty.EASY, 100f);
-			val.Add(MysteryUtility.eMinigameDifficulty.MEDIUM, 100f);
-			val.Add(MysteryUtility.eMinigameDifficulty.HARD, 100f);
-			return val;
+			System.Collections.Generic.Dictionary<MysteryUtility.eMinigameDifficulty, float> rates = new System.Collections.Generic.Dictionary<MysteryUtility.eMinigameDifficulty, float>();
+			rates.Add(MysteryUtility.eMinigameDifficulty.EASY, 100f);
+			rates.Add(MysteryUtility.eMinigameDifficulty.MEDIUM, 100f);
+			rates.Add(MysteryUtility.eMinigameDifficulty.HARD, 100f);
+			return rates;
 		}
 		set
 		{

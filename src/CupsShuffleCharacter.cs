@@ -257,14 +257,14 @@ public class CupsShuffleCharacter : MonoBehaviour {
 		}
 		// The effect is attached under the rootNODE child so it follows the animated body, and
 		// placed on the Cutscene layer to render with the character.
-		Transform t			= GenericFunctions.FindNode(this.transform, "rootNODE");
-		GameObject obj		= AssetbundleManager.Instance.GetAssetBundle("generic").LoadAsset<GameObject>(RUNNING_VFX_PATH);
+		Transform rootNode			= GenericFunctions.FindNode(this.transform, "rootNODE");
+		GameObject runningVfx		= AssetbundleManager.Instance.GetAssetBundle("generic").LoadAsset<GameObject>(RUNNING_VFX_PATH);
 
-		obj = GameObject.Instantiate(obj);
-		m_RunningVFX = obj;
-		obj.transform.SetParent(t);
-		obj.transform.localPosition = Vector3.zero;
+		runningVfx = GameObject.Instantiate(runningVfx);
+		m_RunningVFX = runningVfx;
+		runningVfx.transform.SetParent(rootNode);
+		runningVfx.transform.localPosition = Vector3.zero;
 
-		GenericFunctions.SetLayerRecursively(obj, "Cutscene");
+		GenericFunctions.SetLayerRecursively(runningVfx, "Cutscene");
 	}
 }

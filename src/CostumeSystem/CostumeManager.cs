@@ -140,9 +140,9 @@ namespace CostumeSystem
             // dictionary it would otherwise be iterating.
             List<KeyValuePair<int, string>> toEquip = new List<KeyValuePair<int, string>>();
 
-            foreach (KeyValuePair<int, string> i in m_Equipments[i_Character.CharacterName].m_Costumes)
+            foreach (KeyValuePair<int, string> equipment in m_Equipments[i_Character.CharacterName].m_Costumes)
             {
-                toEquip.Add(i);
+                toEquip.Add(equipment);
             }
 
             for (int i = 0; i < toEquip.Count; ++i)
