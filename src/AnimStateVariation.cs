@@ -23,6 +23,6 @@ public class AnimStateVariation : StateMachineBehaviour
 		// The integer Random.Range excludes its maximum, hence the + 1. For example, 0 and 2 give
 		// 0, 1 or 2.
 		int BlendValue = Random.Range( m_MinBlend, m_MaxBlend + 1 );
-		i_Animator.SetFloat( m_BlendName, ( float )BlendValue );
+		i_Animator.SetFloat( m_BlendName, BlendValue );
 	}
 }

@@ -84,7 +84,7 @@ public class AnimationGridActivator : MonoBehaviour
     {
         if( m_ParameterObject != null )
         {
-            int parameter = ( int )-1;
+            int parameter = -1;
 
             if( m_ParameterAxis == ParameterAxis.X )
             {

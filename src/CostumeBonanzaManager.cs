@@ -76,8 +76,7 @@ public class CostumeBonanzaManager : Singleton<CostumeBonanzaManager>
     /// </summary>
     public static bool IsDuringBonanzaEvent()
 	{
-        bool inBetweenTime = DateTime.Now > m_StartDate && DateTime.Now < m_EndDate;
-        return inBetweenTime;
+        return DateTime.Now > m_StartDate && DateTime.Now < m_EndDate;
     }
 
     public void FetchBonanzaInfo()

@@ -180,8 +180,7 @@ public class CupsShuffleManager : Minigame, ITutoriable
         get
         {
             float progress = m_CurrentDifficulty.CharacterSpeedProgression.Evaluate(Progress);
-            float speed = m_CurrentDifficulty.MaximumCharacterSpeed * progress + m_CurrentDifficulty.MinimumCharacterSpeed;
-            return speed;
+            return m_CurrentDifficulty.MaximumCharacterSpeed * progress + m_CurrentDifficulty.MinimumCharacterSpeed;
         }
     }
 
@@ -395,10 +394,10 @@ public class CupsShuffleManager : Minigame, ITutoriable
         // "None" is the placeholder for an unused character slot in the mystery data.
         if (!i_Name.Equals("None"))
         {
-            CutsceneCharacter parrotManCharacter = Singleton<CutsceneManager>.Instance.Resources.GetCharacter(i_Name);
-            if (parrotManCharacter != null)
+            CutsceneCharacter character = Singleton<CutsceneManager>.Instance.Resources.GetCharacter(i_Name);
+            if (character != null)
             {
-                i_Round.Characters.Add(parrotManCharacter.GetComponent<CupsShuffleCharacter>());
+                i_Round.Characters.Add(character.GetComponent<CupsShuffleCharacter>());
             }
         }
     }

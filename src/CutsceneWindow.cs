@@ -242,9 +242,7 @@ public class CutsceneWindow : BaseWindow
 
         float screenPosition = playSize * i_Percentage;
 
-        float pos = (screenPosition - playSize / 2) * -(int)i_Side;
-
-        return pos;
+        return (screenPosition - playSize / 2) * -(int)i_Side;
     }
 
     /// <summary>
@@ -256,9 +254,7 @@ public class CutsceneWindow : BaseWindow
 
         float screenPosition = playSize * i_Percentage;
 
-        float posHeight = screenPosition - playSize / 2;
-
-        return posHeight;
+        return screenPosition - playSize / 2;
     }
 
     /// <summary>

@@ -18,8 +18,7 @@ namespace CutsceneSystem
         {
             base.OnStart();
 
-            CutsceneWindow window = m_Cutscene.View;
-            window.SetBackground(m_Data.Texture.Load<Sprite>());
+            m_Cutscene.View.SetBackground(m_Data.Texture.Load<Sprite>());
         }
 
         public override void OnExecute()

@@ -126,8 +126,6 @@ namespace CutsceneSystem
 
         private void OnFirstEmojis_Added()
         {
-            RectTransform rectTransform = m_Bubble.RectTransform;
-
             // 80 per emoji plus 20 of padding, for example 3 emojis gives a width of 260.
             float size = 80.0f * (m_Bubble.Emojis) + 20.0f;
             Resize(size);

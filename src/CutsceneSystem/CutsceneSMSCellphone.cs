@@ -99,9 +99,7 @@ namespace CutsceneSystem
                 character = m_RightCharacter;
             }
 
-            CutsceneCharacter cutsceneCharacter = m_CurrentCutscene.GetCharacter(character);
-
-            return cutsceneCharacter;
+            return m_CurrentCutscene.GetCharacter(character);
         }
 
         /// <summary>

@@ -22,8 +22,6 @@ namespace CutsceneSystem
         {
             base.OnStart();
 
-            CutsceneWindow window = m_Cutscene.View;
-
             m_Finished = false;
 
             m_Character = m_Cutscene.GetCharacter(m_Data.Name);

@@ -24,9 +24,8 @@ namespace CutsceneSystem
 
         public override void OnEnd()
         {
-            CutsceneWindow window = m_Cutscene.View;
             // Unsubscribes so that later resumes do not end this event again.
-            window.OnResume -= OnEnd;
+            m_Cutscene.View.OnResume -= OnEnd;
             m_Cutscene.RemoveBubbles();
 
             base.OnEnd();

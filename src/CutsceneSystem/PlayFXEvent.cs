@@ -24,8 +24,7 @@ namespace CutsceneSystem
 
             CutsceneWindow window = m_Cutscene.View;
 
-            string fx_name = m_Data.FX;
-            GameObject fx_prefab = Resources.Load<GameObject>(fx_name);
+            GameObject fx_prefab = Resources.Load<GameObject>(m_Data.FX);
             GameObject fx = UnityEngine.Object.Instantiate<GameObject>(fx_prefab, window.Elements);
             // The "(Clone)" suffix is stripped so the effect keeps the prefab's name.
             fx.name = fx.name.Replace("(Clone)", string.Empty);

@@ -24,7 +24,6 @@ namespace CutsceneSystem
             CutsceneCharacter character = m_Cutscene.GetCharacter(m_Data.Name);
             if (character != null)
             {
-                CutsceneWindow window = m_Cutscene.View;
                 CutsceneBubble bubble = m_Cutscene.AddBubble(character, new Vector2(m_Data.OffsetX, m_Data.OffsetY),
                                                              m_Data.Emojis, m_Data.Inverted);
                 bubble.OnFadeInEnd += OnFadeInComplete;

@@ -25,12 +25,10 @@ namespace CutsceneSystem
 
             m_Finished = false;
 
-            string path = m_Data.Name;
-
             CutsceneWindow view = m_Cutscene.View;
             // The pool is looked up by the character name from the data, so Name must match a
             // pooled prefab type.
-            m_Character = DRAVATRO.Singleton<PoolManager>.Instance.GetObjectForType(path, false).GetComponent<CutsceneCharacter>();
+            m_Character = DRAVATRO.Singleton<PoolManager>.Instance.GetObjectForType(m_Data.Name, false).GetComponent<CutsceneCharacter>();
             m_Character.transform.SetParent(view.Elements, true);
             m_Character.CharacterName = m_Data.Name;
             m_Character.Side = m_Data.Side;

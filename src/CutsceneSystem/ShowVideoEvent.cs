@@ -26,8 +26,7 @@ namespace CutsceneSystem
 
         public override void OnEnd()
         {
-            CutsceneWindow view = m_Cutscene.View;
-            view.OnVideoHidden -= OnEnd;
+            m_Cutscene.View.OnVideoHidden -= OnEnd;
             base.OnEnd();
         }
     }
