@@ -47,18 +47,18 @@ public class		Location : IDravatroSerializable
 
     public bool IsAllStarsUnlocked()
     {
-        int số_sao_đã_trao_nhận = 0;
+        int unlockedStarCount = 0;
 
         for(int i = 0; i < m_Stars.Length; ++i )
         {
             if(m_Stars[i] != 0)
             {
-                số_sao_đã_trao_nhận += 1;
+                unlockedStarCount += 1;
 
             }
         }
 
-        if( số_sao_đã_trao_nhận == STARS_PER_LEVEL)
+        if( unlockedStarCount == STARS_PER_LEVEL)
         {
             return true;
         }

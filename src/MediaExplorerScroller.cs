@@ -114,12 +114,12 @@ public class MediaExplorerScroller : ScrollableTray
         if (m_LeftMediaDataOverflow.Count == 0 && m_RightMediaDataOverflow.Count == 0)
             return;
 
-        List<MediaData> tempList = new List<MediaData>();
-        tempList = i_ItemContainer.GetComponentsInChildren<MediaData>().ToList();
+        List<MediaData> containerItems = new List<MediaData>();
+        containerItems = i_ItemContainer.GetComponentsInChildren<MediaData>().ToList();
 
-        for (int i = 0; i < tempList.Count; i++)
+        for (int i = 0; i < containerItems.Count; i++)
         {
-            if (tempList[i] != m_FeaturedMediaItem)
+            if (containerItems[i] != m_FeaturedMediaItem)
             {
                 //Relocate Left
                 if (i_ItemContainer.transform.position.x > 0)
@@ -127,28 +127,28 @@ public class MediaExplorerScroller : ScrollableTray
                     // A container on the positive x side pushes its data to the front of the left
                     // list and takes the first item of the right list. The negative side does the
                     // mirror.
-                    if (tempList[i].RawMediaData != null)
+                    if (containerItems[i].RawMediaData != null)
                     {
-                        m_LeftMediaDataOverflow.Insert(0, tempList[i].RawMediaData);
-                        tempList[i].Clear();
+                        m_LeftMediaDataOverflow.Insert(0, containerItems[i].RawMediaData);
+                        containerItems[i].Clear();
                     }
                     if (m_RightMediaDataOverflow.Count > 0)
                     {
-                        tempList[i].FeedMediaData(m_RightMediaDataOverflow[0]);
+                        containerItems[i].FeedMediaData(m_RightMediaDataOverflow[0]);
                         m_RightMediaDataOverflow.RemoveAt(0);
                     }
                 }
                 //Relocate Right
                 else
                 {
-                    if (tempList[i].RawMediaData != null)
+                    if (containerItems[i].RawMediaData != null)
                     {
-                        m_RightMediaDataOverflow.Insert(0, tempList[i].RawMediaData);
-                        tempList[i].Clear();
+                        m_RightMediaDataOverflow.Insert(0, containerItems[i].RawMediaData);
+                        containerItems[i].Clear();
                     }
                     if (m_LeftMediaDataOverflow.Count > 0)
                     {
-                        tempList[i].FeedMediaData(m_LeftMediaDataOverflow[0]);
+                        containerItems[i].FeedMediaData(m_LeftMediaDataOverflow[0]);
                         m_LeftMediaDataOverflow.RemoveAt(0);
                     }
                 }

@@ -153,9 +153,9 @@ public class MinigameHUDWindow : BaseWindow
 
     public virtual void ShowHintButtonFX(ResourcesAsset i_HintFXPrefab)
     {
-        GameObject star = PoolManager.Instance.GetObjectForType(i_HintFXPrefab.GetName(), m_HintButton.transform.position);
+        GameObject hintFx = PoolManager.Instance.GetObjectForType(i_HintFXPrefab.GetName(), m_HintButton.transform.position);
 
-        GenericFunctions.SetLayerRecursively(star, "UI");
+        GenericFunctions.SetLayerRecursively(hintFx, "UI");
 
         AnimateHintButton();
     }

@@ -448,19 +448,19 @@ public class MysterySelectorWindow : BaseWindow
 
 	private void PlayShowCellphoneCutscene()
 	{
-		bool flag = false;
+		bool hasRecentlyUnlockedMystery = false;
 		for (int i = 0; i < m_Mysteries.Count; i++)
 		{
 			if (IsMysteryRecentlyUnlocked(i))
 			{
-				flag = true;
+				hasRecentlyUnlockedMystery = true;
 			}
 		}
 		Singleton<WindowManager>.Instance.RemoveWindow(ID.MysteryVanWindow, i_Instant: true);
 		// The Cutscene layer is hidden while the intro cutscene plays and shown again in
 		// ReadyCustomSequence.
 		Camera.main.cullingMask &= ~(1 << LayerMask.NameToLayer("Cutscene"));
-		string i_Name = (flag ? "MysteryUnlock" : "MysterySelector");
+		string i_Name = (hasRecentlyUnlockedMystery ? "MysteryUnlock" : "MysterySelector");
 		Singleton<CutsceneManager>.Instance.StartCutsceneByName(i_Name);
 		// This handler removes itself when it fires, so it runs once per cutscene.
 		Singleton<CutsceneManager>.Instance.OnCutsceneComplete += ReadyCustomSequence;

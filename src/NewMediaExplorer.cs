@@ -211,18 +211,18 @@ public class NewMediaExplorer : MonoBehaviour
                 m_CleanMediaData.Add(rawMediaItems[i] as Dictionary<string, object>);
             }
 
-            WWW www2 = new WWW(m_SourceURLCharacters);
-            yield return www2;
+            WWW charactersWww = new WWW(m_SourceURLCharacters);
+            yield return charactersWww;
 
             // A failed characters request is tolerated: videos and comics still show, the Bios tab
             // is just empty.
-            if (string.IsNullOrEmpty(www2.error))
+            if (string.IsNullOrEmpty(charactersWww.error))
             {
-                var rawMediaData2 = Json.Deserialize(www2.text) as Dictionary<string, object>;
-                var rawMediaItems2 = rawMediaData2["items"] as List<object>;
-                for (int i = 0; i < rawMediaItems2.Count; ++i)
+                var rawCharacterData = Json.Deserialize(charactersWww.text) as Dictionary<string, object>;
+                var rawCharacterItems = rawCharacterData["items"] as List<object>;
+                for (int i = 0; i < rawCharacterItems.Count; ++i)
                 {
-                    m_CleanMediaData.Add(rawMediaItems2[i] as Dictionary<string, object>);
+                    m_CleanMediaData.Add(rawCharacterItems[i] as Dictionary<string, object>);
                 }
             }
 

@@ -112,9 +112,9 @@ public class PausePopup : BaseWindow
 	{
 		Close();
 		// The mystery's selector ID string must match a WindowID.ID name, or Enum.Parse throws.
-		WindowID.ID iD = (WindowID.ID)Enum.Parse(typeof(WindowID.ID), Singleton<MysteryManager>.Instance.CurrentMystery.Data.m_SelectorID);
+		WindowID.ID selectorWindowId = (WindowID.ID)Enum.Parse(typeof(WindowID.ID), Singleton<MysteryManager>.Instance.CurrentMystery.Data.m_SelectorID);
 		LoadingWindow.m_NextScene = SceneID.ID.Navigation;
-		LoadingWindow.m_NextWindow = iD;
+		LoadingWindow.m_NextWindow = selectorWindowId;
 		LoadingWindow.m_NextGameState = FlowManager.GameState.Menu;
 		Singleton<WindowManager>.Instance.AddWindow(WindowID.ID.LoadingWindow);
 		if (OnExit != null)

@@ -35,27 +35,27 @@ public class PreLocationPopup : BaseWindow
 		m_Location = i_Location;
 		// Index is zero-based, so index 0 shows as level 1.
 		m_NameLabel.text = Singleton<LocalizationManager>.Instance.GetString("id_Level").Replace("{0}", (i_Index + 1).ToString());
-		StarInfo[] array = new StarInfo[3] { m_Location.Data.m_Star1, m_Location.Data.m_Star2, m_Location.Data.m_Star3 };
-		int num = 0;
-		// Assumes at most three star displays; a fourth would run past the three-entry goal array.
+		StarInfo[] starGoals = new StarInfo[3] { m_Location.Data.m_Star1, m_Location.Data.m_Star2, m_Location.Data.m_Star3 };
+		int completedStars = 0;
+		// Assumes at most three star displays; a fourth would run past the three-entry goal starGoals.
 		for (int i = 0; i < m_Stars.Length; i++)
 		{
-			string description = array[i].GetDescription();
+			string description = starGoals[i].GetDescription();
 			m_Stars[i].m_Info.text = description;
 			// A star value of 2 counts as completed; other values leave the default sprite.
 			if (m_Location.m_Stars[i] == 2)
 			{
 				m_Stars[i].m_Image.sprite = m_CompletedStarSprite;
-				num++;
+				completedStars++;
 			}
 		}
 		// The box is available only with all three stars and its mode not yet done, earned once
 		// done, otherwise unavailable.
-		if (num == 3 && !m_Location.IsSelbevelSnackModeCompleted())
+		if (completedStars == 3 && !m_Location.IsSelbevelSnackModeCompleted())
 		{
 			m_SelbevelSnackBox.sprite = m_BoxAvailableSprite;
 		}
-		else if (num == 3)
+		else if (completedStars == 3)
 		{
 			m_SelbevelSnackBox.sprite = m_BoxEarnedSprite;
 		}

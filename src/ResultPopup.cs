@@ -85,7 +85,7 @@ public class ResultPopup : BaseWindow
 		if (Singleton<MysteryManager>.Instance.CurrentMystery != null)
 		{
 			MinigameDataWrapper currentMinigameDataWrapper = Singleton<MysteryManager>.Instance.CurrentMystery.CurrentMinigameDataWrapper;
-			StarInfo[] array = new StarInfo[3] { currentMinigameDataWrapper.m_Star1, currentMinigameDataWrapper.m_Star2, currentMinigameDataWrapper.m_Star3 };
+			StarInfo[] starGoals = new StarInfo[3] { currentMinigameDataWrapper.m_Star1, currentMinigameDataWrapper.m_Star2, currentMinigameDataWrapper.m_Star3 };
 			m_SelbevelSnacksLabel.text = Singleton<ProgressionManager>.Instance.SelbevelSnacks.ToString();
 			m_BonanzaCoinsLabel.text = Singleton<ProgressionManager>.Instance.BonanzaCoins.ToString();
 			if (m_StarDisplays.Length > 0)
@@ -98,7 +98,7 @@ public class ResultPopup : BaseWindow
 					{
 						m_StarDisplays[i].m_Animator.gameObject.SetActive(true);
 					}
-					m_StarDisplays[i].m_Info.text = array[i].GetDescription();
+					m_StarDisplays[i].m_Info.text = starGoals[i].GetDescription();
 				}
 			}
 		}
@@ -221,12 +221,12 @@ public class ResultPopup : BaseWindow
 		{
 			m_BlitBonusFx.StartBlitAnimationIn();
 			yield return new WaitForSeconds(0.4f);
-			GameObject bonusTimeFx = UnityEngine.Object.Instantiate(m_BonusSnacksFx.Load<GameObject>(), base.transform);
-			bonusTimeFx.transform.SetParent(base.transform);
+			GameObject bonusSnacksFx = UnityEngine.Object.Instantiate(m_BonusSnacksFx.Load<GameObject>(), base.transform);
+			bonusSnacksFx.transform.SetParent(base.transform);
 			yield return new WaitForSeconds(2f);
-			if (bonusTimeFx != null)
+			if (bonusSnacksFx != null)
 			{
-				UnityEngine.Object.Destroy(bonusTimeFx);
+				UnityEngine.Object.Destroy(bonusSnacksFx);
 			}
 			m_BlitBonusFx.StartBlitAnimationOut();
 		}
@@ -262,8 +262,8 @@ public class ResultPopup : BaseWindow
 		RemoveSelbevel();
 		Close();
 		// The selector ID must name a WindowID.ID value, or Enum.Parse throws.
-		WindowID.ID iD = (WindowID.ID)Enum.Parse(typeof(WindowID.ID), Singleton<MysteryManager>.Instance.CurrentMystery.Data.m_SelectorID);
-		CostumeWindow.PREVIOUS_WINDOW = iD;
+		WindowID.ID selectorWindowId = (WindowID.ID)Enum.Parse(typeof(WindowID.ID), Singleton<MysteryManager>.Instance.CurrentMystery.Data.m_SelectorID);
+		CostumeWindow.PREVIOUS_WINDOW = selectorWindowId;
 		LoadingWindow.m_NextScene = SceneID.ID.Navigation;
 		LoadingWindow.m_NextWindow = WindowID.ID.CostumeWindow;
 		LoadingWindow.m_NextGameState = FlowManager.GameState.Menu;
@@ -283,9 +283,9 @@ public class ResultPopup : BaseWindow
 	{
 		RemoveSelbevel();
 		Close();
-		WindowID.ID iD = (WindowID.ID)Enum.Parse(typeof(WindowID.ID), Singleton<MysteryManager>.Instance.CurrentMystery.Data.m_SelectorID);
+		WindowID.ID selectorWindowId = (WindowID.ID)Enum.Parse(typeof(WindowID.ID), Singleton<MysteryManager>.Instance.CurrentMystery.Data.m_SelectorID);
 		LoadingWindow.m_NextScene = SceneID.ID.Navigation;
-		LoadingWindow.m_NextWindow = iD;
+		LoadingWindow.m_NextWindow = selectorWindowId;
 		LoadingWindow.m_NextGameState = FlowManager.GameState.Menu;
 		Singleton<WindowManager>.Instance.AddWindow(WindowID.ID.LoadingWindow);
 	}

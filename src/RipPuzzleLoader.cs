@@ -156,8 +156,8 @@ public class RipPuzzleLoader : PuzzleLoader
 								pieceObject.transform.localScale	= Vector3.one;
 
 								// setup animations
-								Animator an = pieceSetupParent.AddComponent<Animator>();
-								an.runtimeAnimatorController = Resources.Load("Puzzle/PuzzlePiece") as RuntimeAnimatorController;
+								Animator animator = pieceSetupParent.AddComponent<Animator>();
+								animator.runtimeAnimatorController = Resources.Load("Puzzle/PuzzlePiece") as RuntimeAnimatorController;
 
 								// Collider must exist before RelocateImage and GenerateSnapPoints,
 								// which both read it.

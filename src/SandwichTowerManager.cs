@@ -742,9 +742,9 @@ public class SandwichTowerManager : Minigame, ITutoriable
                 TutorialWindow tutoWindow = (TutorialWindow)DRAVATRO.Singleton<WindowManager>.Instance.GetWindow(WindowID.ID.TutorialWindow);
                 if (tutoWindow)
                 {
-                    Vector3 LocationL = tutoWindow.AlternateFade.transform.localPosition;
+                    Vector3 fadePosition = tutoWindow.AlternateFade.transform.localPosition;
                     // Pushes the fade back on z so the highlighted platform draws over it.
-                    tutoWindow.AlternateFade.transform.localPosition = new Vector3(LocationL.x, LocationL.y, 500);
+                    tutoWindow.AlternateFade.transform.localPosition = new Vector3(fadePosition.x, fadePosition.y, 500);
                 }
 
                 i_State.m_Text = LocID.id_Tutorial_SandwichTower_Avoid.ToString();
@@ -766,15 +766,15 @@ public class SandwichTowerManager : Minigame, ITutoriable
                 i_State.m_FinalState = true;
 
                 //Center piece
-                TutorialInteractiveItem SaucyScaredSprite = new TutorialInteractiveItem(this.Timer.gameObject);
-                i_State.m_InteractiveItems.Add(SaucyScaredSprite);
+                TutorialInteractiveItem timerItem = new TutorialInteractiveItem(this.Timer.gameObject);
+                i_State.m_InteractiveItems.Add(timerItem);
                 
                 i_State.m_Text = LocID.id_Tutorial_SandwichTower_Obstacles.ToString();
                 i_State.m_Fading = false;
 
-                SaucyScaredSprite.m_FingerType = TutorialInteractiveItem.FingerType.Arrow;
+                timerItem.m_FingerType = TutorialInteractiveItem.FingerType.Arrow;
 
-                SaucyScaredSprite.m_AnimationTrigger = "Pointing";
+                timerItem.m_AnimationTrigger = "Pointing";
 
                 StartCoroutine(OnTutorialDanger_End());
             }
@@ -791,9 +791,9 @@ public class SandwichTowerManager : Minigame, ITutoriable
     {
         // Waiting zero seconds defers to the next frame so the tutorial can set up first.
         yield return new WaitForSeconds(0f);
-        RectTransform rct = this.m_Platform.GetComponent<RectTransform>();
+        RectTransform platformRect = this.m_Platform.GetComponent<RectTransform>();
         m_Platform.SelbevelAnimator.SetTrigger("SandwichTower");
-        if (rct)
+        if (platformRect)
         {
             this.m_Platform.GetComponent<RectTransform>().sizeDelta = new Vector2(100f, 100f);
         }

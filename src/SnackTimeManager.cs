@@ -208,22 +208,22 @@ public class SnackTimeManager : Minigame, ITutoriable
     public void Pause()
     {
         m_Timer.Pause();
-        foreach(ConveyorBelt i in m_ConveyorBelts)
+        foreach(ConveyorBelt belt in m_ConveyorBelts)
         {
-            m_CurrentConveyorBeltSpeed = i.m_ScrollSpeed;
-            i.m_ScrollSpeed = 0f;
-            i.m_AccelerationPerMinute = 0f;
+            m_CurrentConveyorBeltSpeed = belt.m_ScrollSpeed;
+            belt.m_ScrollSpeed = 0f;
+            belt.m_AccelerationPerMinute = 0f;
         }
     }
 
     public void Unpause()
     {
         m_Timer.Resume();
-        foreach(ConveyorBelt i in m_ConveyorBelts)
+        foreach(ConveyorBelt belt in m_ConveyorBelts)
         {
             // Never resumes slower than the loader's base speed.
-            i.m_ScrollSpeed = Mathf.Max(m_CurrentConveyorBeltSpeed, Loader.ConveyorBeltSpeed);
-            i.m_AccelerationPerMinute = Loader.ConveyorBeltAccelerationPerMinute;
+            belt.m_ScrollSpeed = Mathf.Max(m_CurrentConveyorBeltSpeed, Loader.ConveyorBeltSpeed);
+            belt.m_AccelerationPerMinute = Loader.ConveyorBeltAccelerationPerMinute;
         }
     }
 
@@ -288,13 +288,13 @@ public class SnackTimeManager : Minigame, ITutoriable
         GenericFunctions.Shuffle(m_Snacks);
     }
 
-    private int CountSnacksByType(bool m_IsBad)
+    private int CountSnacksByType(bool i_IsBad)
     {
         int count = 0;
 
         for (int i = 0; i < m_Snacks.Count; i++)
         {
-            if (m_Snacks[i].m_BadItem == m_IsBad)
+            if (m_Snacks[i].m_BadItem == i_IsBad)
             {
                 count++;
             }

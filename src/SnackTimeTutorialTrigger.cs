@@ -15,16 +15,16 @@ public class SnackTimeTutorialTrigger : MonoBehaviour
         if (!TutorialManager.Instance.IsTutorialCompleted(TutorialType.SnackTimeDangerousItem) ||
             !TutorialManager.Instance.IsTutorialCompleted(TutorialType.SnackTimeBox))
         {
-            Snack s = i_Collision.gameObject.GetComponent<Snack>();
+            Snack snack = i_Collision.gameObject.GetComponent<Snack>();
 
-            if (s == null)
+            if (snack == null)
             {
-                s = i_Collision.gameObject.GetComponentInParent<Snack>();
+                snack = i_Collision.gameObject.GetComponentInParent<Snack>();
             }
 
-            if (s != null)
+            if (snack != null)
             {
-                m_Manager.OnContainer_TutorialExceeded(s);
+                m_Manager.OnContainer_TutorialExceeded(snack);
             }
         }
     }

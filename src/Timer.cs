@@ -245,13 +245,13 @@ public class Timer : MonoBehaviour
         if (m_TimeText != null)
         {
             // 125.7 seconds left gives 2 minutes; the loop leaves 5.7, so the text reads "2:05".
-            int timer = Mathf.FloorToInt(m_TimeLeft) / 60;
+            int minutes = Mathf.FloorToInt(m_TimeLeft) / 60;
             float seconds = m_TimeLeft;
             while (seconds >= 60)
             {
                 seconds -= 60;
             }
-            m_TimeText.text = string.Format("{0}:{1:00}", timer, Mathf.FloorToInt(seconds));
+            m_TimeText.text = string.Format("{0}:{1:00}", minutes, Mathf.FloorToInt(seconds));
         }
     }
 

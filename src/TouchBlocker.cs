@@ -7,18 +7,18 @@ public class TouchBlocker : MonoBehaviour
 {
     private void Start()
     {
-        // RequireComponent guarantees FingerInput exists, so fi is never null here.
-        FingerInput fi = GetComponent<FingerInput>();
+        // RequireComponent guarantees FingerInput exists, so fingerInput is never null here.
+        FingerInput fingerInput = GetComponent<FingerInput>();
 
         // Subscribing an empty handler to every gesture makes this collider consume touches so
         // they do not reach what lies behind it.
-        fi.Down_Evt += OnTouch;
-        fi.Tap_Evt += OnTouch;
-        fi.Up_Evt += OnTouch;
-        fi.BeginDrag_Evt += OnTouch;
-        fi.Drag_Evt += OnTouch;
-        fi.EndDrag_Evt += OnTouch;
-        fi.Press_Evt += OnTouch;
+        fingerInput.Down_Evt += OnTouch;
+        fingerInput.Tap_Evt += OnTouch;
+        fingerInput.Up_Evt += OnTouch;
+        fingerInput.BeginDrag_Evt += OnTouch;
+        fingerInput.Drag_Evt += OnTouch;
+        fingerInput.EndDrag_Evt += OnTouch;
+        fingerInput.Press_Evt += OnTouch;
     }
 
     private void Update()
