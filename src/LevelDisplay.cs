@@ -290,7 +290,7 @@ public class LevelDisplay : MonoBehaviour
 
         // The golden idle shows only when all three stars were already earned before this refresh.
         // A star earned just now plays the golden animation later instead.
-        if (starsUnlocked == 3 && m_StarsUnlocked.Count == 0)
+        if (starsUnlocked == Location.STARS_PER_LEVEL && m_StarsUnlocked.Count == 0)
         {
             if (m_ActiveLevelObject.activeSelf)
                 this.m_LevelAnimator.SetTrigger("IdleGolden");
@@ -302,10 +302,10 @@ public class LevelDisplay : MonoBehaviour
         }
 
         // The box counts as newly unlocked only in the refresh where the third star arrives.
-        this.m_BoxUnlocked = starsUnlocked == 3 && this.m_StarsUnlocked.Count > 0;
+        this.m_BoxUnlocked = starsUnlocked == Location.STARS_PER_LEVEL && this.m_StarsUnlocked.Count > 0;
         shouldProgress |= this.m_BoxUnlocked;
 
-        if (starsUnlocked == 3 && m_StarsUnlocked.Count == 0)
+        if (starsUnlocked == Location.STARS_PER_LEVEL && m_StarsUnlocked.Count == 0)
         {
             if (this.m_Location.m_SelbevelSnackMode == Location.SelbevelSnackMode.REWARD || this.m_Location.m_SelbevelSnackMode == Location.SelbevelSnackMode.MINIGAME_FEEDBACK)
             {

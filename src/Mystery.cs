@@ -100,7 +100,7 @@ public class Mystery : IDravatroSerializable
             int l_Value = 0;
             for (int i = 0; i < m_Locations.Count; i++)
             {
-                for (int j = 0; j < 3; j++)
+                for (int j = 0; j < Location.STARS_PER_LEVEL; j++)
                 {
                     if (m_Locations[i].IsStarUnlocked(j))
                     {
@@ -123,9 +123,9 @@ public class Mystery : IDravatroSerializable
             int l_Count = MysteryManager.Instance.GetMysteryInfo(this).m_GameCount;
             if (MysteryManager.Instance.GetMysteryInfo(this).m_IsShortMystery == true)
             {
-                return l_Count * 3;
+                return l_Count * Location.STARS_PER_LEVEL;
             }
-            return l_Count < 10 ? (l_Count - 1) * 3 : (l_Count - 2) * 3;
+            return l_Count < 10 ? (l_Count - 1) * Location.STARS_PER_LEVEL : (l_Count - 2) * Location.STARS_PER_LEVEL;
         }
     }
 

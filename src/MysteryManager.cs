@@ -85,7 +85,7 @@ public class MysteryManager : Singleton<MysteryManager>
             {
                 foreach (Location l_Location in l_Mystery.Locations)
                 {
-                    for (int i = 0; i < 3; i++)
+                    for (int i = 0; i < Location.STARS_PER_LEVEL; i++)
                     {
                         if (l_Location.IsStarUnlocked(i))
                         {

@@ -182,8 +182,8 @@ public class RipPuzzleLoader : PuzzleLoader
 
 		float pieceWidth		= IMAGE_WIDTH / m_NumberOfColumns / i_Piece.transform.localScale.x * GLOBAL_PUZZLE_SCALE;
 		float pieceHeight		= IMAGE_HEIGHT / m_NumberOfRows / i_Piece.transform.localScale.y * GLOBAL_PUZZLE_SCALE;
-		float leftXCoord		= -10.24f / 2f / i_Piece.transform.localScale.x * GLOBAL_PUZZLE_SCALE + i_ColumnNumber * pieceWidth;
-		float bottomYCoord		= -7.68f / 2f / i_Piece.transform.localScale.y * GLOBAL_PUZZLE_SCALE + (m_NumberOfRows - 1 - i_RowNumber) * pieceHeight;
+		float leftXCoord		= -IMAGE_WIDTH / 2f / i_Piece.transform.localScale.x * GLOBAL_PUZZLE_SCALE + i_ColumnNumber * pieceWidth;
+		float bottomYCoord		= -IMAGE_HEIGHT / 2f / i_Piece.transform.localScale.y * GLOBAL_PUZZLE_SCALE + (m_NumberOfRows - 1 - i_RowNumber) * pieceHeight;
 
 		// The quad primitive's 3D collider is removed so only the 2D polygon takes touches.
 		Object.DestroyImmediate(i_Piece.GetComponentInChildren<MeshCollider>());

@@ -137,7 +137,7 @@ public class SandwichTowerLoader : ObjectLoader
         
         // The drop height rises 0.45 per stacked ingredient above a base of 4, so with 10 stacked
         // the ingredient starts at Y = 8.5.
-        ingredient.transform.position = new Vector3(randomX, 4f + 0.45f * i_NumberOfStackedIngredients, newZ);
+        ingredient.transform.position = new Vector3(randomX, 4f + SandwichTowerManager.INGREDIENT_THICKNESS * i_NumberOfStackedIngredients, newZ);
         return ingredient;
     }
 

@@ -22,8 +22,8 @@ public class SquarePuzzleLoader : PuzzleLoader
 		Vector3 position						= Vector3.zero;
 		// Starts at the centre of the bottom-left cell of a 10.24 by 7.68 area; rows then grow
 		// upward.
-		position.x								= (-10.24f + pieceWidth) / 2f;
-		position.y								= (-7.68f + pieceHeight) / 2f;
+		position.x								= (-IMAGE_WIDTH + pieceWidth) / 2f;
+		position.y								= (-IMAGE_HEIGHT + pieceHeight) / 2f;
 
 		float xAux								= position.x;
 

@@ -15,7 +15,7 @@ public class StarManager : MonoBehaviour {
 		if (MysteryManager.Instance.CurrentMystery != null) {
 			Location location = MysteryManager.Instance.CurrentMystery.CurrentLocation;
 			StarInfo[] starsInfo = new StarInfo[] { location.Data.m_Star1, location.Data.m_Star2, location.Data.m_Star3 };
-			for (int i = 0; i < 3; i++) {
+			for (int i = 0; i < Location.STARS_PER_LEVEL; i++) {
 				// An empty type string means the slot is unused; any other unknown name makes
 				// Enum.Parse throw.
 				if (starsInfo[i].m_Type != string.Empty) {
