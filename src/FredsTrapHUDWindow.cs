@@ -301,7 +301,7 @@ public class FredsTrapHUDWindow : MinigameHUDWindow
 			for (int i = 0; i < m_Objects.Count; ++i)
 			{
 				axe = m_Objects[i];
-				if ((axe as FredsTrapObject).m_ID == AXE_ID)
+				if (axe.m_ID == AXE_ID)
 				{
 					m_Axe = axe;
 					break;

@@ -209,8 +209,7 @@ public class LocationSelectorWindow : BaseWindow,
         // starts at once and no scroll is requested.
         if ( m_CurrentEvent.m_LevelDisplay != null && ( m_ScrollRectHelper.ScrollRect.vertical || m_ScrollRectHelper.ScrollRect.horizontal ) )
         {
-            float normalizedPosition = GetLevelDisplayNormalizedPosition( m_CurrentEvent.m_LevelDisplay.m_LevelIndex );
-            m_ScrollRectHelper.m_NormalizedTarget = normalizedPosition;
+            m_ScrollRectHelper.m_NormalizedTarget = GetLevelDisplayNormalizedPosition( m_CurrentEvent.m_LevelDisplay.m_LevelIndex );
             // The event's action waits until the scroll reaches the node. OnNextEvent_Ready
             // unsubscribes itself, so each reposition fires it once.
             m_ScrollRectHelper.m_OnRepositionComplete += OnNextEvent_Ready;
@@ -249,9 +248,7 @@ public class LocationSelectorWindow : BaseWindow,
         // The result is clamped to 0..1 so the nodes near either end don't ask for a scroll past
         // the content. If the content is no wider than the viewport, the divisor is zero or
         // negative and the ratio is not a real position.
-        float result = Mathf.Clamp( contentPositionForDisplayCentered / scrollableContentWidth, 0, 1 );
-
-        return result;
+        return Mathf.Clamp( contentPositionForDisplayCentered / scrollableContentWidth, 0, 1 );
     }
 
     void InitScrollPosition()

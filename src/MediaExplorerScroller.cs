@@ -114,8 +114,7 @@ public class MediaExplorerScroller : ScrollableTray
         if (m_LeftMediaDataOverflow.Count == 0 && m_RightMediaDataOverflow.Count == 0)
             return;
 
-        List<MediaData> containerItems = new List<MediaData>();
-        containerItems = i_ItemContainer.GetComponentsInChildren<MediaData>().ToList();
+        List<MediaData> containerItems = i_ItemContainer.GetComponentsInChildren<MediaData>().ToList();
 
         for (int i = 0; i < containerItems.Count; i++)
         {

@@ -6,8 +6,7 @@ public class MinigameData : ScriptableObject
     public virtual float[] GetLayoutRect()
     {
         // Hook for subclasses; the base supplies no values.
-        float[] layoutRect = GetChildLayoutRect();
-        return layoutRect;
+        return GetChildLayoutRect();
     }
 
     public virtual DRAVATRO.SceneID.ID GetSceneID()

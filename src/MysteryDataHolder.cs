@@ -70,9 +70,7 @@ public class MysteryDataHolder : MonoBehaviour
             return null;
         }
 
-        ResourcesAsset l_ResourcesAsset = m_Dictionary[i_Name];
-
-        return l_ResourcesAsset.Load<MysteryData>();
+        return m_Dictionary[i_Name].Load<MysteryData>();
     }
 
     /// <summary>

@@ -145,7 +145,7 @@ public class MysterySelectorWindow : BaseWindow
 		m_TimeUntilVO -= Time.deltaTime;
 		if (m_TimeUntilVO < 0f)
 		{
-			m_TimeUntilVO = 15f;
+			m_TimeUntilVO = TIME_BETWEEN_VOS;
 			Singleton<VOManager>.Instance.Play(AudioID_Global.vo_daphne_mysteryselector_idle, VOManager.PlayMode.Ignorable);
 		}
 	}
@@ -460,8 +460,7 @@ public class MysterySelectorWindow : BaseWindow
 		// The Cutscene layer is hidden while the intro cutscene plays and shown again in
 		// ReadyCustomSequence.
 		Camera.main.cullingMask &= ~(1 << LayerMask.NameToLayer("Cutscene"));
-		string i_Name = (hasRecentlyUnlockedMystery ? "MysteryUnlock" : "MysterySelector");
-		Singleton<CutsceneManager>.Instance.StartCutsceneByName(i_Name);
+		Singleton<CutsceneManager>.Instance.StartCutsceneByName(hasRecentlyUnlockedMystery ? "MysteryUnlock" : "MysterySelector");
 		// This handler removes itself when it fires, so it runs once per cutscene.
 		Singleton<CutsceneManager>.Instance.OnCutsceneComplete += ReadyCustomSequence;
 	}

@@ -169,8 +169,6 @@ public class ObjectLoader : MonoBehaviour
     /// </summary>
     protected Texture2D LoadTexture(string path)
     {
-        Texture2D loadedTexture = LoadFromBundle<Texture2D>(path, ".png");
-
-        return loadedTexture;
+        return LoadFromBundle<Texture2D>(path, ".png");
     }
 }

@@ -40,8 +40,7 @@ public class PreLocationPopup : BaseWindow
 		// Assumes at most three star displays; a fourth would run past the three-entry goal starGoals.
 		for (int i = 0; i < m_Stars.Length; i++)
 		{
-			string description = starGoals[i].GetDescription();
-			m_Stars[i].m_Info.text = description;
+			m_Stars[i].m_Info.text = starGoals[i].GetDescription();
 			// A star value of 2 counts as completed; other values leave the default sprite.
 			if (m_Location.m_Stars[i] == 2)
 			{
@@ -51,11 +50,11 @@ public class PreLocationPopup : BaseWindow
 		}
 		// The box is available only with all three stars and its mode not yet done, earned once
 		// done, otherwise unavailable.
-		if (completedStars == 3 && !m_Location.IsSelbevelSnackModeCompleted())
+		if (completedStars == Location.STARS_PER_LEVEL && !m_Location.IsSelbevelSnackModeCompleted())
 		{
 			m_SelbevelSnackBox.sprite = m_BoxAvailableSprite;
 		}
-		else if (completedStars == 3)
+		else if (completedStars == Location.STARS_PER_LEVEL)
 		{
 			m_SelbevelSnackBox.sprite = m_BoxEarnedSprite;
 		}

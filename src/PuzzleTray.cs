@@ -28,12 +28,10 @@ public class PuzzleTray : MonoBehaviour
         {
             // The first empty container in left-to-right order takes the item. The call returns
             // false when the tray is full.
-            int t_Index = i;
-
-            if (m_Containers[t_Index].Item == null)
+            if (m_Containers[i].Item == null)
             {
-                m_Containers[t_Index].SetItem(i_TrayItem);
-                AnimateTrayContainer(t_Index);
+                m_Containers[i].SetItem(i_TrayItem);
+                AnimateTrayContainer(i);
                 return true;
             }
         }

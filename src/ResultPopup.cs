@@ -201,13 +201,11 @@ public class ResultPopup : BaseWindow
 	{
 		if (m_Minigame.SelbevelSnacksFound > 0)
 		{
-			int i_SnacksEarned = m_Minigame.SelbevelSnacksFound;
-			StartCoroutine(PlayBonusSequence(i_SnacksEarned));
+			StartCoroutine(PlayBonusSequence(m_Minigame.SelbevelSnacksFound));
 		}
 		if (m_Minigame.BonanzaCoinsFound > 0)
 		{
-			int i_CoinsEarned = m_Minigame.BonanzaCoinsFound;
-			StartCoroutine(PlayBonanzaSequence(i_CoinsEarned));
+			StartCoroutine(PlayBonanzaSequence(m_Minigame.BonanzaCoinsFound));
 		}
 	}
 
@@ -230,7 +228,7 @@ public class ResultPopup : BaseWindow
 			}
 			m_BlitBonusFx.StartBlitAnimationOut();
 		}
-		m_RewardLabel.text = "+" + Mathf.CeilToInt(bonusSnacksMultiplier * (float)i_SnacksEarned);
+		m_RewardLabel.text = "+" + Mathf.CeilToInt(bonusSnacksMultiplier * i_SnacksEarned);
 		m_RewardAnimator.gameObject.SetActive(true);
 		m_RewardLabel.gameObject.SetActive(true);
 		m_RewardAnimator.SetTrigger("SnacksEarned");
@@ -240,7 +238,7 @@ public class ResultPopup : BaseWindow
 		Singleton<AudioManager>.Instance.Play(AudioID_Global.mg_global_scoobysnack_collected, null);
 		// Snacks are credited only when the coroutine reaches here; leaving the window earlier
 		// awards nothing.
-		Singleton<ProgressionManager>.Instance.SelbevelSnacks += Mathf.CeilToInt(bonusSnacksMultiplier * (float)i_SnacksEarned);
+		Singleton<ProgressionManager>.Instance.SelbevelSnacks += Mathf.CeilToInt(bonusSnacksMultiplier * i_SnacksEarned);
 		m_SelbevelSnacksLabel.text = Singleton<ProgressionManager>.Instance.SelbevelSnacks.ToString();
 	}
 

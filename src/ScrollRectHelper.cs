@@ -223,7 +223,7 @@ public class ScrollRectHelper : MonoBehaviour, IBeginDragHandler, IEndDragHandle
                 for (int i = 0; i < m_ItemCount; i++)
                 {
                     // Create a dot
-                    m_CreatedDot = Instantiate(m_DotPrefab) as GameObject;
+                    m_CreatedDot = Instantiate(m_DotPrefab);
                     m_CreatedDot.transform.SetParent(m_DotsTransform, false);
                     m_DotsList.Add(m_CreatedDot.GetComponent<Image>());
                 }

@@ -19,8 +19,6 @@ public class StarInfo
     {
         StarType l_StarType = (StarType)System.Enum.Parse(typeof(StarType), m_Type);
         string l_Argument = DRAVATRO.Singleton<StarsData>.Instance.GetStarByType(l_StarType).GetFormattedArgument(m_Argument);
-        string l_Description = DRAVATRO.Singleton<LocalizationManager>.Instance.GetString("id_Star_" + m_Type).Replace("{0}", l_Argument);
-
-        return l_Description;
+        return DRAVATRO.Singleton<LocalizationManager>.Instance.GetString("id_Star_" + m_Type).Replace("{0}", l_Argument);
     }
 }
