@@ -17,13 +17,13 @@ namespace CutsceneSystem
 
             // Subscribe before showing, so a notification raised during the show call still ends
             // this event.
-            m_Cutscene.View.OnSMSConversationShown += HandleSMSConversationShown;            
+            m_Cutscene.View.OnSMSConversationShown += OnConversationShown;            
             m_Cutscene.View.ShowSMSCellphone(m_Cutscene, m_Data.Background.Load<Sprite>(), m_Data.Left, m_Data.Right);
         }
 
-        private void HandleSMSConversationShown()
+        private void OnConversationShown()
         {
-            m_Cutscene.View.OnSMSConversationShown -= HandleSMSConversationShown;
+            m_Cutscene.View.OnSMSConversationShown -= OnConversationShown;
             OnEnd();
         }
     }

@@ -337,10 +337,7 @@ namespace DRAVATRO
                 // Bundle not currently loaded so load it from the server
                 if (!m_Bundles.ContainsKey(dependency))
                 {
-                    if (!m_Bundles.ContainsKey(dependency))
-                    {
-                        m_Bundles.Add(dependency, new LoadedAssetbundle(null));
-                    }
+                    m_Bundles.Add(dependency, new LoadedAssetbundle(null));
                     string urlDep = m_ServerPath + dependency;
                     // Background download.
                     while (m_WebRequest != null)
