@@ -46,12 +46,12 @@ public class BonanzaCoinsPanel : MonoBehaviour
         yield return new WaitForSeconds(1.5f);
         m_BonanzaPanelAnimator = GetComponent<Animator>();
         m_BonanzaPanelAnimator.SetTrigger("Transfer");
-        // The coin balance is cleared at once, but the snacks are added 0.8 seconds later. If the
-        // panel goes away in that gap, the coins are lost and no snacks are added.
+        // The coin balance is cleared in the same step as the snacks are added, 0.8 seconds later,
+        // so a panel that goes away in that gap keeps the coins for the next transfer.
         int transferredCurrency = ProgressionManager.Instance.BonanzaCoins;
-        ProgressionManager.Instance.BonanzaCoins = 0;
 
         yield return new WaitForSeconds(0.8f);
+        ProgressionManager.Instance.BonanzaCoins = 0;
         ProgressionManager.Instance.SelbevelSnacks += transferredCurrency;
         m_SelbevelSnackCount.text = ProgressionManager.Instance.SelbevelSnacks.ToString();
     }

@@ -46,7 +46,7 @@ public class MediaData : MonoBehaviour
     }
     public string m_ThumbnailLink = string.Empty;
     public string m_ContentLink = string.Empty;
-    private Dictionary<string, System.Object> m_RawMediaData = new Dictionary<string, System.Object>();
+    private Dictionary<string, System.Object> m_RawMediaData = null;
 
     public delegate void ItemTap(MediaData i_MediaData);
     public ItemTap OnItemTap = null;
@@ -119,12 +119,14 @@ public class MediaData : MonoBehaviour
     }
 
     /// <summary>
-    /// Setting the type to NONE marks the tile as free for MediaExplorerScroller.FeedMediaData.
+    /// Setting the type to NONE marks the tile as free for MediaExplorerScroller.FeedMediaData, and
+    /// dropping the data keeps the scroller from moving it into an overflow list again.
     /// This needs RetreiveComponents to have run, because the image and label are touched.
     /// </summary>
     public void Clear()
     {
         m_MediaType = eMediaType.NONE;
+        m_RawMediaData = null;
         m_StartDate = DateTime.MinValue;
         m_EndDate = DateTime.MaxValue;
         m_ID = string.Empty;

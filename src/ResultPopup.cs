@@ -136,6 +136,8 @@ public class ResultPopup : BaseWindow
 		{
 			CutsceneCharacter character = Singleton<CutsceneManager>.Instance.Resources.GetCharacter("SelbevelDoo");
 			m_ResultCharacter = UnityEngine.Object.Instantiate(character, m_CharacterTransform, true);
+			// The copy keeps the asset's name, without "(Clone)", as PlayVO picks the voice by it.
+			m_ResultCharacter.name = character.name;
 		}
 		// Moved to the UI layer so the UI camera renders it; RemoveSelbevel sets it back to Cutscene
 		// before pooling.

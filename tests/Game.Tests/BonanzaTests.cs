@@ -200,6 +200,13 @@ public class BonanzaTests : GameTest
 		Restart(After);
 		Tap("MysteryVanWindow/CostumesButton");
 		Assert.True(Until(() => IsOpen(WindowID.ID.CostumeWindow), 5f), Launcher.Show());
+		// The app left while the coins turn into snacks: the coins are kept for the next time.
+		Until(() => false, 1.9f);
+		Restart(After);
+		Assert.Equal(7, ProgressionManager.Instance.BonanzaCoins);
+		Assert.Equal(10, ProgressionManager.Instance.SelbevelSnacks);
+		Tap("MysteryVanWindow/CostumesButton");
+		Assert.True(Until(() => IsOpen(WindowID.ID.CostumeWindow), 5f), Launcher.Show());
 		// The coin costume is not offered outside the event.
 		Assert.DoesNotContain(Object.FindObjectsOfType<CostumePanel>(), p => p.Costume.Data.m_CostumeName == "RaptorCollar");
 		Assert.True(Until(() => Text("CostumeWindow/SnackPanel/Snacks") == "17", 4f), Launcher.Show());
