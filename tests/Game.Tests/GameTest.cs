@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using DRAVATRO;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -18,10 +19,22 @@ public abstract class GameTest : IDisposable
 	protected int Port;
 	// The age the player answers when the start asks it (none: the test answers it itself).
 	protected static string Age;
+	// The loading window's static fields as a new start has them. Each test is a new start, but
+	// statics live on in this process: a test that ends during a load leaves its request and the
+	// callbacks of its destroyed windows there, for the next test's first load to call.
+	static readonly FieldInfo[] s_LoadingFields = typeof(LoadingWindow).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Where(f => !f.IsLiteral && !f.IsInitOnly).ToArray();
+	static readonly object[] s_LoadingStart = s_LoadingFields.Select(f => Copy(f.GetValue(null))).ToArray();
+
+	static object Copy(object i_Value)
+	{
+		return i_Value is System.Collections.Generic.List<string> _list ? new System.Collections.Generic.List<string>(_list) : i_Value;
+	}
 
 	protected GameTest()
 	{
 		Host.Reset();
+		for (int i = 0; i < s_LoadingFields.Length; ++i)
+			s_LoadingFields[i].SetValue(null, Copy(s_LoadingStart[i]));
 		Age = "30";
 		Port = FreePort();
 		Environment.SetEnvironmentVariable("GAME_HOSTS", "*=" + Port);
